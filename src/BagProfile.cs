@@ -1,0 +1,11 @@
+using PlayFab.ClientModels;
+
+public class BagProfile : ProfileWithPrefab 
+{
+    /// <summary>
+    /// Adds nothing to ProfileWithPrefab; built straight from a GameItem.
+    /// </summary>
+    public BagProfile(GameItem gameItem): base(gameItem)
+    {
+    }
+}

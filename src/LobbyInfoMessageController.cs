@@ -1,0 +1,16 @@
+using Constants;
+using TMPro;
+using UnityEngine;
+using Utils;
+
+public class LobbyInfoMessageController : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI _messageText = default;
+
+    private void Start()
+    {
+        // Read once at Start; later changes to the config are not shown until the scene reloads.
+        string info = ConfigDataManager.GetConfigDataString(Enums.ConfigDataKeys.lobbyInfoMessage);
+        _messageText.text = info;
+    }
+}
