@@ -1,9 +1,51 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+
 namespace Host
 {
+    /// <summary>
+    /// The start: plays Unity's part. It loads the first scene, then runs frames in real time (about 30 a
+    /// second) and, between frames, takes the player's typed commands from standard input until `quit`.
+    /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            Session session = new Session { RealTime = true };
+            session.Start();
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!session.Ended)
+            {
+                string line;
+                while (!session.Ended && lines.TryTake(out line))
+                {
+                    string output = session.Execute(line);
+                    if (output.Length > 0)
+                    {
+                        Console.WriteLine(output);
+                    }
+                }
+                if (lines.IsCompleted)
+                {
+                    break;
+                }
+                session.Frame();
+            }
             return 0;
         }
     }

@@ -63,14 +63,14 @@ public abstract class BaseProfile
 	{
 		get
 		{
-			return ObmeLorResources.Instance.Load<Sprite>(IconName);
+			return SkyVuResources.Instance.Load<Sprite>(IconName);
 		}
 	}
 	public Sprite TypeIcon
 	{
 		get
 		{
-			return ObmeLorResources.Instance.Load<Sprite>(
+			return SkyVuResources.Instance.Load<Sprite>(
 				string.Format("ItemTypeIcons/{0}", ProfileType)
 			);
 		}

@@ -9,7 +9,7 @@ public class ToggleHiddenOnKeyPress : MonoBehaviour
     [SerializeField] private CanvasGroup _canvasGroup;
     [SerializeField] private bool _showsOnToggledUIShown = true;
 
-    protected SkyVuInput.Options _buttonId = SkyVuInput.Options.ToggleUI;
+    protected ObmeLorInput.Options _buttonId = ObmeLorInput.Options.ToggleUI;
     protected bool _isVisible => _canvasGroup.alpha > 0f;
 
     private void Reset()
@@ -38,7 +38,7 @@ public class ToggleHiddenOnKeyPress : MonoBehaviour
 
     private void Update()
     {
-        if (SkyVuInput.GetButtonDown(_buttonId))
+        if (ObmeLorInput.GetButtonDown(_buttonId))
         {
             if (_isVisible)
             {

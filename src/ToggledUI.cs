@@ -79,7 +79,7 @@ public class ToggledUI : MonoBehaviour
         {
             if (_hideOnEscape)
             {
-                if (SkyVuInput.GetButtonDown(SkyVuInput.Options.Clear))
+                if (ObmeLorInput.GetButtonDown(ObmeLorInput.Options.Clear))
                 {
                     Hide();
                 }

@@ -1,0 +1,18 @@
+// Stand-in for Photon Chat (ExitGames.Client.Photon.Chat): only the listener interface and state type that the game's code names.
+namespace ExitGames.Client.Photon.Chat
+{
+    public enum ChatState { Uninitialized, Authenticating, ConnectedToFrontEnd, Disconnecting, Disconnected }
+
+    public interface IChatClientListener
+    {
+        void DebugReturn(DebugLevel level, string message);
+        void OnDisconnected();
+        void OnConnected();
+        void OnChatStateChange(ChatState state);
+        void OnGetMessages(string channelName, string[] senders, object[] messages);
+        void OnPrivateMessage(string sender, object message, string channelName);
+        void OnSubscribed(string[] channels, bool[] results);
+        void OnUnsubscribed(string[] channels);
+        void OnStatusUpdate(string user, int status, bool gotMessage, object message);
+    }
+}

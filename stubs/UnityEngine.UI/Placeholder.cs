@@ -1,1 +1,0 @@
-namespace Stub { internal static class PlaceholderUnityEngineUI { } }
