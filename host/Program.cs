@@ -42,6 +42,7 @@ namespace Host
                 }
                 if (lines.IsCompleted)
                 {
+                    session.Quit();
                     break;
                 }
                 session.Frame();

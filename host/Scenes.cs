@@ -27,10 +27,40 @@ namespace Host
             GameObject popups = root.transform.Find("PopupCanvas").gameObject;
 
             ToggledUI info = Panel<ToggledUI>(main, "Info", "Info").Set("_hideOnEscape", true);
+            GameObject tabs = Obj("Tabs", info.transform.Find("Container").gameObject);
+            tabs.Add<UITabManager>();
+            foreach (string tab in new[] { "Help", "About" })
+            {
+                Button header = Button(tabs, tab + "Tab", tab);
+                header.gameObject.Add<UITextTabHeader>()
+                    .Set("_button", header)
+                    .Set("_content", Label(tabs, tab + "Page", tab + " page").gameObject)
+                    .Set("_text", header.GetComponentInChildren<TMPro.TextMeshProUGUI>())
+                    .Set("_selectedColor", Color.white)
+                    .Set("_hiddenColor", new Color(0.5f, 0.5f, 0.5f, 1f));
+            }
             Button(main, "InfoButton", "Info").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", info);
             Label(main, "InfoHint", "Press Info for help").gameObject.Add<HideWhileSpecificUIActive>().Set("_toggledUI", info);
             Label(main, "HUD", "HUD").gameObject.Add<HideWhileUIActive>();
-            Label(main, "Scoreboard", "Scoreboard").gameObject.Add<HideWhileUIActiveViaCanvasGroup>();
+            GameObject scoreboard = Label(main, "Scoreboard", "Scoreboard").gameObject;
+            scoreboard.Add<HideWhileUIActiveViaCanvasGroup>().Set("_group", scoreboard.Add<CanvasGroup>());
+
+            ToggledUI tutorial = Panel<ToggledUI>(main, "Tutorial", "How to play").Set("_hideOnEscape", true);
+            GameObject pages = tutorial.transform.Find("Container").gameObject;
+            ToggleGroup group = pages.Add<ToggleGroup>();
+            foreach (string page in new[] { "Moving", "Shooting" })
+            {
+                Toggle toggle = Obj(page + "Toggle", pages).Add<Toggle>();
+                toggle.group = group;
+                Label(toggle.gameObject, "Label", page);
+                toggle.gameObject.Add<UITab>()
+                    .Set("_toggle", toggle)
+                    .Set("_onByDefault", page == "Moving")
+                    .Set("_content", new[] { Label(pages, page + "Page", page + " page").gameObject });
+            }
+            Toggle dontShowAgain = Obj("DontShowAgain", pages).Add<Toggle>();
+            Label(dontShowAgain.gameObject, "Label", "Don't show again");
+            Obj("TutorialPopup", main).Add<TutorialPopup>().Set("_popup", tutorial).Set("_dontShowAgain", dontShowAgain);
 
             Button(main, "WebsiteButton", "Website").gameObject.Add<OpenURLButton>().Set("_url", "https://example.com/news");
             Button(main, "ForumButton", "Forum").gameObject.Add<OpenURLWithConfirmationButton>().Set("_url", "https://example.com/forum");

@@ -93,11 +93,18 @@ namespace Host
                 case "show":
                     return string.Join(Environment.NewLine, UIInput.VisibleTexts());
                 case "quit":
-                    Ended = true;
+                    Quit();
                     return "";
                 default:
                     return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, wait SECONDS, show, quit)";
             }
+        }
+
+        /// <summary>The player closes the game: Unity's quit, then the end of the run.</summary>
+        public void Quit()
+        {
+            Application.Quit();
+            Ended = true;
         }
 
         /// <summary>Finds an active object by name or by the end of its path ("Panel/Close").</summary>

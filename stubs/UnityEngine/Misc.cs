@@ -90,6 +90,7 @@ namespace UnityEngine
             if (_quit) return;
             _quit = true;
             Engine.SendAll("OnApplicationQuit");
+            PlayerPrefs.Save();
         }
         public static void Quit(int exitCode) => Quit();
     }

@@ -40,14 +40,24 @@ namespace Snails.Tests
         /// <summary>Runs <paramref name="body"/> (a lambda that captures nothing) in a fresh game.</summary>
         public static void Run(Action body)
         {
-            MethodInfo method = body.Method;
+            Invoke(body.Method);
+        }
+
+        /// <summary>The same, handing the body a string from outside (a file that outlives one run).</summary>
+        public static void Run(Action<string> body, string argument)
+        {
+            Invoke(body.Method, argument);
+        }
+
+        private static void Invoke(MethodInfo method, params object[] arguments)
+        {
             GameContext context = new GameContext();
             try
             {
                 Assembly tests = context.LoadFromAssemblyPath(typeof(Isolated).Assembly.Location);
                 MethodBase copy = tests.ManifestModule.ResolveMethod(method.MetadataToken);
                 object target = copy.IsStatic ? null : RuntimeHelpers.GetUninitializedObject(copy.DeclaringType);
-                copy.Invoke(target, null);
+                copy.Invoke(target, arguments);
             }
             catch (TargetInvocationException e)
             {
