@@ -165,9 +165,9 @@ public abstract class AmmunitionEffect : Photon.PunBehaviour
 	{
 		yield return new WaitForSeconds(_maxLifetime);
 		
-		// At max lifetime the projectile counts as a hit where it is now, so it still plays an
+		// At max lifetime the projectile counts as a hit on its own collider where it is now, so it still plays an
 		// impact and gets destroyed.
-		Hit(new Collider(), transform.position, -transform.forward);
+		Hit(_collider, transform.position, -transform.forward);
 	}
 
 	public virtual void SetProfile(WeaponProfile profile) {}

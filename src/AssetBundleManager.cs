@@ -107,7 +107,7 @@ public class AssetBundleManager
     _bundleClaims++;
 
     // Cached by version: a new patch version downloads again, the same one reuses the cache.
-    WWW www = WWW.LoadFromCacheOrDownload(_patch.DownloadURL, _patch.Version);
+    WWW www = _www = WWW.LoadFromCacheOrDownload(_patch.DownloadURL, _patch.Version);
 
     yield return www;
 

@@ -36,6 +36,7 @@ public abstract class BaseProfile
 	public BaseProfile(BaseProfile otherProfile)
 	{
 		gameItem = otherProfile.gameItem;
+		ProfileType = otherProfile.ProfileType;
 		_attributes = otherProfile._attributes;
 		LoadFromGameItem();
 		SetAttributes();

@@ -50,13 +50,13 @@ public static class EquipmentManager
 	public static BagProfile Bag
 	{
 		get { return _snailLoadout.Bag; }
-		set { _snailLoadout.Set(value); }
+		set { _snailLoadout.Set(value, true); }
 	}
 
 	public static TombstoneProfile Tombstone
 	{
 		get { return _snailLoadout.Tombstone; }
-		set { _snailLoadout.Set(value); }
+		set { _snailLoadout.Set(value, true); }
 	}
 
 	/// <summary>

@@ -221,7 +221,7 @@ public static class MatchMakingManager
 
     private static void CreateLobbyRoom()
     {
-        CloudCodeManager.RunCloudScript(Enums.CloudCodeFunctionNames.SendEmptyLobbyNotification, new cn());
+        CloudCodeManager.RunCloudScript(Enums.CloudCodeFunctionNames.SendEmptyLobbyNotification, new Server.ServerModels.CloudCodeBaseRequest());
         var roomConfig = GetLobbyRoomConfig();
         // The GUID suffix makes each new lobby name unique, so JoinOrCreateRoom creates a lobby
         // rather than joining an existing one.

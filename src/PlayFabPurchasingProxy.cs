@@ -2,6 +2,7 @@ using Chimera.Newtonsoft.Json.Linq;
 using Constants;
 using Data.Serializers;
 using Labyrinth.Services;
+using PlayFab;
 using PlayFab.ClientModels;
 using System.Linq;
 using Utils;

@@ -346,7 +346,7 @@ public class PlayerInfoManager
 
 		//There should only be one match end report per match, but our matches don't end for some reason
 		//Just send the report for each player, and the server will discard reports that it already has
-		CloudCodeManager.RunCloudScript(CloudCodeFunctionNames.MatchEndReport, new di<string>(playerInfo.ToJson()));
+		CloudCodeManager.RunCloudScript(CloudCodeFunctionNames.MatchEndReport, new GameDataRequest<string>(playerInfo.ToJson()));
 		// matchId here comes from the room's "Level" property, not from _matchId.
 		AnalyticsManager.RecordEvent(new MatchPlayedEvent(new MatchStats()
 		{

@@ -3,7 +3,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Loads the game's scenes. LoadBootloader goes back to the first scene and keeps the reason, which
-/// the Bootloader shows.
+/// the Bootloader shows. A match map loads with Photon's message queue held, so that nothing sent
+/// by the room lands in the scene being left.
 /// </summary>
 public static class SceneLoader
 {
@@ -33,5 +34,14 @@ public static class SceneLoader
     {
         BootloaderReason = null;
         SceneManager.LoadScene(MATCHMAKING_SCENE);
+    }
+
+    /// <summary>
+    /// Loads a match map (a Constants.SceneNames map scene).
+    /// </summary>
+    public static void LoadMap(string mapSceneName)
+    {
+        BootloaderReason = null;
+        PhotonNetwork.LoadLevel(mapSceneName);
     }
 }

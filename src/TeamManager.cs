@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Enums = Assets.Scripts.Common.Enums;
+using TeamColors = Assets.Scripts.Common.Enums.TeamColors;
 using UnityEngine;
 using Utils;
 
@@ -39,7 +39,7 @@ public class TeamManager : SelfInstantiatingSingleton<TeamManager>
 
     public void Init()
     {
-        string[] names = System.Enum.GetNames(typeof(Enums.TeamColors));
+        string[] names = System.Enum.GetNames(typeof(TeamColors));
         _teams = new Dictionary<int, Team>(NumberOfTeams);
         _playerIdToTeamId = new Dictionary<int, int>();
 
@@ -49,7 +49,7 @@ public class TeamManager : SelfInstantiatingSingleton<TeamManager>
         {
             Team newTeam = new Team();
             newTeam.TeamId = i;
-            newTeam.TeamColor = GetColor((Enums.TeamColors)System.Enum.Parse(typeof(Enums.TeamColors), names[i]));
+            newTeam.TeamColor = GetColor((TeamColors)System.Enum.Parse(typeof(TeamColors), names[i]));
             _teams.Add(i, newTeam);
         }
 
@@ -155,13 +155,13 @@ public class TeamManager : SelfInstantiatingSingleton<TeamManager>
         }
     }
 
-    private Color GetColor(Enums.TeamColors colorEnum)
+    private Color GetColor(TeamColors colorEnum)
     {
         switch (colorEnum)
         {
-            case Enums.TeamColors.Red:
+            case TeamColors.Red:
                 return Color.red;
-            case Enums.TeamColors.Blue:
+            case TeamColors.Blue:
                 return Color.blue;
             // Any colour other than Red or Blue maps to black.
             default:

@@ -47,6 +47,17 @@ public static class TransformExtensions
     }
 
     /// <summary>
+    /// Destroys every child object; like any Destroy, they go at the end of the frame.
+    /// </summary>
+    public static void DestroyChildren(this Transform transform)
+    {
+        for (int i = transform.childCount - 1; i >= 0; i--)
+        {
+            Object.Destroy(transform.GetChild(i).gameObject);
+        }
+    }
+
+    /// <summary>
     /// Puts a newly parented element at its parent's origin with no rotation and unit scale; a
     /// RectTransform is also moved to its anchors.
     /// </summary>

@@ -45,7 +45,7 @@ public class UIActiveMembersList : MonoBehaviour
     {
         Cleanup();
 
-        foreach (string playerName in ChatManager.PlayersInChannel())
+        foreach (string playerName in ChatManager.PlayersInChannel("general"))
         {
             AddPlayerPlate(playerName);
         }

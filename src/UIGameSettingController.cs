@@ -10,7 +10,7 @@ public abstract class UIGameSettingController : MonoBehaviour
     //what this setting looks like in playerprefs
     [SerializeField] protected PlayerPrefConstants.GameSettings _settingKeyName = default;
 
-    public bool IsDirty { get; protected set; }
+    public bool IsDirty { get; internal set; }
 
     /// <summary>
     /// Initialize the setting by either loading the previous value or setting it to our default.

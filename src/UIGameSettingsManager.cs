@@ -113,6 +113,7 @@ public class UIGameSettingsManager : MonoBehaviourSingleton<UIGameSettingsManage
 		foreach (UIGameSettingController gameSetting in _gameSettings)
 		{
 			gameSetting.SetValueFromSave();
+			gameSetting.IsDirty = false;
 		}
 
 		if (_applyConfirmationPopup.activeInHierarchy)

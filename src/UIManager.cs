@@ -14,6 +14,7 @@ public static class UIManager
     public static bool ChatOpened
     {
         get { return _chatOpened; }
+        internal set { _chatOpened = value; }
     }
 
     #endregion properties

@@ -2,45 +2,43 @@
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// The local Steam user. A store page is only recorded, never bought from, and no DLC is owned.
-/// (The game's DLCPurchased event carries its own BundleProfile type, so it cannot be declared here.)
-/// </summary>
-public static class SteamAbstractionLayer
+namespace Steam
 {
-    /// <summary>The local user's 64-bit Steam id (settable by a test).</summary>
-    public static ulong LocalSteamId { get; set; } = 76561197960265729UL;
-
-    /// <summary>The local user's persona name (settable by a test).</summary>
-    public static string LocalDisplayName { get; set; } = "SteamSnail";
-
-    /// <summary>The app ids of the store pages the game asked to open, in order.</summary>
-    public static List<uint> OpenedStorePages { get; } = new List<uint>();
-
-    public static bool IsOverlayActive { get; private set; }
-
-    public static event Action<bool> SteamOverlayStateChanged;
-
-    /// <summary>A ticket for the local user: the Steam id as 16 hex digits, the same on every call.</summary>
-    public static string GetAuthSessionTicket() => LocalSteamId.ToString("x16");
-
-    public static string GetDisplayName() => LocalDisplayName;
-
-    public static ulong GetSteamId() => LocalSteamId;
-
-    /// <summary>Records the page and opens the overlay, as Steam would; nothing is bought.</summary>
-    public static void OpenSteamDLCStorePage(uint appId)
+    /// <summary>
+    /// The local Steam user. A store page is only recorded, never bought from, and no DLC is owned.
+    /// </summary>
+    public static class SteamClient
     {
-        OpenedStorePages.Add(appId);
-        SetOverlay(true);
-    }
+        /// <summary>The local user's 64-bit Steam id (settable by a test).</summary>
+        public static ulong LocalSteamId { get; set; } = 76561197960265729UL;
 
-    /// <summary>The player closes the overlay (host or test).</summary>
-    public static void CloseOverlay() => SetOverlay(false);
+        /// <summary>The local user's persona name (settable by a test).</summary>
+        public static string LocalDisplayName { get; set; } = "SteamSnail";
 
-    private static void SetOverlay(bool active)
-    {
-        IsOverlayActive = active;
-        SteamOverlayStateChanged?.Invoke(active);
+        /// <summary>The app ids of the store pages the game asked to open, in order.</summary>
+        public static List<uint> OpenedStorePages { get; } = new List<uint>();
+
+        public static bool IsOverlayActive { get; private set; }
+
+        public static event Action<bool> OverlayStateChanged;
+
+        /// <summary>A ticket for the local user: the Steam id as 16 hex digits, the same on every call.</summary>
+        public static string GetAuthSessionTicket() => LocalSteamId.ToString("x16");
+
+        /// <summary>Records the page and opens the overlay, as Steam would; nothing is bought.</summary>
+        public static void OpenStorePage(uint appId)
+        {
+            OpenedStorePages.Add(appId);
+            SetOverlay(true);
+        }
+
+        /// <summary>The player closes the overlay (host or test).</summary>
+        public static void CloseOverlay() => SetOverlay(false);
+
+        private static void SetOverlay(bool active)
+        {
+            IsOverlayActive = active;
+            OverlayStateChanged?.Invoke(active);
+        }
     }
 }

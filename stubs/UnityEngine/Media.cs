@@ -93,9 +93,31 @@ namespace UnityEngine
         }
     }
 
+    public enum TouchScreenKeyboardType { Default = 0 }
+
+    /// <summary>The on-screen keyboard: opened by the game, typed into and closed by the host or a test.</summary>
     public sealed class TouchScreenKeyboard
     {
         public enum Status { Visible = 0, Done = 1, Canceled = 2, LostFocus = 3 }
         public static bool isSupported => false;
+        public static Rect area => Current != null && Current.active ? new Rect(0, 0, Screen.width, Screen.height * 0.4f) : new Rect();
+        internal static TouchScreenKeyboard Current;
+        public string text { get; set; }
+        public bool active { get; set; }
+        public Status status { get; private set; }
+
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
+        {
+            return Current = new TouchScreenKeyboard { text = text, active = true, status = Status.Visible };
+        }
+
+        /// <summary>The player types the text and presses Done (host or test).</summary>
+        public static void Submit(string text)
+        {
+            if (Current == null || Current.status != Status.Visible) return;
+            Current.text = text;
+            Current.status = Status.Done;
+            Current.active = false;
+        }
     }
 }
