@@ -8,7 +8,7 @@ namespace Host
     /// The prefabs the code loads by Resources path, with the parts and fields a job needs; the
     /// engine fills every other serialized reference with blank art.
     /// </summary>
-    internal static class Prefabs
+    internal static partial class Prefabs
     {
         public static void Register()
         {
@@ -17,7 +17,23 @@ namespace Host
             {
                 Engine.RegisterPrefab("GUI/" + popup, () => GenericPopup(popup));
             }
+            RegisterNetwork();
+            RegisterBattle();
+            RegisterShop();
+            RegisterChat();
         }
+
+        /// <summary>The snail and the other PUN prefabs of the lobby and the match (Prefabs.Network.cs).</summary>
+        static partial void RegisterNetwork();
+
+        /// <summary>Weapons, ammunition, pickups and the battle HUD's pooled pieces (Prefabs.Battle.cs).</summary>
+        static partial void RegisterBattle();
+
+        /// <summary>Equipment models, shop items and the equipment list's items (Prefabs.Shop.cs).</summary>
+        static partial void RegisterShop();
+
+        /// <summary>Chat and emote pieces (Prefabs.Chat.cs).</summary>
+        static partial void RegisterChat();
 
         /// <summary>The UI root with its main and popup canvases.</summary>
         public static GameObject UIRoot()

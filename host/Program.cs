@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 
 namespace Host
@@ -26,6 +27,9 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
+            // The stand-in title keeps its accounts beside the PlayerPrefs, so the device's account
+            // is there again on the next start, as PlayFab's would be.
+            PlayFab.Headless.PlayFabTitle.StatePath = Path.Combine(Path.GetDirectoryName(UnityEngine.Headless.Engine.PlayerPrefsPath), "PlayFab.json");
             Session session = new Session { RealTime = true };
             session.Start();
             Stopwatch clock = Stopwatch.StartNew();

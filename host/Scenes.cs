@@ -8,23 +8,49 @@ namespace Host
 {
     /// <summary>
     /// The scenes the code loads: for each, the root objects and the components the code expects
-    /// there, with the fields a job needs set.
+    /// there, with the fields a job needs set. Each part of the game adds its own pieces in a file
+    /// of its own (Scenes.*.cs) through the partial methods below.
     /// </summary>
-    internal static class Scenes
+    internal static partial class Scenes
     {
         public const string First = "Bootloader";
 
         public static void Register()
         {
             Engine.RegisterScene(First, Bootloader);
+            RegisterOthers();
+        }
+
+        /// <summary>Lobby, matchmaking and the match maps (Scenes.Lobby.cs, Scenes.Match.cs).</summary>
+        static partial void RegisterOthers();
+
+        /// <summary>The start and login pieces of the first scene (Scenes.Start.cs).</summary>
+        static partial void BuildStart(GameObject main, GameObject popups);
+
+        /// <summary>Chat and emotes, in the lobby and in a match (Scenes.Chat.cs).</summary>
+        static partial void BuildChat(GameObject main, GameObject popups, bool inMatch);
+
+        /// <summary>The settings menu and the report popups, in the lobby and in a match (Scenes.Settings.cs).</summary>
+        static partial void BuildSettings(GameObject main, GameObject popups, bool inMatch);
+
+        /// <summary>The equipment screen, the shop and the balances, in the lobby (Scenes.Shop.cs).</summary>
+        static partial void BuildShop(GameObject main, GameObject popups);
+
+        /// <summary>The battle HUD and pickups in a match (Scenes.Battle.cs).</summary>
+        static partial void BuildBattle(GameObject main, GameObject popups);
+
+        /// <summary>An event system and a UI root with its two canvases.</summary>
+        public static (GameObject main, GameObject popups) UI()
+        {
+            Obj("EventSystem").Add<EventSystem>();
+            GameObject root = Prefabs.UIRoot();
+            return (root.transform.Find("MainCanvas").gameObject, root.transform.Find("PopupCanvas").gameObject);
         }
 
         private static void Bootloader()
         {
-            Obj("EventSystem").Add<EventSystem>();
-            GameObject root = Prefabs.UIRoot();
-            GameObject main = root.transform.Find("MainCanvas").gameObject;
-            GameObject popups = root.transform.Find("PopupCanvas").gameObject;
+            (GameObject main, GameObject popups) = UI();
+            BuildStart(main, popups);
 
             ToggledUI info = Panel<ToggledUI>(main, "Info", "Info").Set("_hideOnEscape", true);
             GameObject tabs = Obj("Tabs", info.transform.Find("Container").gameObject);
@@ -73,7 +99,7 @@ namespace Host
         }
 
         /// <summary>A panel whose container holds a title.</summary>
-        private static T Panel<T>(GameObject parent, string name, string title) where T : ToggledUI
+        public static T Panel<T>(GameObject parent, string name, string title) where T : ToggledUI
         {
             GameObject panel = Obj(name, parent);
             GameObject container = Obj("Container", panel);

@@ -17,9 +17,14 @@ namespace Snails.Tests
             return Path.Combine(dir, name);
         }
 
+        /// <summary>
+        /// A new run of the program; the PlayFab title keeps its accounts in a file beside the
+        /// PlayerPrefs, so a second run with the same PlayerPrefs finds them again.
+        /// </summary>
         public static Session Start(string playerPrefs = null)
         {
             Engine.PlayerPrefsPath = playerPrefs ?? TempPath("PlayerPrefs.json");
+            PlayFab.Headless.PlayFabTitle.StatePath = Path.Combine(Path.GetDirectoryName(Engine.PlayerPrefsPath), "PlayFab.json");
             Session session = new Session();
             session.Start();
             session.Frame();
