@@ -35,6 +35,15 @@ namespace Host
         /// <summary>Chat and emote pieces (Prefabs.Chat.cs).</summary>
         static partial void RegisterChat();
 
+        /// <summary>
+        /// The networked snail's parts, each added by its part of the game to the snail that
+        /// Prefabs.Network.cs builds: health, weapon and the battle's parts (Prefabs.Battle.cs), the
+        /// equipment slots (Prefabs.Shop.cs), the emote bubble (Prefabs.Chat.cs).
+        /// </summary>
+        static partial void AddBattleParts(GameObject snail);
+        static partial void AddEquipmentSlots(GameObject snail);
+        static partial void AddEmoteBubble(GameObject snail);
+
         /// <summary>The UI root with its main and popup canvases.</summary>
         public static GameObject UIRoot()
         {

@@ -93,6 +93,13 @@ public class Bootloader : MonoBehaviour
         UserStatisticsManager.Init();
         FacebookManager.Init();
         ToggledUIManager.Init();
+        // Before any login: EquipmentManager must be listening when the custom data arrives.
+        CurrencyManager.Init();
+        UserInventoryManager.Init();
+        DLCManager.Init();
+        EquipmentManager.Init();
+        TitleNewsManager.Init();
+        MatchMakingManager.Init();
     }
 
     /// <summary>
@@ -152,6 +159,8 @@ public class Bootloader : MonoBehaviour
         _loginComplete = true;
 
         Debug.Log("Login complete");
+        ProfileManager.Instance.LoadProfiles();
+        Utils.MonoBehaviourSingleton<Snails.GameManager>.Instance.LoadLobby(Enums.LobbySpawn.Starting);
     }
 
     #endregion PrivateFunctions
