@@ -29,6 +29,8 @@ public class NetworkedSnailController: PunBehaviour, IPunObservable
         if (PhotonNetwork.inRoom)
         {
             IdManager.AddPlayer(photonView, _snail);
+            // In the lobby each snail gets a name tag; the tag removes itself with the snail.
+            LobbyPlayerUIManager.TryAddToCanvas(transform, photonView);
         }
 
         _isInitialized = true;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Host;
@@ -29,6 +30,36 @@ namespace Snails.Tests
             session.Start();
             session.Frame();
             return session;
+        }
+
+        /// <summary>
+        /// A first run as a player plays it, up to the lobby: the age gate passed (born December 2000),
+        /// a new account for this device, a display name, the lobby room joined and the snail spawned.
+        /// </summary>
+        public static Session LogInToLobby(string displayName = "Slimey", string playerPrefs = null)
+        {
+            Session session = Start(playerPrefs);
+            session.Wait(2f);
+            session.Execute("click OK");
+            session.Execute("click ConsentToggle");
+            session.Execute("click ConsentButton");
+            session.Execute("click DeviceLogin");
+            session.Wait(1f);
+            session.Execute("type DisplayName " + displayName);
+            session.Execute("click SubmitName");
+            session.WaitFor(() => SpawnManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null);
+            session.Wait(0.5f);
+            return session;
+        }
+
+        /// <summary>Runs frames until the condition holds, for at most the given game time.</summary>
+        public static bool WaitFor(this Session session, Func<bool> condition, float seconds = 20f)
+        {
+            for (float t = 0f; t < seconds && !condition(); t += Session.FrameTime)
+            {
+                session.Frame();
+            }
+            return condition();
         }
 
         public static string Screen(this Session session)
