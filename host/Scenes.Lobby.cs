@@ -23,6 +23,7 @@ namespace Host
         {
             (GameObject main, GameObject popups) = UI();
             Camera();
+            Ground();
             GameObject lobby = Obj("LobbyManager");
             GameObject start = Obj("StartingSpawn", lobby);
             GameObject gate = Obj("MatchmakingGateSpawn", lobby);
@@ -80,6 +81,14 @@ namespace Host
                 .Set("_countdownDisplay", countdown)
                 .Set("_countdownTimerText", Label(countdown, "CountdownText", ""));
             Button(main, "BackToLobbyButton", "Back to lobby").gameObject.Add<BackToLobbyButton>();
+        }
+
+        /// <summary>The floor the snails stand on.</summary>
+        private static void Ground()
+        {
+            GameObject ground = Obj("Ground");
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            ground.Add<BoxCollider>().size = new Vector3(100f, 1f, 100f);
         }
 
         private static void Camera()

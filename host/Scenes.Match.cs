@@ -11,6 +11,7 @@ namespace Host
         {
             (GameObject main, GameObject popups) = UI();
             Camera();
+            Ground();
             GameObject spawner = Obj("TeamSpawnManager");
             spawner.Add<PhotonView>().viewID = 10;
             var points = new System.Collections.Generic.List<TeamSpawn>();

@@ -1,0 +1,44 @@
+using System.Linq;
+using Host;
+using Photon.Headless;
+using PlayFab.Headless;
+using UnityEngine;
+using Xunit;
+
+namespace Snails.Tests
+{
+    public class MatchTests
+    {
+        [Fact]
+        public void BattleFindsARoomStartsWithASecondPlayerPlaysTheMatchAndReturnsToLobby() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            session.Execute("click BattleButton");
+            Assert.True(session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game")));
+            session.Wait(0.5f);
+            Assert.Contains("1 / 2", session.Screen());
+
+            PhotonServer.Join("Rival");
+            Assert.True(session.WaitFor(() => Game.Object("UIMatchLoadingPopup(Clone)") != null, 15f));
+            Assert.Contains("Rival", session.Screen());
+            Assert.Contains("Slimey", session.Screen());
+
+            Assert.True(session.WaitFor(() => GameModeUIManager.IsInstantiated, 15f));
+            session.Wait(5f);
+            Assert.Contains("4:5", session.Screen());
+            Vector3 snail = TeamSpawnManager.Instance.LocalSnail.transform.position;
+            string team = PhotonNetwork.player.TeamId() == 0 ? "RedSpawn" : "BlueSpawn";
+            Assert.Contains(Engine().Where(go => go.name.StartsWith(team)), go => Mathf.Abs(go.transform.position.x - snail.x) + Mathf.Abs(go.transform.position.z - snail.z) < 0.1f);
+
+            Assert.True(session.WaitFor(() => Game.Object("Result") != null && Game.Object("Result").activeInHierarchy, 300f));
+            Assert.Contains("DRAW", session.Screen());
+            Assert.Contains(PlayFabTitle.Records, r => r.Kind == "MatchEndReport");
+            Assert.True(session.WaitFor(() => LobbyManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null, 30f));
+        });
+
+        private static System.Collections.Generic.IEnumerable<GameObject> Engine()
+        {
+            return UnityEngine.Headless.Engine.AllGameObjects();
+        }
+    }
+}
