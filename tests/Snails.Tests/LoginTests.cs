@@ -121,5 +121,19 @@ namespace Snails.Tests
             Assert.Contains("Choose your name", session.Screen());
             Assert.DoesNotContain("Checking...", session.Screen());
         });
+
+        [Fact]
+        public void ReturnToStartShowsTheReasonInAPopupAndLetsThePlayerChoose() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            // What ChatManager does when the chat server kicks the player.
+            SceneLoader.LoadBootloader("Kicked from chat");
+            session.Wait(1f);
+            Assert.Contains("Kicked from chat", session.Screen());
+            Assert.Contains("Sign in", session.Screen());
+
+            session.Execute("click CloseReason");
+            Assert.DoesNotContain("Kicked from chat", session.Screen());
+        });
     }
 }
