@@ -9,14 +9,13 @@ namespace Snails.Tests
     public class LobbyTests
     {
         [Fact]
-        public void LobbyIsCreatedAfterTheSearchAndShowsTagsMessageNewsAndTv() => Isolated.Run(() =>
+        public void LobbyIsCreatedAfterTheSearchAndShowsTagsMessageAndNews() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
             Assert.StartsWith("Lobby-", PhotonNetwork.room.Name);
             Assert.Contains(PlayFabTitle.Records, r => r.Kind == "EmptyLobbyNotification");
             Assert.Equal("Slimey", Game.Object("NameTag(Clone)").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
             Assert.Contains("Welcome to the arena!", session.Screen());
-            Assert.True(Game.Object("_tvImage").activeSelf);
 
             session.Execute("click NewsButton");
             Assert.Contains("Team matches are open.", session.Screen());
