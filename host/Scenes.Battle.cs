@@ -1,0 +1,71 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.Build;
+
+namespace Host
+{
+    internal static partial class Scenes
+    {
+        /// <summary>
+        /// The match HUD (health, ammo, reload, crosshairs, aim marker, lock-on warning, hit arrows,
+        /// floating text, screen flash, respawn countdown), the effect pools and a health pickup.
+        /// </summary>
+        static partial void BuildBattle(GameObject main, GameObject popups)
+        {
+            GameObject hud = Obj("BattleHUD", main);
+            GameObject health = Obj("HealthBar", hud);
+            GameObject ammo = Obj("Ammo", hud);
+            GameObject crosshairs = Obj("Crosshairs", hud);
+            GameObject lockOn = Obj("LockOn", hud);
+            hud.Add<GameModeUIManager>()
+                .Set("_localHealthBar", health.Add<UIRadialHealthBarController>()
+                    .Set("_fillbar", health.Add<Image>()).Set("_healthValue", Label(health, "Health", "100")))
+                .Set("_weaponDisplay", ammo.Add<UIWeaponDisplay>()
+                    .Set("_shotsRemaining", Label(ammo, "Shots", "0")).Set("_magazineSize", Label(ammo, "Magazine", "0")))
+                .Set("_crosshairs", crosshairs.Add<CrosshairsController>().Set("_container", crosshairs.transform))
+                .Set("_crosshairVisuals", crosshairs.Add<CanvasGroup>())
+                .Set("_lockIndicator", lockOn.Add<UILockOnController>().Set("_warning", Label(lockOn, "Warning", "LOCKED ON").gameObject))
+                .Set("_hitIndicator", Obj("HitIndicator", hud).Add<HitIndicationManager>());
+
+            GameObject arrow = Obj("HitIndicationArrow");
+            arrow.SetActive(false);
+            arrow.Add<HitIndicationController>().Set("_lifeTime", 1f).Set("_rect", arrow.Add<RectTransform>());
+            Label(arrow, "Arrow", "(hit)");
+            Pool(hud, arrow);
+
+            GameObject floating = Obj("FloatingText");
+            floating.SetActive(false);
+            floating.Add<FloatingText>().Set("_textMesh", Label(floating, "Text", ""));
+            Obj("FloatingTextManager", hud).Add<FloatingTextManager>()
+                .Set("_floatingTextPrefab", floating.GetComponent<FloatingText>());
+            Obj("ScreenFlasher", hud).Add<ScreenFlasher>();
+            GameObject countdown = Obj("Countdown", hud);
+            countdown.Add<UICountdown>()
+                .Set("_countdown", Label(countdown, "Time", "")).Set("_description", Label(countdown, "Description", ""));
+
+            foreach (string effect in new[] { "Explosion", "MuzzleFlash" })
+            {
+                GameObject particles = Obj(effect);
+                particles.SetActive(false);
+                particles.Add<ParticleSystemDespawnOnPlayComplete>().Set("_particleSystem", particles.Add<ParticleSystem>());
+                Pool(null, particles);
+            }
+
+            GameObject pickup = Obj("HealthPickup");
+            pickup.layer = 2;
+            pickup.transform.position = new Vector3(0f, 0f, -6f);
+            pickup.Add<PhotonView>().viewID = 900;
+            pickup.Add<BoxCollider>().isTrigger = true;
+            pickup.Add<HealthPickup>().Set("_catalogId", "healthPickup").Set("_pickupItem", Label(pickup, "HealthPack", "Health pack").gameObject);
+        }
+
+        /// <summary>A SmartPool of the (inactive) template.</summary>
+        private static void Pool(GameObject parent, GameObject template)
+        {
+            SmartPool pool = Obj(template.name + "Pool", parent).Add<SmartPool>();
+            pool.PoolName = template.name;
+            pool.Prefab = template;
+            template.transform.SetParent(pool.transform, false);
+        }
+    }
+}
