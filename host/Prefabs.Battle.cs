@@ -26,7 +26,10 @@ namespace Host
         static partial void AddBattleParts(GameObject snail)
         {
             snail.layer = SnailLayer;
+            // The root's collider (pickups, lock-on) is a small foot inside the hit box, so shots find the hit box first.
             CapsuleCollider body = snail.Add<CapsuleCollider>();
+            body.center = new Vector3(0f, 0.2f, 0f);
+            body.radius = 0.2f;
             SnailController controller = snail.Add<SnailController>();
             snail.Add<NetworkedSnailController>().Set("_snail", controller);
             Health health = snail.Add<Health>();
@@ -81,6 +84,7 @@ namespace Host
         private static GameObject Shell(string name)
         {
             GameObject shell = Obj(name);
+            shell.layer = 2; // not affectable: its own sweep must not find it
             shell.Add<PhotonView>();
             SphereCollider trigger = shell.Add<SphereCollider>();
             trigger.radius = 0.2f;

@@ -97,5 +97,43 @@ namespace Snails.Tests
                 Assert.Equal(alice.transform.position, (Vector3)bob.LastSerialized(alice.photonView.viewID)[0]);
             });
         }
+    
+        [Fact]
+        public void FireShootsTheLoadoutsWeaponAndTheShellHitsAnEnemy()
+        {
+            Isolated.Run(() =>
+            {
+                (Session session, RemoteClient bob, SnailController alice) = Match();
+                int bobSnail = bob.Instantiate("Snail", new Vector3(0f, 0f, 8f), Quaternion.Euler(0f, 180f, 0f));
+                session.Wait(0.5f);
+
+                session.Execute("key Fire");
+                Assert.Contains(bob.Objects, o => o.Prefab == "Ammunition/CannonShell" && o.OwnerId == PhotonNetwork.player.ID);
+                session.Wait(1f);
+                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "TriggerImpactEffect");
+                System.Console.WriteLine("RPCS: " + string.Join("; ", bob.ReceivedRpcs));
+                ReceivedRpc damage = bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage");
+                Assert.Equal(bobSnail, damage.ViewId);
+                Assert.Equal(30f, (float)damage.Args[0]);
+                Assert.Equal("3", Game.Object("Shots").GetComponent<TMPro.TextMeshProUGUI>().text);
+            });
+        }
+
+        [Fact]
+        public void AnEnemysHitLowersHealthAndShowsItOnTheHud()
+        {
+            Isolated.Run(() =>
+            {
+                (Session session, RemoteClient bob, SnailController alice) = Match();
+                bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 30f, bob.Player, alice.transform.position + Vector3.forward);
+                session.Wait(0.2f);
+                Assert.Equal(70f, alice.health.Current);
+                string screen = session.Screen();
+                Assert.Contains("70", screen);
+                Assert.Contains("-30", screen);
+                Assert.Contains("(hit)", screen);
+                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RecordHit" || r.Method.Contains("Hit"));
+            });
+        }
     }
 }
