@@ -33,9 +33,11 @@ namespace Host
             Label(arrow, "Arrow", "(hit)");
             Pool(hud, arrow);
 
-            GameObject floating = Obj("FloatingText");
-            floating.SetActive(false);
-            floating.Add<FloatingText>().Set("_textMesh", Label(floating, "Text", ""));
+            // A template kept under an inactive holder: its copies come out active.
+            GameObject templates = Obj("Templates", hud);
+            templates.SetActive(false);
+            GameObject floating = Obj("FloatingText", templates);
+            floating.Add<FloatingText>().Set("_textMesh", Label(floating, "Text", "")).Set("_rect", floating.Add<RectTransform>());
             Obj("FloatingTextManager", hud).Add<FloatingTextManager>()
                 .Set("_floatingTextPrefab", floating.GetComponent<FloatingText>());
             Obj("ScreenFlasher", hud).Add<ScreenFlasher>();

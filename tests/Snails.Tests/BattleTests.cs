@@ -111,7 +111,6 @@ namespace Snails.Tests
                 Assert.Contains(bob.Objects, o => o.Prefab == "Ammunition/CannonShell" && o.OwnerId == PhotonNetwork.player.ID);
                 session.Wait(1f);
                 Assert.Contains(bob.ReceivedRpcs, r => r.Method == "TriggerImpactEffect");
-                System.Console.WriteLine("RPCS: " + string.Join("; ", bob.ReceivedRpcs));
                 ReceivedRpc damage = bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage");
                 Assert.Equal(bobSnail, damage.ViewId);
                 Assert.Equal(30f, (float)damage.Args[0]);
@@ -132,7 +131,7 @@ namespace Snails.Tests
                 Assert.Contains("70", screen);
                 Assert.Contains("-30", screen);
                 Assert.Contains("(hit)", screen);
-                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RecordHit" || r.Method.Contains("Hit"));
+                Assert.True(Game.Object("ScreenFlasher").GetComponentInChildren<UnityEngine.UI.Image>().color.a > 0f);
             });
         }
     }
