@@ -134,5 +134,28 @@ namespace Snails.Tests
                 Assert.True(Game.Object("ScreenFlasher").GetComponentInChildren<UnityEngine.UI.Image>().color.a > 0f);
             });
         }
+    
+        [Fact]
+        public void ASnailAtZeroHealthDiesAndRespawnsAtItsTeamsSpawn()
+        {
+            Isolated.Run(() =>
+            {
+                (Session session, RemoteClient bob, SnailController alice) = Match();
+                alice.transform.position = new Vector3(3f, 0f, 3f);
+                bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 150f, bob.Player, Vector3.zero);
+                session.Wait(0.5f);
+                Assert.True(alice.health.IsDead);
+                Assert.Contains("until respawn", session.Screen());
+                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcDied");
+                Assert.False(alice.ControlsEnabled);
+
+                session.Wait(6f);
+                Assert.False(alice.health.IsDead);
+                Assert.Equal(100f, alice.health.Current);
+                Assert.Equal(Vector3.zero, alice.transform.position);
+                Assert.True(alice.ControlsEnabled);
+                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcRevived");
+            });
+        }
     }
 }
