@@ -95,6 +95,13 @@ public class AudioManager : MonoBehaviour
         _musicVolume = PlayerPrefs.GetFloat("MusicVolume", 0.5f);
         _soundEffectsVolume = PlayerPrefs.GetFloat("SoundEffectsVolume", 1f);
 
+        // Saved back first, so the settings menu and the listeners start from these levels, then
+        // the settings menu's saves reach the sources.
+        SetGlobalMusicVolume(_musicVolume);
+        SetGlobalSoundEffectsVolume(_soundEffectsVolume);
+        PlayerPrefsManager.AddListener("MusicVolume", (System.Action<float>)SetGlobalMusicVolume);
+        PlayerPrefsManager.AddListener("SoundEffectsVolume", (System.Action<float>)SetGlobalSoundEffectsVolume);
+
         LoadUISounds();
     }
 

@@ -206,6 +206,7 @@ public class ChatManager : MonoBehaviour
         _chatClient.SubscribedToChannel -= RaiseChannelsSubscribed;
         _chatClient.PlayerJoinedChannel -= RaisePlayerJoinedChannel;
         _chatClient.PlayerLeftChannel -= RaisePlayerLeftChannel;
+        _chatClient.ReceivedPrivateMessage -= HandleReceivedPrivateMessage;
 
         _chatClient.Connected += RaiseConnectedToChat;
         _chatClient.Disconnected += RaiseDisconnectedFromChat;
@@ -213,6 +214,7 @@ public class ChatManager : MonoBehaviour
         _chatClient.SubscribedToChannel += RaiseChannelsSubscribed;
         _chatClient.PlayerJoinedChannel += RaisePlayerJoinedChannel;
         _chatClient.PlayerLeftChannel += RaisePlayerLeftChannel;
+        _chatClient.ReceivedPrivateMessage += HandleReceivedPrivateMessage;
     }
 
     static void RaiseChannelsSubscribed(string channel, bool result)

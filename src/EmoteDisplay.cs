@@ -14,13 +14,26 @@ public class EmoteDisplay : UIBaseComponentController
     private float _emoteLifetime = 5;
 
     private Coroutine _showEmoteRoutine;
+    private EmoteReceiptMediator _emoteReceiptMediator;
 
     /// <summary>
-    /// Fades out over zero seconds so the emote starts hidden.
+    /// Fades out over zero seconds so the emote starts hidden; every emote received is shown.
     /// </summary>
     private void Awake()
     {
         StartCoroutine(FadeTo(0, 0));
+        _emoteReceiptMediator = new EmoteReceiptMediator();
+        _emoteReceiptMediator.EmoteReceived += OnEmoteReceived;
+    }
+
+    private void OnDestroy()
+    {
+        _emoteReceiptMediator.EmoteReceived -= OnEmoteReceived;
+    }
+
+    private void OnEmoteReceived(EmoticonData emoteData, PhotonPlayer sender)
+    {
+        DisplayEmote(emoteData);
     }
 
     public void DisplayEmote(EmoticonData emoteData)

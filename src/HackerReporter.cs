@@ -87,8 +87,8 @@ public static class HackerReporter
 			mail.IsBodyHtml = true;
 			mail.Body = ConstructMessageBody();
 
-			SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");	
-			smtpServer.Port = 587;
+			SmtpClient smtpServer = new SmtpClient(Constants.ReportMail.SmtpHost);	
+			smtpServer.Port = Constants.ReportMail.SmtpPort;
 			smtpServer.UseDefaultCredentials = false;
 			smtpServer.Credentials = new NetworkCredential("bugreporter@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
 			smtpServer.EnableSsl = true;

@@ -51,8 +51,8 @@ public static class LogFileReporter
 				mail.Attachments.Add(new System.Net.Mail.Attachment(@filePath));
 			}
 
-			SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");
-			smtpServer.Port = 587;
+			SmtpClient smtpServer = new SmtpClient(Constants.ReportMail.SmtpHost);
+			smtpServer.Port = Constants.ReportMail.SmtpPort;
 			smtpServer.UseDefaultCredentials = false;
 			smtpServer.Credentials = new NetworkCredential("bugreporter@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
 			smtpServer.EnableSsl = true;

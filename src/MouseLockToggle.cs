@@ -166,6 +166,7 @@ public class MouseLockToggle : Utils.MonoBehaviourSingleton<MouseLockToggle>
   /// </summary>
   void LockCursor()
   {
+    Cursor.lockState = CursorLockMode.Locked;
     Snails.GameManager.AcceptMovementInput = true;
   }
 }

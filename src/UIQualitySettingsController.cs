@@ -31,6 +31,24 @@ public class UIQualitySettingsController : MonoBehaviour
     public bool QualitySetToCustom => _currentQualitySetting == _customIndex;
 
     /// <summary>
+    /// Awake runs before the settings menu's Start loads the dropdowns, so their options and
+    /// listeners are in place by then; the saved values are applied once everything has woken.
+    /// </summary>
+    private void Awake()
+    {
+        Init();
+        foreach (UIQualitySettingBase qualitySetting in _qualitySettings)
+        {
+            qualitySetting.Init();
+        }
+    }
+
+    private void Start()
+    {
+        SubscribeToPlayerPrefs();
+    }
+
+    /// <summary>
     /// Initialize the popup and the different settings
     /// </summary>
     public void Init()

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Headless;
 
@@ -15,8 +17,18 @@ namespace Node.Headless
     public static class ChatServer
     {
         #region Host and test API
-        /// <summary>Maps a session ticket to the member name it was issued for (null or empty: refused). By default the ticket is the name.</summary>
-        public static Func<string, string> NameFromTicket = ticket => ticket;
+        /// <summary>
+        /// Looks up the member name a session ticket was issued for and answers it, on a later frame (null or empty:
+        /// refused). By default the PlayFab title names the ticket's account (a ticket starts with the PlayFabId) by
+        /// its display name.
+        /// </summary>
+        public static Action<string, Action<string>> NameFromTicket = (ticket, answer) =>
+        {
+            int dash = ticket.IndexOf('-');
+            if (dash <= 0) { Later(() => answer(null)); return; }
+            PlayFabClientAPI.GetAccountInfo(new GetAccountInfoRequest { PlayFabId = ticket.Substring(0, dash) },
+                result => answer(result.AccountInfo.TitleInfo.DisplayName), error => answer(null));
+        };
 
         /// <summary>Messages each channel keeps for members who join later.</summary>
         public static int HistoryLength = 50;
@@ -34,7 +46,7 @@ namespace Node.Headless
         public static ChatClient<TMessage> Connect<TMessage>(string name, string address = "in-process") where TMessage : class
         {
             var client = new ChatClient<TMessage>(address);
-            client._connection = Accept(client, address, name);
+            client._connection = Accept(new Connection { Peer = client }, address, name);
             return client;
         }
 
@@ -118,24 +130,29 @@ namespace Node.Headless
         /// <summary>A client's connect and authenticate: a refused ticket is answered by a disconnect.</summary>
         internal static Connection Open(IPeer peer, string address, string sessionTicket)
         {
-            string name = string.IsNullOrEmpty(sessionTicket) ? null : NameFromTicket(sessionTicket);
-            if (string.IsNullOrEmpty(name))
+            var connection = new Connection { Peer = peer };
+            if (string.IsNullOrEmpty(sessionTicket))
             {
-                var refused = new Connection { Peer = peer, Open = false };
-                Later(() => peer.OnDisconnected(refused));
-                return refused;
+                Drop(connection);
+                return connection;
             }
-            return Accept(peer, address, name);
+            NameFromTicket(sessionTicket, name =>
+            {
+                if (!connection.Open) return;
+                if (string.IsNullOrEmpty(name)) Drop(connection);
+                else Accept(connection, address, name);
+            });
+            return connection;
         }
 
-        static Connection Accept(IPeer peer, string address, string name)
+        static Connection Accept(Connection connection, string address, string name)
         {
             if (!_addresses.Contains(address)) _addresses.Add(address);
             // One session per member: a new login replaces the older one.
             Kick(name);
-            var connection = new Connection { Peer = peer, Name = name };
+            connection.Name = name;
             _connections.Add(connection);
-            Later(() => peer.OnConnected(name));
+            Later(() => connection.Peer.OnConnected(name));
             return connection;
         }
 
