@@ -28,7 +28,10 @@ namespace Host
         /// </summary>
         static partial void BuildSettings(GameObject main, GameObject popups, bool inMatch)
         {
-            VerifiedKeyToggledUI panel = Panel<VerifiedKeyToggledUI>(main, "Settings", "Settings").Set("_buttonId", ObmeLorInput.Options.Clear);
+            // The menu outlives its scene (a singleton whose later copies go), so it hears the next scene load.
+            VerifiedKeyToggledUI panel = Panel<VerifiedKeyToggledUI>(null, "Settings", "Settings").Set("_buttonId", ObmeLorInput.Options.Clear);
+            GameObject menu = panel.gameObject;
+            menu.Add<Utils.DontDestroyOnLoad>();
             panel.Set("_onOpenVerifiableGameObject", panel.gameObject).Set("_onCloseVerifiableGameObject", panel.gameObject);
             GameObject settings = panel.transform.Find("Container").gameObject;
             UIGameSettingsManager manager = panel.gameObject.Add<UIGameSettingsManager>();
@@ -77,7 +80,8 @@ namespace Host
             restoreDefaults.onClick.AddListener(manager.ResetToDefault);
             Button leave = Button(settings, "LeaveMatch", "Leave match");
             leave.onClick.AddListener(manager.LeaveGame);
-            GameObject apply = Obj("ApplyPopup", popups);
+            leave.gameObject.SetActive(inMatch);
+            GameObject apply = Obj("ApplyPopup", menu);
             Label(apply, "Question", "Apply the changed settings?");
             Button(apply, "Apply").onClick.AddListener(manager.Save);
             Button(apply, "Discard").onClick.AddListener(manager.ResetToSaved);
@@ -85,7 +89,7 @@ namespace Host
                 .Set("_leaveMatchButton", leave.gameObject).Set("_toggledUI", panel).Set("_applyConfirmationPopup", apply);
             Button(main, "SettingsButton", "Settings").gameObject.Add<UIOpenSettingsButton>();
 
-            ToggledUI controls = Panel<ToggledUI>(main, "Controls", "Controls").Set("_hideOnEscape", true).Set("_closesOthersOnOpen", false);
+            ToggledUI controls = Panel<ToggledUI>(menu, "Controls", "Controls").Set("_hideOnEscape", true).Set("_closesOthersOnOpen", false);
             Obj("ControlMapper", controls.transform.Find("Container").gameObject).Add<InputMapperController>().Set("_restoreDefaultsButton", restoreDefaults.gameObject);
             Button(settings, "ControlsButton", "Controls").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", controls);
             Obj("MouseLock").Add<MouseLockToggle>();
