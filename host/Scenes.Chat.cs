@@ -20,7 +20,7 @@ namespace Host
         {
             Obj("ChatManager").Add<ChatManager>();
 
-            KeyToggledUI chat = Panel<KeyToggledUI>(main, "Chat", "Chat").Set("_buttonId", ObmeLorInput.Options.ToggleUI).Set("_hideOnEscape", true);
+            KeyToggledUI chat = Panel<KeyToggledUI>(main, "Chat", "Chat").Set("_buttonId", ObmeLorInput.Options.Chat).Set("_hideOnEscape", true);
             GameObject container = chat.transform.Find("Container").gameObject;
             UIChatController controller = chat.gameObject.Add<UIChatController>()
                 .Set("_inputField", Obj("ChatInput", container).Add<TMP_InputField>())

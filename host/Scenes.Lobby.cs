@@ -58,6 +58,7 @@ namespace Host
             newsButton.gameObject.Add<LobbyLeftSideButton>().Set("_toggledUI", news).Set("_activeColor", Color.yellow)
                 .Set("_buttonImage", newsButton.gameObject.Add<Image>());
 
+            Tutorial(main);
             BuildChat(main, popups, false);
             BuildSettings(main, popups, false);
             BuildShop(main, popups);

@@ -18,7 +18,7 @@ namespace Host
             }
 
             KeyToggledUI equipment = Panel<KeyToggledUI>(main, "Equipment", "Equipment")
-                .Set("_buttonId", ObmeLorInput.Options.ToggleUI).Set("_hideOnEscape", true);
+                .Set("_buttonId", ObmeLorInput.Options.Equipment).Set("_hideOnEscape", true);
             GameObject container = equipment.transform.Find("Container").gameObject;
             // The preview is a model in the world (outside the canvas), so it wakes with the scene; its snail parts lie
             // on an inactive object: they never run, the preview only shows.

@@ -71,6 +71,19 @@ namespace Host
             GameObject scoreboard = Label(main, "Scoreboard", "Scoreboard").gameObject;
             scoreboard.Add<HideWhileUIActiveViaCanvasGroup>().Set("_group", scoreboard.Add<CanvasGroup>());
 
+            Button(main, "WebsiteButton", "Website").gameObject.Add<OpenURLButton>().Set("_url", "https://example.com/news");
+            Button(main, "ForumButton", "Forum").gameObject.Add<OpenURLWithConfirmationButton>().Set("_url", "https://example.com/forum");
+            Button(main, "QuitButton", "Quit").gameObject.Add<CloseAppButton>();
+
+            GameObject confirmation = Obj("ConfirmationPopup", popups);
+            confirmation.Add<ConfirmationPopup>()
+                .Set("_confirmButton", Button(confirmation, "Yes"))
+                .Set("_cancelButton", Button(confirmation, "No"));
+        }
+
+        /// <summary>The first-run tutorial of the lobby, with its two pages on toggles.</summary>
+        public static void Tutorial(GameObject main)
+        {
             ToggledUI tutorial = Panel<ToggledUI>(main, "Tutorial", "How to play").Set("_hideOnEscape", true);
             GameObject pages = tutorial.transform.Find("Container").gameObject;
             ToggleGroup group = pages.Add<ToggleGroup>();
@@ -87,15 +100,6 @@ namespace Host
             Toggle dontShowAgain = Obj("DontShowAgain", pages).Add<Toggle>();
             Label(dontShowAgain.gameObject, "Label", "Don't show again");
             Obj("TutorialPopup", main).Add<TutorialPopup>().Set("_popup", tutorial).Set("_dontShowAgain", dontShowAgain);
-
-            Button(main, "WebsiteButton", "Website").gameObject.Add<OpenURLButton>().Set("_url", "https://example.com/news");
-            Button(main, "ForumButton", "Forum").gameObject.Add<OpenURLWithConfirmationButton>().Set("_url", "https://example.com/forum");
-            Button(main, "QuitButton", "Quit").gameObject.Add<CloseAppButton>();
-
-            GameObject confirmation = Obj("ConfirmationPopup", popups);
-            confirmation.Add<ConfirmationPopup>()
-                .Set("_confirmButton", Button(confirmation, "Yes"))
-                .Set("_cancelButton", Button(confirmation, "No"));
         }
 
         /// <summary>A panel whose container holds a title.</summary>

@@ -12,7 +12,7 @@ namespace Host
 {
     /// <summary>
     /// One run of the game: the scene and prefab table, the frames, and the typed commands
-    /// (click, type, key, wait, show, quit). Tests drive the same commands with a fixed time step.
+    /// (click, type, key, axis, join, wait, show, quit). Tests drive the same commands with a fixed time step.
     /// </summary>
     public class Session
     {
@@ -87,6 +87,15 @@ namespace Host
                     _heldButtons.Add(argument);
                     Frame();
                     return "";
+                case "axis":
+                    string[] axis = argument.Split(' ');
+                    Engine.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
+                    Frame();
+                    return "";
+                case "join":
+                    Photon.Headless.PhotonServer.Join(argument);
+                    Frame();
+                    return "";
                 case "wait":
                     Wait(float.Parse(argument, CultureInfo.InvariantCulture));
                     return "";
@@ -96,7 +105,7 @@ namespace Host
                     Quit();
                     return "";
                 default:
-                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, wait SECONDS, show, quit)";
+                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, axis NAME VALUE, join NAME, wait SECONDS, show, quit)";
             }
         }
 

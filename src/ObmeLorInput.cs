@@ -15,7 +15,9 @@ public static class ObmeLorInput
         Fire,
         ReleaseMouse,
         ToggleUI,
-        Clear
+        Clear,
+        Chat,
+        Equipment
     }
 
     #endregion enums

@@ -57,7 +57,7 @@ namespace Snails.Tests
             rival.Subscribe(new[] { "general" }, 0);
             session.Wait(0.2f);
 
-            session.Execute("key ToggleUI");
+            session.Execute("key Chat");
             session.Execute("type ChatInput hello snails");
             session.Execute("type ChatInput /w Rival psst");
             rival.PublishMessage("general", new ChatMessage("general", "Rival", "R1", "hi Slimy"));

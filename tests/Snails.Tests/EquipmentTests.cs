@@ -33,7 +33,7 @@ namespace Snails.Tests
             session.Execute("key Clear");
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
 
-            session.Execute("key ToggleUI");
+            session.Execute("key Equipment");
             session.Execute("click Items/mustache");
             session.Execute("click Items/rocket");
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
@@ -41,7 +41,7 @@ namespace Snails.Tests
             Game.Object("PreviewArea").GetComponent<EventTrigger>().OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(10f, 0f) });
             Assert.Equal(350f, Game.Object("PreviewSnail").transform.localEulerAngles.y, 3);
 
-            session.Execute("key ToggleUI");
+            session.Execute("key Equipment");
             Assert.Equal("noFace", EquipmentManager.Loadout.Face.GameItemId);
             Assert.Equal("cannon", EquipmentManager.Loadout.Weapon.GameItemId);
             session.Quit();

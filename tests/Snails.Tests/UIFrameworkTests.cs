@@ -9,13 +9,13 @@ namespace Snails.Tests
     public class UIFrameworkTests
     {
         [Fact]
-        public void HostShowsTheFirstSceneAndQuits() => Isolated.Run(() =>
+        public void HostShowsTheFirstSceneAndTheQuitButtonEndsIt() => Isolated.Run(() =>
         {
             Session session = Game.Start();
             session.Wait(0.5f);
 
             Assert.Contains("Website", session.Screen());
-            session.Execute("quit");
+            session.Execute("click QuitButton");
             Assert.True(session.Ended);
             Assert.True(Engine.QuitRequested);
         });
@@ -83,39 +83,35 @@ namespace Snails.Tests
         public void TabsSwitchByHeaderAndByToggle() => Isolated.Run(() =>
         {
             Session session = Game.Start();
-            session.Wait(2f);
-            Assert.Contains("Moving page", session.Screen());
-
-            session.Execute("click ShootingToggle");
-            Assert.Contains("Shooting page", session.Screen());
-            Assert.DoesNotContain("Moving page", session.Screen());
-
-            session.Execute("click DontShowAgain");
-            session.Execute("key Clear");
             session.Execute("click InfoButton");
             Assert.Contains("Help page", session.Screen());
             session.Execute("click AboutTab");
             Assert.Contains("About page", session.Screen());
             Assert.DoesNotContain("Help page", session.Screen());
             Assert.Equal(Color.white, Game.Object("AboutTab").GetComponentInChildren<TextMeshProUGUI>().color);
+
+            session = Game.LogInToLobby();
+            session.WaitFor(() => session.Screen().Contains("Moving page"));
+            session.Execute("click ShootingToggle");
+            Assert.Contains("Shooting page", session.Screen());
+            Assert.DoesNotContain("Moving page", session.Screen());
         });
 
         [Fact]
-        public void TutorialShowsOnceAndTheQuitButtonEndsTheGame()
+        public void TutorialShowsOnlyUntilDontShowAgainIsTicked()
         {
             string prefs = Game.TempPath("PlayerPrefs.json");
             Isolated.Run(path =>
             {
-                Session first = Game.Start(path);
-                first.Wait(2f);
-                Assert.Contains("How to play", first.Screen());
+                Session first = Game.LogInToLobby(playerPrefs: path);
+                Assert.True(first.WaitFor(() => first.Screen().Contains("How to play")));
                 first.Execute("click DontShowAgain");
-                first.Execute("click QuitButton");
-                Assert.True(first.Ended);
+                first.Execute("quit");
             }, prefs);
             Isolated.Run(path =>
             {
                 Session second = Game.Start(path);
+                second.WaitFor(() => SpawnManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null);
                 second.Wait(2f);
                 Assert.DoesNotContain("How to play", second.Screen());
             }, prefs);
