@@ -93,6 +93,10 @@ namespace Host
                     Frame();
                     return "";
                 case "join":
+                    if (!PhotonNetwork.inRoom)
+                    {
+                        return "not in a room";
+                    }
                     Photon.Headless.PhotonServer.Join(argument);
                     Frame();
                     return "";
