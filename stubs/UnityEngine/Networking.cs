@@ -21,12 +21,19 @@ namespace UnityEngine.Networking
 
         public Download(string url)
         {
+            // A file on this machine is read at once, so it is there on the next frame whatever the machine's load.
+            if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+            {
+                try { data = File.ReadAllBytes(new Uri(url).LocalPath); responseCode = 200; }
+                catch (Exception e) { networkError = true; error = e.Message; }
+                _task = Task.CompletedTask;
+                return;
+            }
             _task = Task.Run(async () =>
             {
                 try
                 {
                     var uri = new Uri(url);
-                    if (uri.IsFile) { data = await File.ReadAllBytesAsync(uri.LocalPath); responseCode = 200; return; }
                     using var resp = await _http.GetAsync(uri);
                     responseCode = (long)resp.StatusCode;
                     data = await resp.Content.ReadAsByteArrayAsync();
