@@ -25,7 +25,7 @@ namespace Snails.Tests
         public void ScreenChangesOnlyThePreviewUntilClosedThenTheLoadoutIsSavedForTheNextLogin() => Isolated.Run(() =>
         {
             string prefs = Game.TempPath("PlayerPrefs.json");
-            Session session = Game.LogInToLobby(prefs);
+            Session session = Game.LogInToLobby(playerPrefs: prefs);
             session.Execute("click ShopButton");
             session.Execute("click ShopSlot4");
             session.Execute("click Buy");
@@ -46,7 +46,7 @@ namespace Snails.Tests
             Assert.Equal("cannon", EquipmentManager.Loadout.Weapon.GameItemId);
             session.Quit();
 
-            Game.LogInToLobby(prefs);
+            Game.LogInToLobby(playerPrefs: prefs);
             Assert.Equal("noFace", EquipmentManager.Loadout.Face.GameItemId);
         });
     }
