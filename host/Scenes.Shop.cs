@@ -7,7 +7,7 @@ namespace Host
 {
     internal static partial class Scenes
     {
-        /// <summary>The balances, the equipment screen (key ToggleUI) and the item shop with its buy popup.</summary>
+        /// <summary>The balances, the equipment screen (key Equipment), the lobby's models and the item shop with its buy popup.</summary>
         static partial void BuildShop(GameObject main, GameObject popups)
         {
             foreach (Enums.CurrencyType type in new[] { Enums.CurrencyType.GP, Enums.CurrencyType.GM })
@@ -39,6 +39,11 @@ namespace Host
                 .Set("_equipmentList", Obj("EquipmentList", container).Add<UIEquipmentList>()
                     .Set("_itemPrefab", Resources.Load<UIEquipmentItem>("GUI/UIEquipmentItem"))
                     .Set("_container", Obj("Items", container).transform));
+
+            // The lobby's own models by game item id (PrefabManager): the mustache, with its bristles.
+            GameObject mustache = Prefabs.SceneAsset("Scene/LobbyMustache", () => Obj("Bristles", Obj("LobbyMustache")).transform.parent.gameObject);
+            Obj("PrefabManager").Add<PrefabManager>().Set("_prefabs", new System.Collections.Generic.List<PrefabManager.PrefabDetails>
+                { new PrefabManager.PrefabDetails { gameItemId = "mustache", go = mustache } });
 
             ToggledUI shop = Panel<ToggledUI>(main, "Shop", "Item Shop").Set("_hideOnEscape", true);
             Button(main, "ShopButton", "Shop").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", shop);

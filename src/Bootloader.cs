@@ -100,6 +100,7 @@ public class Bootloader : MonoBehaviour
         EquipmentManager.Init();
         TitleNewsManager.Init();
         MatchMakingManager.Init();
+        IAPManager.Instance.Initialize();
     }
 
     /// <summary>

@@ -50,6 +50,8 @@ namespace UnityEngine.Headless
         public static void ReleaseKey(KeyCode key) => Input.Set(key.ToString(), false);
 
         public static IReadOnlyList<string> OpenedUrls => Application._openedUrls;
+        /// <summary>The device the game believes it runs on (null: this machine's desktop platform).</summary>
+        public static RuntimePlatform? Platform { get => Application._platform; set => Application._platform = value; }
         public static bool QuitRequested => Application._quit;
         public static string PlayerPrefsPath { get => PlayerPrefs.Path; set => PlayerPrefs.Path = value; }
 

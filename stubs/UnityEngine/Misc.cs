@@ -69,7 +69,8 @@ namespace UnityEngine
         internal static bool _quit;
         static string _persistent;
 
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        internal static RuntimePlatform? _platform;
+        public static RuntimePlatform platform => _platform ?? (OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer);
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static string version { get; set; } = "1.0.0";
