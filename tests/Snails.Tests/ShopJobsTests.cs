@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Host;
 using Photon.Headless;
@@ -26,6 +28,68 @@ namespace Snails.Tests
             session.Wait(1);
             GameObject snail = Object.FindObjectsOfType<SnailController>().Single(s => !s.photonView.isMine).gameObject;
             Assert.NotNull(snail.transform.Find("helmetSlot/vikingHelmet"));
+        });
+
+        [Fact]
+        public void InventoryIsRefetchedAfterAMatchReportAndRetriedThreeTimesOnFailure() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            int fetched = 0, failed = 0;
+            UserInventoryManager.FetchInventorySucceeded += () => fetched++;
+            UserInventoryManager.FetchInventoryFailed += () => failed++;
+            CloudCodeManager.RunCloudScript(Enums.CloudCodeFunctionNames.MatchEndReport, new GameDataRequest<string>("{\"kills\":1,\"deaths\":0}"));
+            session.Wait(1);
+            Assert.Equal(1, fetched);
+
+            PlayFab.Headless.PlayFabTitle.Reset();
+            UserInventoryManager.FetchUserInventory();
+            session.Wait(1);
+            Assert.Equal((1, 3), (fetched, failed));
+        });
+
+        [Fact]
+        public void SteamLoginChecksTheDlcBundlesAndFindsNothingOwned() => Isolated.Run(() =>
+        {
+            string prefs = Game.TempPath("PlayerPrefs.json");
+            File.WriteAllText(prefs, "{\"AgeVerified\":1}");
+            Session session = Game.Start(prefs);
+            var results = new List<string>();
+            CloudCodeManager.RunCloudScriptSucceeded += (function, result) => results.Add(function + result.Replace(" ", "").Replace("\n", ""));
+            session.Wait(0.5f);
+            session.Execute("click SteamLogin");
+            session.Wait(1f);
+            session.Execute("click SubmitName");
+            Assert.True(session.WaitFor(() => DLCManager.IsInitialized));
+            Assert.Contains(results, r => r.StartsWith("PerformDLCValidation") && r.Contains("\"dlc_starter_pack\"") && r.Contains("\"grantedBundleIds\":[]"));
+            Assert.False(UserInventoryManager.HasGameItem("dlc_starter_pack"));
+        });
+
+        [Fact]
+        public void InAppPurchaseFailsUnpaidAndAnApprovedOneIsRefusedByTheReceiptValidation() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            Engine.Platform = RuntimePlatform.Android;
+            var outcomes = new List<string>();
+            IAPManager.Instance.PurchaseSucceeded += () => outcomes.Add("bought");
+            IAPManager.Instance.PurchaseFailed += () => outcomes.Add("failed");
+            IAPManager.Instance.BuyProduct("gems_small");
+            session.Wait(0.5f);
+            Assert.Equal(new[] { "failed" }, outcomes);
+
+            UnityEngine.Purchasing.Headless.TestStore.ApproveNextPurchase();
+            IAPManager.Instance.BuyProduct("gems_small");
+            session.Wait(1);
+            Assert.Equal(new[] { "failed", "failed" }, outcomes);
+            Assert.Equal("20", Game.Object("GMBalance").GetComponent<TMPro.TextMeshProUGUI>().text);
+        });
+
+        [Fact]
+        public void TheLobbyTvShowsARemoteFileFetchedThroughItsContentUrl() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            session.RealTime = true;
+            Assert.True(session.WaitFor(() => Game.Object("_tvImage").activeSelf, 5f));
+            Assert.True(Game.Object("_tvImage").GetComponent<UnityEngine.UI.Image>().sprite.texture.width == 4);
         });
     }
 }
