@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Host;
 using Node.Headless;
 using Photon.Headless;
@@ -11,26 +10,11 @@ namespace Snails.Tests
 {
     public class ChatTests
     {
-        /// <summary>A player past the age gate signs in with the device, names the snail and reaches the lobby.</summary>
-        internal static Session LogIn(string name)
-        {
-            string prefs = Game.TempPath("PlayerPrefs.json");
-            File.WriteAllText(prefs, "{\"AgeVerified\":1}");
-            Session session = Game.Start(prefs);
-            session.Wait(0.5f);
-            session.Execute("click DeviceLogin");
-            session.Wait(1f);
-            session.Execute("type DisplayName " + name);
-            session.Execute("click SubmitName");
-            session.Wait(3f);
-            return session;
-        }
-
         [Fact]
         public void ChatConnectsWithTheTicketAndTheMembersListFollowsJoinsAndLeaves() => Isolated.Run(() =>
         {
-            Session session = LogIn("Slimy");
-            Assert.Contains("Slimy", ChatServer.Members("general"));
+            Session session = Game.LogInToLobby();
+            Assert.Contains("Slimey", ChatServer.Members("general"));
 
             var rival = ChatServer.Connect<ChatMessage>("Rival");
             session.Wait(0.2f);
@@ -46,7 +30,7 @@ namespace Snails.Tests
         [Fact]
         public void MessagesGoToTheChannelAndWhispersOnlyToTheirPlayer() => Isolated.Run(() =>
         {
-            Session session = LogIn("Slimy");
+            Session session = Game.LogInToLobby();
             var rival = ChatServer.Connect<ChatMessage>("Rival");
             var other = ChatServer.Connect<ChatMessage>("Other");
             var heard = new List<string>();
@@ -60,24 +44,24 @@ namespace Snails.Tests
             session.Execute("key Chat");
             session.Execute("type ChatInput hello snails");
             session.Execute("type ChatInput /w Rival psst");
-            rival.PublishMessage("general", new ChatMessage("general", "Rival", "R1", "hi Slimy"));
+            rival.PublishMessage("general", new ChatMessage("general", "Rival", "R1", "hi Slimey"));
             session.Wait(0.2f);
-            Assert.Equal(new[] { "hello snails", "private psst" }, heard);
-            Assert.Contains("Slimy: hello snails\nTo Rival: psst\nRival: hi Slimy", session.Screen());
+            Assert.Equal(new[] { "hello snails", "private psst", "hi Slimey" }, heard);
+            Assert.Contains("Slimey: hello snails\nTo Rival: psst\nRival: hi Slimey", session.Screen());
 
             // While typing, the panel keys do nothing: Clear does not open the settings.
             session.Execute("key Clear");
             Assert.True(UIManager.ChatOpened);
             Assert.False(Game.Object("Settings").GetComponent<ToggledUI>().IsShown);
 
-            session.Execute("type ChatInput /w");
+            session.Execute("type ChatInput /w Rival");
             Assert.Contains("To whisper, type /w name message", session.Screen());
         });
 
         [Fact]
         public void BanStopsSendingKickReturnsToTheStartAndBlockedPlayersAreHidden() => Isolated.Run(() =>
         {
-            Session session = LogIn("Slimy");
+            Session session = Game.LogInToLobby();
             var rival = ChatServer.Connect<ChatMessage>("Rival");
             var heard = new List<string>();
             rival.ReceivedPublicMessages += m => heard.Add(m[0].Text);
@@ -86,10 +70,10 @@ namespace Snails.Tests
             UserManager.UpdateUserCustomData(new Dictionary<string, string> { { "chatBlockList", "BLOCKED1" } }, false, true);
             session.Wait(0.5f);
 
-            var ban = new ChatMessage("Slimy", "Mod", "MOD1", "") { Action = Enums.ChatActions.ban };
+            var ban = new ChatMessage("Slimey", "Mod", "MOD1", "") { Action = Enums.ChatActions.ban };
             ban.ActionParameters["chatBanExpiration"] = "2099-01-01T00:00:00Z";
             ban.ActionParameters["chatBanReason"] = "spam";
-            ChatServer.Tell("Slimy", ban);
+            ChatServer.Tell("Slimey", ban);
             rival.PublishMessage("general", new ChatMessage("general", "Troll", "BLOCKED1", "boo"));
             session.Wait(0.5f);
             session.Execute("click ChatButton");
@@ -99,7 +83,7 @@ namespace Snails.Tests
             Assert.Contains("Reason: spam", session.Screen());
             Assert.DoesNotContain("boo", session.Screen());
 
-            ChatServer.Tell("Slimy", new ChatMessage("Slimy", "Mod", "MOD1", "") { Action = Enums.ChatActions.kick });
+            ChatServer.Tell("Slimey", new ChatMessage("Slimey", "Mod", "MOD1", "") { Action = Enums.ChatActions.kick });
             session.Wait(1f);
             Assert.Equal("Bootloader", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Contains("Kicked from chat", session.Screen());
@@ -108,7 +92,7 @@ namespace Snails.Tests
         [Fact]
         public void PortraitChatSendsTheTouchKeyboardsText() => Isolated.Run(() =>
         {
-            Session session = LogIn("Slimy");
+            Session session = Game.LogInToLobby();
             var rival = ChatServer.Connect<ChatMessage>("Rival");
             var heard = new List<string>();
             rival.ReceivedPublicMessages += m => heard.Add(m[0].Text);
@@ -126,7 +110,7 @@ namespace Snails.Tests
         [Fact]
         public void EmoteIsBroadcastShownOverTheSendersSnailAndOnTheOwnDisplay() => Isolated.Run(() =>
         {
-            Session session = LogIn("Slimy");
+            Session session = Game.LogInToLobby();
             RemoteClient rival = PhotonServer.Join("Rival", PhotonNetwork.room.Name);
             int snail = rival.Instantiate("Snail", Vector3.zero, Quaternion.identity);
             session.Wait(0.5f);
