@@ -53,7 +53,7 @@ namespace Host
                 return setting;
             }
             quality.Set("_resolutionDropdown", Dropdown(Setting.Resolution, 0)).Set("_fullScreenDropdown", Dropdown(Setting.Fullscreen, 1))
-                .Set("_qualityDropdown", Dropdown(Setting.QualityLevel, 2));
+                .Set("_qualityDropdown", Dropdown(Setting.QualityLevel, 3));
             var options = new List<UIQualitySettingBase>();
             void Option<T>(Setting key) where T : UIQualitySettingBase
             {
@@ -93,6 +93,7 @@ namespace Host
             Obj("ControlMapper", controls.transform.Find("Container").gameObject).Add<InputMapperController>().Set("_restoreDefaultsButton", restoreDefaults.gameObject);
             Button(settings, "ControlsButton", "Controls").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", controls);
             Obj("MouseLock").Add<MouseLockToggle>();
+            Obj("AudioManager").Add<AudioManager>();
 
             GameObject bug = Obj("BugReport", popups);
             (GameObject popup, GameObject confirmation, GameObject sending, Button send) = ReportPopup(bug, "Describe the bug");

@@ -45,7 +45,7 @@ namespace UnityEngine.UI.Headless
         /// <summary>
         /// Types into the InputField / TMP_InputField on the object: selects it, sets its text (onValueChanged),
         /// then ends the edit as Enter does (onSubmit for TMP, then onEndEdit). On a Dropdown / TMP_Dropdown it
-        /// chooses the option with that text. False if there is no such enabled, interactable control.
+        /// chooses the option with that text; on a Slider it drags to that value. False if there is no such enabled, interactable control.
         /// </summary>
         public static bool Type(GameObject go, string text)
         {
@@ -87,6 +87,13 @@ namespace UnityEngine.UI.Headless
                 int i = tmpDropdown.options.FindIndex(o => o.text == text);
                 if (i < 0) return false;
                 tmpDropdown.value = i;
+                return true;
+            }
+
+            var slider = go.GetComponent<Slider>();
+            if (Usable(slider) && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v))
+            {
+                slider.value = v;
                 return true;
             }
             return false;

@@ -60,8 +60,8 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int _level = 2;
-        public static string[] names => new[] { "Low", "Medium", "High" };
+        static int _level = 3;
+        public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int GetQualityLevel() => _level;
         public static void SetQualityLevel(int index) => _level = Mathf.Clamp(index, 0, names.Length - 1);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);

@@ -10,7 +10,23 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        static void Write(string prefix, object message) => Console.WriteLine(prefix + (message?.ToString() ?? "Null"));
+        static StreamWriter _playerLog;
+
+        /// <summary>To the console and, as a player does, to the player log at Application.consoleLogPath (new each run).</summary>
+        static void Write(string prefix, object message)
+        {
+            string line = prefix + (message?.ToString() ?? "Null");
+            Console.WriteLine(line);
+            lock (typeof(Debug))
+            {
+                if (_playerLog == null)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Application.consoleLogPath));
+                    _playerLog = new StreamWriter(new FileStream(Application.consoleLogPath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)) { AutoFlush = true };
+                }
+                _playerLog.WriteLine(line);
+            }
+        }
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
@@ -69,7 +85,12 @@ namespace UnityEngine
         internal static bool _quit;
         static string _persistent;
 
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        /// <summary>The game ships Windows and macOS players; elsewhere the stand-in plays the Windows player.</summary>
+        public static RuntimePlatform platform => OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.WindowsPlayer;
+        /// <summary>Where the player writes its log: output_log.txt in the data folder (Windows), Player.log (macOS).</summary>
+        public static string consoleLogPath => platform == RuntimePlatform.OSXPlayer
+            ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Logs/Unity/Player.log")
+            : Path.Combine(dataPath, "output_log.txt");
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static string version { get; set; } = "1.0.0";
