@@ -127,19 +127,21 @@ namespace Snails.Tests
             Rewired.UI.ControlMapper.ControlMapper mapper = GameManager.Instance.ControlMapper;
             session.Execute("click SettingsButton");
             Assert.Equal((CursorLockMode.None, false), (Cursor.lockState, GameManager.AcceptMovementInput));
+            session.Execute("click Close");
+            Assert.Equal((CursorLockMode.Locked, true), (Cursor.lockState, GameManager.AcceptMovementInput));
+            session.Execute("key ReleaseMouse");
+            Assert.Equal((CursorLockMode.None, false), (Cursor.lockState, GameManager.AcceptMovementInput));
+            session.Execute("axis Horizontal 1");
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            session.Execute("axis Horizontal 0");
+            session.Execute("click SettingsButton");
             session.Execute("click ControlsButton");
             Assert.True(mapper.isOpen);
             Assert.False(Game.Object("Defaults").activeSelf);
             session.Execute("key Clear");
             Assert.False(mapper.isOpen);
             Assert.True(Game.Object("Defaults").activeSelf);
-            session.Execute("click Close");
-            Assert.Equal((CursorLockMode.Locked, true), (Cursor.lockState, GameManager.AcceptMovementInput));
-
-            session.Execute("key ReleaseMouse");
-            Assert.Equal((CursorLockMode.None, false), (Cursor.lockState, GameManager.AcceptMovementInput));
-            session.Execute("axis Horizontal 1");
-            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         });
 
         [Fact]
