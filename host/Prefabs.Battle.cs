@@ -34,6 +34,8 @@ namespace Host
             snail.Add<NetworkedSnailController>().Set("_snail", controller);
             Health health = snail.Add<Health>();
             StickyMovableController movable = snail.Add<StickyMovableController>();
+            Rigidbody rigidBody = snail.Add<Rigidbody>();
+            rigidBody.isKinematic = true; // moved by its controllers, not by gravity
 
             GameObject hitBox = Obj("HitBox", snail);
             hitBox.layer = HitBoxLayer;
@@ -53,7 +55,7 @@ namespace Host
             snail.Add<Animator>();
             equipment.Set("_deathController", snail.Add<AnimatedRespawnOnDeathController>()
                 .Set("_snail", controller).Set("_damageable", damageable).Set("_animator", snail.GetComponent<Animator>())
-                .Set("_stickyMovable", movable).Set("_lockOnCollider", body).Set("_camera", cam).Set("_equipment", equipment)
+                .Set("_stickyMovable", movable).Set("_rigidBody", rigidBody).Set("_lockOnCollider", body).Set("_camera", cam).Set("_equipment", equipment)
                 .Set("_flingablePrefabs", snail.Add<FlingableList>()));
         }
 

@@ -17,7 +17,15 @@ namespace Host
             GameObject ammo = Obj("Ammo", hud);
             GameObject crosshairs = Obj("Crosshairs", hud);
             GameObject lockOn = Obj("LockOn", hud);
-            hud.Add<GameModeUIManager>()
+            GameObject reload = Obj("Reload", hud);
+            GameObject cantFire = Obj("CantFire", reload);
+            Label(cantFire, "Reloading", "Reloading");
+            GameObject aim = Obj("AimMarker", hud);
+            Label(aim, "Marker", "(aim)");
+            // The match's own HUD manager (Scenes.Match.cs) gets the battle's pieces: a second one would destroy itself.
+            (main.GetComponentInChildren<GameModeUIManager>() ?? hud.Add<GameModeUIManager>())
+                .Set("_reloadTimer", reload.Add<UIReloadTimer>().Set("_reload", reload.Add<Image>()).Set("_cantFire", cantFire.Add<Image>()))
+                .Set("_aimIndicator", aim.Add<WeaponAimIndicator>().Set("_rect", aim.Add<RectTransform>()).Set("_canvasGroup", aim.Add<CanvasGroup>()))
                 .Set("_localHealthBar", health.Add<UIRadialHealthBarController>()
                     .Set("_fillbar", health.Add<Image>()).Set("_healthValue", Label(health, "Health", "100")))
                 .Set("_weaponDisplay", ammo.Add<UIWeaponDisplay>()
@@ -53,12 +61,18 @@ namespace Host
                 Pool(null, particles);
             }
 
-            GameObject pickup = Obj("HealthPickup");
-            pickup.layer = 2;
-            pickup.transform.position = new Vector3(0f, 0f, -6f);
-            pickup.Add<PhotonView>().viewID = 900;
-            pickup.Add<BoxCollider>().isTrigger = true;
-            pickup.Add<HealthPickup>().Set("_catalogId", "healthPickup").Set("_pickupItem", Label(pickup, "HealthPack", "Health pack").gameObject);
+            // A health pack a few metres behind each team's spawn points (Scenes.Match.cs), out of the line of fire.
+            foreach (float x in new[] { -20f, 20f })
+            {
+                GameObject pickup = Obj("HealthPickup");
+                pickup.layer = 2;
+                pickup.transform.position = new Vector3(x, 0f, -6f);
+                pickup.Add<PhotonView>().viewID = x < 0f ? 900 : 901;
+                BoxCollider area = pickup.Add<BoxCollider>();
+                area.isTrigger = true;
+                area.size = new Vector3(2f, 1f, 2f);
+                pickup.Add<HealthPickup>().Set("_catalogId", "healthPickup").Set("_pickupItem", Label(pickup, "HealthPack", "Health pack").gameObject);
+            }
         }
 
         /// <summary>A SmartPool of the (inactive) template.</summary>

@@ -1,9 +1,9 @@
 using System.Linq;
-using System.Reflection;
+using ExitGames.Client.Photon;
 using Host;
 using Photon.Headless;
+using PlayFab.Headless;
 using UnityEngine;
-using UnityEngine.Headless;
 using Xunit;
 
 namespace Snails.Tests
@@ -11,151 +11,168 @@ namespace Snails.Tests
     public class BattleTests
     {
         /// <summary>
-        /// A two-team match with Alice (local, team 0) and Bob (remote). Test-local until the match
-        /// (login → lobby → matchmaking → map) lands in main: it logs in, joins a room and builds a
-        /// map with the host's battle HUD and a snail made of the host's battle parts.
+        /// Slimey logs in and presses Battle; Bob joins the room with the given weapon in his loadout;
+        /// on the map Bob's snail appears 8 m in front of Slimey's, facing her.
         /// </summary>
-        private static (Session session, RemoteClient bob, SnailController alice) Match()
+        private static (Session session, RemoteClient bob, SnailController alice, SnailController rival) Match(string bobWeapon = "cannon")
         {
-            Session session = Game.Start();
-            Assembly host = typeof(Session).Assembly;
-            LoginManager.Init();
-            UserManager.Init();
-            EquipmentManager.Init();
-            LoginManager.LoginSeamlessly(true);
-            session.Wait(0.5f);
-            ProfileManager.Instance.LoadProfiles();
-            session.Wait(0.5f);
-            ((SnailLoadout)EquipmentManager.Loadout).Set(ProfileManager.Instance.GetWeaponProfile("cannon"), false);
-
-            Engine.RegisterPrefab("Snail", () =>
-            {
-                GameObject snail = new GameObject("Snail");
-                snail.AddComponent<PhotonView>();
-                GameObject slot = new GameObject("WeaponSlot");
-                slot.transform.SetParent(snail.transform, false);
-                PrefabEquipmentSlot weaponSlot = slot.AddComponent<PrefabEquipmentSlot>();
-                typeof(EquipmentSlot).GetField("_type", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(weaponSlot, Constants.ItemType.weapon);
-                host.GetType("Host.Prefabs").GetMethod("AddBattleParts", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { snail });
-                typeof(EquipmentController).GetField("_equipmentSlots", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(snail.GetComponent<EquipmentController>(), new System.Collections.Generic.List<EquipmentSlot> { weaponSlot });
-                return snail;
-            });
-            Engine.RegisterScene("Garden", () =>
-            {
-                var (main, popups) = ((GameObject, GameObject))host.GetType("Host.Scenes").GetMethod("UI").Invoke(null, null);
-                new GameObject("PhotonConnectionManager").AddComponent<PhotonConnectionManager>();
-                new GameObject("GameManager").AddComponent<GameManager>();
-                GameObject ground = new GameObject("Ground");
-                ground.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
-                ground.transform.position = new Vector3(0f, -0.5f, 0f);
-                host.GetType("Host.Scenes").GetMethod("BuildBattle", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { main, popups });
-                var spawns = new System.Collections.Generic.List<TeamSpawn>();
-                foreach (var team in new[] { Assets.Scripts.Common.Enums.TeamColors.Red, Assets.Scripts.Common.Enums.TeamColors.Blue })
-                {
-                    TeamSpawn spawn = new GameObject(team + "Spawn").AddComponent<TeamSpawn>();
-                    typeof(TeamSpawn).GetField("_team", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(spawn, team);
-                    spawn.transform.position = new Vector3(0f, 0f, spawns.Count * 8f);
-                    spawns.Add(spawn);
-                }
-                TeamSpawnManager manager = new GameObject("Spawns").AddComponent<TeamSpawnManager>();
-                typeof(TeamSpawnManager).GetField("_teamSpawnPoints", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, spawns);
-            });
-
-            PhotonNetwork.player.NickName = "Alice";
-            PhotonNetwork.ConnectUsingSettings("1");
-            session.Wait(0.3f);
-            PhotonNetwork.JoinOrCreateRoom("match", new RoomOptions(), TypedLobby.Default);
-            session.Wait(0.3f);
-            PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Team", 0 } });
+            Session session = Game.LogInToLobby();
+            session.Execute("click BattleButton");
+            session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game"));
             RemoteClient bob = PhotonServer.Join("Bob");
-            bob.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "Team", 1 } });
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Garden");
-            session.Frame();
-            GameManager.Instance.CreateGameMode(2, Enums.GameModeType.TimedMatch, false);
+            bob.SetCustomProperties(new Hashtable { { "CurrentLoadout", "{\"weaponId\":\"" + bobWeapon + "\"}" } });
+            Assert.True(session.WaitFor(() => TeamSpawnManager.Instance != null && TeamSpawnManager.Instance.LocalSnail != null, 30f));
+            SnailController alice = TeamSpawnManager.Instance.LocalSnail.GetComponent<SnailController>();
+            bob.Instantiate("Snail", alice.transform.position + alice.transform.forward * 8f, alice.transform.rotation * Quaternion.Euler(0f, 180f, 0f));
             session.Wait(1f);
-            SnailController alice = Object.FindObjectsOfType<SnailController>().Single(s => s.photonView.isMine);
-            return (session, bob, alice);
+            return (session, bob, alice, Object.FindObjectsOfType<SnailController>().Single(s => s != alice));
         }
 
         [Fact]
-        public void SnailSpawnsWithItsLoadoutMovesAndIsSeenByTheOtherPlayer()
+        public void SnailSpawnsWithItsLoadoutMovesAndIsSeenByTheOtherPlayer() => Isolated.Run(() =>
         {
-            Isolated.Run(() =>
-            {
-                (Session session, RemoteClient bob, SnailController alice) = Match();
-                Assert.Same(alice, IdManager.GetPlayer(PhotonNetwork.player));
-                Assert.Equal("cannon", alice.Weapon.Profile.GameItemId);
-                Assert.Equal(100f, alice.health.MaxHealth);
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match("rocket");
+            Assert.Same(alice, IdManager.GetPlayer(PhotonNetwork.player));
+            Assert.Same(rival, IdManager.GetPlayer(bob.Player));
+            Assert.Equal("cannon", alice.Weapon.Profile.GameItemId);
+            Assert.Equal("rocket", rival.Weapon.Profile.GameItemId);
+            Assert.Equal(PhotonNetwork.player.TeamId() == 0 ? -20f : 20f, alice.transform.position.x);
 
-                Vector3 start = alice.transform.position;
-                Engine.SetAxis("Vertical", 1f);
+            Vector3 start = alice.transform.position;
+            session.Execute("axis Vertical 1");
+            session.Wait(1f);
+            session.Execute("axis Vertical 0");
+            session.Wait(0.5f);
+            Assert.InRange(Vector3.Distance(start, alice.transform.position), 2f, 6f);
+            Assert.Equal(0f, alice.transform.position.y, 2);
+            Assert.Equal(alice.transform.position, (Vector3)bob.LastSerialized(alice.photonView.viewID)[0]);
+        });
+
+        [Fact]
+        public void FireShootsTheLoadoutsWeaponAndTheShellHitsTheEnemy() => Isolated.Run(() =>
+        {
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
+            session.Execute("key Fire");
+            Assert.Contains(bob.Objects, o => o.Prefab == "Ammunition/CannonShell" && o.OwnerId == PhotonNetwork.player.ID);
+            session.Wait(1f);
+            Assert.Contains(bob.ReceivedRpcs, r => r.Method == "TriggerImpactEffect");
+            Assert.Equal(30f, (float)bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage" && r.ViewId == rival.photonView.viewID).Args[0]);
+            session.Wait(1f);
+            Assert.DoesNotContain(bob.Objects, o => o.Prefab == "Ammunition/CannonShell");
+        });
+
+        [Fact]
+        public void SplashHurtsByRangeTeamMatesTakeNoneAndTheVictimSeesTheHit() => Isolated.Run(() =>
+        {
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
+            bob.Serialize(rival.photonView.viewID, alice.transform.position + alice.transform.forward * 16f, rival.transform.rotation);
+            session.Wait(0.5f);
+            session.Execute("key Fire");
+            session.Wait(1.5f);
+            Assert.Equal(18f, (float)bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage").Args[0]);
+
+            bob.SetCustomProperties(new Hashtable { { "Team", PhotonNetwork.player.TeamId() } });
+            session.Wait(1.5f);
+            session.Execute("key Fire");
+            session.Wait(1.5f);
+            Assert.Single(bob.ReceivedRpcs, r => r.Method == "ApplyDamage");
+
+            bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 30f, bob.Player, alice.transform.position + alice.transform.forward);
+            session.Wait(0.2f);
+            Assert.Equal(70f, alice.health.Current);
+            string screen = session.Screen();
+            Assert.Contains("70", screen);
+            Assert.Contains("-30", screen);
+            Assert.Contains("(hit)", screen);
+            Assert.True(Game.Object("ScreenFlasher").GetComponentInChildren<UnityEngine.UI.Image>().color.a > 0f);
+        });
+
+        [Fact]
+        public void ASnailAtZeroHealthDiesRespawnsAndTheKillCountsForTheShootersTeam() => Isolated.Run(() =>
+        {
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
+            Vector3 spawn = alice.transform.position;
+            session.Execute("axis Vertical 1");
+            session.Wait(1f);
+            session.Execute("axis Vertical 0");
+            bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 150f, bob.Player, Vector3.zero);
+            session.Wait(0.5f);
+            Assert.True(alice.health.IsDead);
+            Assert.False(alice.ControlsEnabled);
+            Assert.Contains("until respawn", session.Screen());
+            Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcDied");
+            Team bobs = TeamManager.Instance.GetTeam(bob.Player.TeamId());
+            Assert.Equal(1, bobs.Kills);
+            Assert.True(bobs.Score > 0);
+
+            session.Wait(6f);
+            Assert.False(alice.health.IsDead);
+            Assert.Equal(100f, alice.health.Current);
+            Assert.Equal(spawn.x, alice.transform.position.x);
+            Assert.True(alice.ControlsEnabled);
+            Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcRevived");
+        });
+
+        [Fact]
+        public void AHealthPackHealsOnlyAHurtSnailAndTheMasterGivesItOnce() => Isolated.Run(() =>
+        {
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
+            session.Wait(4f);
+            session.Execute("axis Vertical -1");
+            Assert.True(session.WaitFor(() => alice.transform.position.z <= -5f, 5f));
+            session.Execute("axis Vertical 0");
+            session.Wait(1f);
+            Assert.Equal(100f, alice.health.Current);
+            Assert.Contains("Health pack", session.Screen());
+
+            bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 60f, bob.Player, Vector3.zero);
+            session.Wait(0.5f);
+            Assert.Equal(90f, alice.health.Current);
+            int pack = alice.transform.position.x < 0f ? 900 : 901;
+            bob.Rpc(pack, "ClaimPickup", PhotonTargets.MasterClient, bob.Player);
+            session.Wait(0.5f);
+            Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RejectClaim");
+            session.Wait(20f);
+            bob.Rpc(pack, "ClaimPickup", PhotonTargets.MasterClient, bob.Player);
+            session.Wait(0.5f);
+            Assert.Contains(bob.ReceivedRpcs, r => r.Method == "Pickup");
+        });
+
+        [Fact]
+        public void TheHudShowsBloomReloadAmmoAimAndLockOn() => Isolated.Run(() =>
+        {
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
+            Assert.Contains("(aim)", session.Screen());
+            Assert.DoesNotContain("LOCKED ON", session.Screen());
+            session.Execute("key Fire");
+            session.Wait(0.2f);
+            Assert.True(GameModeUIManager.Accuracy < 1f);
+            Assert.Contains("3", session.Screen());
+            for (int i = 0; i < 3; i++)
+            {
                 session.Wait(1f);
-                Engine.SetAxis("Vertical", 0f);
-                Assert.True(Vector3.Distance(start, alice.transform.position) > 1f);
-                session.Wait(0.5f);
-                Assert.Equal(alice.transform.position, (Vector3)bob.LastSerialized(alice.photonView.viewID)[0]);
-            });
-        }
-    
-        [Fact]
-        public void FireShootsTheLoadoutsWeaponAndTheShellHitsAnEnemy()
-        {
-            Isolated.Run(() =>
-            {
-                (Session session, RemoteClient bob, SnailController alice) = Match();
-                int bobSnail = bob.Instantiate("Snail", new Vector3(0f, 0f, 8f), Quaternion.Euler(0f, 180f, 0f));
-                session.Wait(0.5f);
-
                 session.Execute("key Fire");
-                Assert.Contains(bob.Objects, o => o.Prefab == "Ammunition/CannonShell" && o.OwnerId == PhotonNetwork.player.ID);
-                session.Wait(1f);
-                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "TriggerImpactEffect");
-                ReceivedRpc damage = bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage");
-                Assert.Equal(bobSnail, damage.ViewId);
-                Assert.Equal(30f, (float)damage.Args[0]);
-                Assert.Equal("3", Game.Object("Shots").GetComponent<TMPro.TextMeshProUGUI>().text);
-            });
-        }
+            }
+            Assert.Contains("Reloading", session.Screen());
+            session.Wait(3f);
+            Assert.DoesNotContain("Reloading", session.Screen());
+            Assert.Equal(1f, GameModeUIManager.Accuracy);
+            bob.Rpc(alice.photonView.viewID, "LockedOnUpdatedRPC", PhotonNetwork.player, bob.Player, true);
+            session.Wait(0.2f);
+            Assert.Contains("LOCKED ON", session.Screen());
+        });
 
         [Fact]
-        public void AnEnemysHitLowersHealthAndShowsItOnTheHud()
+        public void TheAdminWeaponIsEquippedOnlyWhenTheOwnersReadOnlyDataSaysAdmin() => Isolated.Run(() =>
         {
-            Isolated.Run(() =>
-            {
-                (Session session, RemoteClient bob, SnailController alice) = Match();
-                bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 30f, bob.Player, alice.transform.position + Vector3.forward);
-                session.Wait(0.2f);
-                Assert.Equal(70f, alice.health.Current);
-                string screen = session.Screen();
-                Assert.Contains("70", screen);
-                Assert.Contains("-30", screen);
-                Assert.Contains("(hit)", screen);
-                Assert.True(Game.Object("ScreenFlasher").GetComponentInChildren<UnityEngine.UI.Image>().color.a > 0f);
-            });
-        }
-    
-        [Fact]
-        public void ASnailAtZeroHealthDiesAndRespawnsAtItsTeamsSpawn()
-        {
-            Isolated.Run(() =>
-            {
-                (Session session, RemoteClient bob, SnailController alice) = Match();
-                alice.transform.position = new Vector3(3f, 0f, 3f);
-                bob.Rpc(alice.photonView.viewID, "ApplyDamage", PhotonNetwork.player, 150f, bob.Player, Vector3.zero);
-                session.Wait(0.5f);
-                Assert.True(alice.health.IsDead);
-                Assert.Contains("until respawn", session.Screen());
-                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcDied");
-                Assert.False(alice.ControlsEnabled);
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match("rocketAdminDisplay");
+            Assert.Null(rival.Weapon.Profile);
 
-                session.Wait(6f);
-                Assert.False(alice.health.IsDead);
-                Assert.Equal(100f, alice.health.Current);
-                Assert.Equal(Vector3.zero, alice.transform.position);
-                Assert.True(alice.ControlsEnabled);
-                Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcRevived");
-            });
-        }
+            string id = PlayFabTitle.CreatePlayer("Bob");
+            PlayFabTitle.SetReadOnlyData(id, "isAdmin", "true");
+            bob.SetCustomProperties(new Hashtable { { "CurrentLoadout", "{\"weaponId\":\"rocketAdminDisplay\"}" } });
+            session.Wait(1f);
+            Assert.Equal("rocketAdminDisplay", rival.Weapon.Profile.GameItemId);
+        });
     }
 }
