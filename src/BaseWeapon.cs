@@ -156,6 +156,7 @@ public class BaseWeapon : MonoBehaviour, IAffectsAccuracy
 			{
 				ui.AimIndicator.Configure(this, snail.Cam);
 			}
+			UpdateAmmoDisplay();
 		}
 	}
 

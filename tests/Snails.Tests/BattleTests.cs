@@ -144,10 +144,11 @@ namespace Snails.Tests
             (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match();
             Assert.Contains("(aim)", session.Screen());
             Assert.DoesNotContain("LOCKED ON", session.Screen());
+            Assert.Equal("4", Game.Object("Shots").GetComponent<TMPro.TextMeshProUGUI>().text);
             session.Execute("key Fire");
             session.Wait(0.2f);
             Assert.True(GameModeUIManager.Accuracy < 1f);
-            Assert.Contains("3", session.Screen());
+            Assert.Equal("3", Game.Object("Shots").GetComponent<TMPro.TextMeshProUGUI>().text);
             for (int i = 0; i < 3; i++)
             {
                 session.Wait(1f);
