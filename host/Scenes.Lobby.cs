@@ -40,7 +40,7 @@ namespace Host
             }).GetComponent<UILobbyPlayerInfo>());
             Label(main, "PlayerName", "").gameObject.Add<SetDisplayNameOnAwake>();
             Obj("InfoMessage", main).Add<LobbyInfoMessageController>().Set("_messageText", Label(main, "InfoMessageText", ""));
-            Obj("TV", main).Add<UITVDisplayController>().Set("_fileId", "plate.png");
+            Obj("TV", main).Add<UITVDisplayController>().Set("_fileId", "lobby/tv.png");
             Button(main, "BattleButton", "Battle").gameObject.Add<UIBattleButton>();
 
             ToggledUI news = Panel<ToggledUI>(main, "NewsPanel", "News").Set("_hideOnEscape", true);

@@ -26,9 +26,17 @@ namespace Host
             Button(lostContainer, "ReconnectButton", "Reconnect").gameObject.Add<ReconnectButton>()
                 .Set("_reconnectingOverlay", reconnecting).Set("_reconnectingText", Label(reconnecting, "Text", "Reconnecting."));
             reconnecting.SetActive(false);
+            Button battle = Button(lostContainer, "BattleNowButton", "Battle now");
+            battle.onClick.AddListener(manager.Add<AutoLoadBattle>().AutoJoinBattleRoom);
+            battle.onClick.AddListener(() => lost.Hide());
             manager.Add<Snails.GameManager>().Set("_disconnectedPropup", lost.GetComponent<ToggledUIPopup>());
             GameObject overlay = Obj("LoadingOverlay", manager);
-            overlay.Add<LoadingOverlayManager>().Set("_container", Label(overlay, "Loading", "Loading...").gameObject);
+            GameObject loading = Label(overlay, "Loading", "Loading...").gameObject;
+            overlay.Add<LoadingOverlayManager>().Set("_container", loading);
+            GameObject right = Rect("Right", loading);
+            ((RectTransform)right.transform).anchoredPosition = new Vector2(100f, 0f);
+            loading.Add<SnailProgressIndicator>().Set("_progressBar", Obj("Bar", loading).Add<Image>())
+                .Set("_left", Rect("Left", loading).transform).Set("_right", right.transform).Set("_indicator", Rect("Snail", loading).transform);
             Obj("ScreenFader", manager).Add<ScreenFaderController>();
             GameObject photon = Obj("PhotonConnectionManager");
             photon.Add<PhotonConnectionManager>();

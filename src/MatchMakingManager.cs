@@ -57,6 +57,9 @@ public static class MatchMakingManager
     public static void Init()
     {
         _errorPopupActive = false;
+        // The error popup's RETRY runs matchmaking again.
+        MatchMakingFailed -= RestartMatchmaking;
+        MatchMakingFailed += RestartMatchmaking;
     }
 
 

@@ -21,12 +21,20 @@ namespace UnityEngine.Networking
 
         public Download(string url)
         {
+            // A local file is read at once: a worker could lag frames behind under load.
+            var file = Uri.TryCreate(url, UriKind.Absolute, out var local) && local.IsFile ? local.LocalPath : null;
+            if (file != null)
+            {
+                try { data = File.ReadAllBytes(file); responseCode = 200; }
+                catch (Exception e) { networkError = true; error = e.Message; }
+                _task = Task.CompletedTask;
+                return;
+            }
             _task = Task.Run(async () =>
             {
                 try
                 {
                     var uri = new Uri(url);
-                    if (uri.IsFile) { data = await File.ReadAllBytesAsync(uri.LocalPath); responseCode = 200; return; }
                     using var resp = await _http.GetAsync(uri);
                     responseCode = (long)resp.StatusCode;
                     data = await resp.Content.ReadAsByteArrayAsync();

@@ -1,4 +1,5 @@
 using Host;
+using Photon.Headless;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -67,8 +68,6 @@ namespace Snails.Tests
             {
                 Session session = Game.Start(path);
                 session.Wait(2f);
-                // The first-run tutorial would otherwise close the account popup on the next run.
-                session.Execute("click DontShowAgain");
                 session.Execute("click OK");
                 session.Execute("click ConsentToggle");
                 session.Execute("click ConsentButton");
@@ -96,6 +95,122 @@ namespace Snails.Tests
                 session.Execute("click UsernameLogin");
                 session.Wait(1f);
                 Assert.Contains("Choose your name", session.Screen());
+            }, prefs);
+        }
+
+        [Fact]
+        public void AccountPopupSignsInByEmailSteamAndFacebook()
+        {
+            string prefs = Game.TempPath("PlayerPrefs.json");
+            Isolated.Run(path =>
+            {
+                Session session = Game.Start(path);
+                session.Wait(2f);
+                session.Execute("click OK");
+                session.Execute("click ConsentToggle");
+                session.Execute("click ConsentButton");
+                session.Execute("type Email shelly@example.com");
+                session.Execute("type Password slowandsteady");
+                session.Execute("click CreateAccount");
+                session.Wait(1f);
+                session.Execute("quit");
+            }, prefs);
+            // Each later run opens the account popup (the last login was not by device).
+            foreach (string button in new[] { "EmailLogin", "SteamLogin", "FacebookLogin" })
+            {
+                Isolated.Run(pathAndButton =>
+                {
+                    string[] args = pathAndButton.Split('|');
+                    Session session = Game.Start(args[0]);
+                    session.Wait(1f);
+                    session.Execute("type Email shelly@example.com");
+                    session.Execute("type Password slowandsteady");
+                    session.Execute("click " + args[1]);
+                    session.Wait(1f);
+                    Assert.Contains("Choose your name", session.Screen());
+                    Assert.Equal(args[1] == "SteamLogin", session.Screen().Contains("SteamSnail"));
+                    session.Execute("quit");
+                }, prefs + "|" + button);
+            }
+        }
+
+        [Fact]
+        public void DeviceUnlinksAndLinksEmailLinksAndRecoveryMailGoesOnlyToAKnownAddress() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            var events = new System.Collections.Generic.List<string>();
+            LoginManager.UnlinkSeamlessAccountSucceeded += () => events.Add("unlinked");
+            LoginManager.UnlinkSeamlessAccountFailed += e => events.Add("unlink failed");
+            LoginManager.LinkSeamlessAcountSucceeded += () => events.Add("linked");
+            LoginManager.AddUsernamePasswordSucceeded += () => events.Add("email linked");
+            LoginManager.SendAccountRecoveryEmailSucceeded += () => events.Add("mail sent");
+            LoginManager.SendAccountRecoveryEmailFailed += e => events.Add("no mail");
+            foreach (System.Action call in new System.Action[] { LoginManager.UnlinkSeamlessAccount, LoginManager.UnlinkSeamlessAccount,
+                LoginManager.LinkSeamlessAccount, () => LoginManager.LinkEmailAccount("slimey@example.com", "slowandsteady"),
+                () => LoginManager.SendAccountRecoveryEmail("slimey@example.com"), () => LoginManager.SendAccountRecoveryEmail("nobody@example.com") })
+            {
+                call();
+                session.Wait(0.5f);
+            }
+            Assert.Equal(new[] { "unlinked", "unlink failed", "linked", "email linked", "mail sent", "no mail" }, events);
+            Assert.True(UserManager.CurrentUser.HasUniversalAccount);
+            Assert.Single(PlayFab.Headless.PlayFabTitle.Records, r => r.Kind == "AccountRecoveryEmail");
+        });
+
+        [Fact]
+        public void ConfigServerTimeEventsAndCloudScriptResultsAndTheNextLoginsStatistics()
+        {
+            string prefs = Game.TempPath("PlayerPrefs.json");
+            Isolated.Run(path =>
+            {
+                Session session = Game.LogInToLobby("Slimey", path);
+                Assert.Equal(8, ConfigDataManager.GetConfigDataInt(Enums.ConfigDataKeys.lobbyMaxPlayers));
+                Assert.Equal(300f, ConfigDataManager.GetConfigDataFloat(Enums.ConfigDataKeys.roomMatchLength));
+                Assert.False(ConfigDataManager.GetConfigDataBool(Enums.ConfigDataKeys.tracersLocalOnly));
+                Assert.Contains(PlayFab.Headless.PlayFabTitle.Records, r => r.Kind == "PlayerEvent" && r.Detail.Contains("player_joined_lobby"));
+
+                var results = new System.Collections.Generic.List<string>();
+                CloudCodeManager.RunCloudScriptSucceeded += (name, result) => results.Add(name + " " + result);
+                TimeManager.Instance.UpdateRealtimeFromServer();
+                CloudCodeManager.RunCloudScript(Enums.CloudCodeFunctionNames.MatchEndReport, new GameDataRequest<string>("{\"kills\":3,\"deaths\":1,\"matchId\":\"m1\"}"));
+                session.Wait(0.5f);
+                Assert.Contains(results, r => r.StartsWith("GetServerTime") && r.Contains("currentTime"));
+                Assert.Contains(results, r => r.StartsWith("MatchEndReport") && r.Contains("\"totalKills\": 3"));
+                Assert.InRange((TimeManager.Instance.CurrentTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+                session.Execute("quit");
+            }, prefs);
+            Isolated.Run(path =>
+            {
+                Session session = Game.Start(path);
+                Assert.True(session.WaitFor(() => UserStatisticsManager.GetUserStat(Enums.UserStat.totalKills) == 3));
+                Assert.Equal(1, UserStatisticsManager.GetUserStat(Enums.UserStat.totalDeaths));
+            }, prefs);
+        }
+
+        [Fact]
+        public void SettingsListenersPlayTimeAndThePlayerRegistryKeepToTheirPlayers()
+        {
+            string prefs = Game.TempPath("PlayerPrefs.json");
+            Isolated.Run(path =>
+            {
+                Session session = Game.LogInToLobby("Slimey", path);
+                session.Execute("key Clear");
+                session.Execute("type Fullscreen Off");
+                session.Execute("click Save");
+                Assert.False(Screen.fullScreen);
+                int rivalSnail = PhotonServer.Join("Rival").Instantiate("Snail", Vector3.zero, Quaternion.identity);
+                session.Wait(1f);
+                Assert.Same(SpawnManager.Instance.LocalSnail.GetComponent<SnailController>(), IdManager.GetPlayer(PhotonNetwork.player));
+                Assert.Same(PhotonView.Find(rivalSnail).GetComponent<SnailController>(), IdManager.GetPlayer(PhotonNetwork.otherPlayers[0]));
+                session.Wait(60f);
+                session.Execute("quit");
+            }, prefs);
+            Isolated.Run(path =>
+            {
+                Game.Start(path);
+                // A full minute, then the part minute added at quit.
+                Assert.InRange(new PersistentFloat("TotalTimePlayed", 0f).Value, 1.05f, 1.9f);
+                Assert.Equal(0, PlayerPrefsManager.GetInt(Constants.PlayerPrefConstants.GameSettings.Fullscreen.ToString()));
             }, prefs);
         }
 
