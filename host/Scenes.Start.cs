@@ -12,7 +12,8 @@ namespace Host
 
         /// <summary>
         /// The start: the persistent managers (GameManager with its PhotonView, the lost-connection popup,
-        /// the loading overlay and the fader; PhotonConnectionManager), the age gate, the account popup,
+        /// its AutoLoadBattle behind the popup's "Battle now", the loading overlay with its snail progress and the
+        /// fader; PhotonConnectionManager), the age gate, the account popup,
         /// the login-failed popup, the display-name screen and the Bootloader component.
         /// </summary>
         static partial void BuildStart(GameObject main, GameObject popups)
