@@ -62,11 +62,8 @@ namespace Snails.Tests
         public void BanStopsSendingKickReturnsToTheStartAndBlockedPlayersAreHidden() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
-            var rival = ChatServer.Connect<ChatMessage>("Rival");
             var heard = new List<string>();
-            rival.ReceivedPublicMessages += m => heard.Add(m[0].Text);
-            session.Wait(0.2f);
-            rival.Subscribe(new[] { "general" }, 0);
+            var rival = RivalInGeneral(session, heard);
             UserManager.UpdateUserCustomData(new Dictionary<string, string> { { "chatBlockList", "BLOCKED1" } }, false, true);
             session.Wait(0.5f);
 
@@ -93,11 +90,8 @@ namespace Snails.Tests
         public void PortraitChatSendsTheTouchKeyboardsText() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
-            var rival = ChatServer.Connect<ChatMessage>("Rival");
             var heard = new List<string>();
-            rival.ReceivedPublicMessages += m => heard.Add(m[0].Text);
-            session.Wait(0.2f);
-            rival.Subscribe(new[] { "general" }, 0);
+            var rival = RivalInGeneral(session, heard);
             session.Wait(0.2f);
 
             session.Execute("click MobileChatButton");
@@ -129,5 +123,15 @@ namespace Snails.Tests
             EmoteBubble bubble = PhotonView.Find(snail).GetComponentInChildren<EmoteBubble>();
             Assert.Equal(1f, bubble.GetComponent<CanvasGroup>().alpha);
         });
+
+        /// <summary>Another player in the "general" channel, noting what it hears there.</summary>
+        private static Node.IChatClient<ChatMessage> RivalInGeneral(Session session, List<string> heard)
+        {
+            var rival = ChatServer.Connect<ChatMessage>("Rival");
+            rival.ReceivedPublicMessages += m => heard.Add(m[0].Text);
+            session.Wait(0.2f);
+            rival.Subscribe(new[] { "general" }, 0);
+            return rival;
+        }
     }
 }

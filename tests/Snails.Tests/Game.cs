@@ -38,17 +38,24 @@ namespace Snails.Tests
         /// </summary>
         public static Session LogInToLobby(string displayName = "Slimey", string playerPrefs = null)
         {
-            Session session = Start(playerPrefs);
-            session.Wait(2f);
-            session.Execute("click OK");
-            session.Execute("click ConsentToggle");
-            session.Execute("click ConsentButton");
+            Session session = PastTheAgeGate(playerPrefs);
             session.Execute("click DeviceLogin");
             session.Wait(1f);
             session.Execute("type DisplayName " + displayName);
             session.Execute("click SubmitName");
             session.WaitFor(() => SpawnManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null);
             session.Wait(0.5f);
+            return session;
+        }
+
+        /// <summary>A first run up to the account popup: the age gate passed (born December 2000).</summary>
+        public static Session PastTheAgeGate(string playerPrefs = null)
+        {
+            Session session = Start(playerPrefs);
+            session.Wait(2f);
+            session.Execute("click OK");
+            session.Execute("click ConsentToggle");
+            session.Execute("click ConsentButton");
             return session;
         }
 

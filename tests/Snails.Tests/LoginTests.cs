@@ -66,16 +66,7 @@ namespace Snails.Tests
             string prefs = Game.TempPath("PlayerPrefs.json");
             Isolated.Run(path =>
             {
-                Session session = Game.Start(path);
-                session.Wait(2f);
-                session.Execute("click OK");
-                session.Execute("click ConsentToggle");
-                session.Execute("click ConsentButton");
-                session.Execute("type Email shelly@example.com");
-                session.Execute("type Password slowandsteady");
-                session.Execute("type Username Shelly");
-                session.Execute("click CreateAccount");
-                session.Wait(1f);
+                Session session = CreateAccount(path, "Shelly");
                 Assert.Contains("Choose your name", session.Screen());
                 session.Execute("quit");
             }, prefs);
@@ -104,16 +95,7 @@ namespace Snails.Tests
             string prefs = Game.TempPath("PlayerPrefs.json");
             Isolated.Run(path =>
             {
-                Session session = Game.Start(path);
-                session.Wait(2f);
-                session.Execute("click OK");
-                session.Execute("click ConsentToggle");
-                session.Execute("click ConsentButton");
-                session.Execute("type Email shelly@example.com");
-                session.Execute("type Password slowandsteady");
-                session.Execute("click CreateAccount");
-                session.Wait(1f);
-                session.Execute("quit");
+                CreateAccount(path, null).Execute("quit");
             }, prefs);
             // Each later run opens the account popup (the last login was not by device).
             foreach (string button in new[] { "EmailLogin", "SteamLogin", "FacebookLogin" })
@@ -217,12 +199,8 @@ namespace Snails.Tests
         [Fact]
         public void EmptyOrTakenDisplayNameGetsFeedback() => Isolated.Run(() =>
         {
-            Session session = Game.Start();
+            Session session = Game.PastTheAgeGate();
             PlayFab.Headless.PlayFabTitle.CreatePlayer("Taken");
-            session.Wait(2f);
-            session.Execute("click OK");
-            session.Execute("click ConsentToggle");
-            session.Execute("click ConsentButton");
             session.Execute("click DeviceLogin");
             session.Wait(1f);
 
@@ -250,5 +228,20 @@ namespace Snails.Tests
             session.Execute("click CloseReason");
             Assert.DoesNotContain("Kicked from chat", session.Screen());
         });
+
+        /// <summary>A first run that creates an email account (with a username when one is given).</summary>
+        private static Session CreateAccount(string path, string username)
+        {
+            Session session = Game.PastTheAgeGate(path);
+            session.Execute("type Email shelly@example.com");
+            session.Execute("type Password slowandsteady");
+            if (username != null)
+            {
+                session.Execute("type Username " + username);
+            }
+            session.Execute("click CreateAccount");
+            session.Wait(1f);
+            return session;
+        }
     }
 }
