@@ -19,6 +19,7 @@ namespace Host
         public const float FrameTime = 1f / 30f;
 
         private readonly List<string> _heldButtons = new List<string>();
+        private readonly List<Photon.Headless.RemoteClient> _snaillessPlayers = new List<Photon.Headless.RemoteClient>();
         private readonly Stopwatch _clock = new Stopwatch();
 
         /// <summary>Frames keep to the wall clock (the host); tests leave it off and step at once.</summary>
@@ -53,7 +54,26 @@ namespace Host
                 Engine.ReleaseButton(button);
             }
             _heldButtons.Clear();
+            SpawnJoinedPlayers();
             Ended |= Engine.QuitRequested;
+        }
+
+        /// <summary>
+        /// A joined player's game spawns its snail once the match map is up, as the other client would:
+        /// 8 m in front of the player's own snail, facing it.
+        /// </summary>
+        private void SpawnJoinedPlayers()
+        {
+            Transform own = TeamSpawnManager.Instance != null && TeamSpawnManager.Instance.LocalSnail != null ? TeamSpawnManager.Instance.LocalSnail.transform : null;
+            if (own == null)
+            {
+                return;
+            }
+            foreach (Photon.Headless.RemoteClient player in _snaillessPlayers.Where(p => p.InRoom))
+            {
+                player.Instantiate("Snail", own.position + own.forward * 8f, own.rotation * Quaternion.Euler(0f, 180f, 0f));
+            }
+            _snaillessPlayers.Clear();
         }
 
         /// <summary>Runs frames for the given game time.</summary>
@@ -93,11 +113,14 @@ namespace Host
                     Frame();
                     return "";
                 case "join":
-                    if (!PhotonNetwork.inRoom)
+                    try
                     {
-                        return "not in a room";
+                        _snaillessPlayers.Add(Photon.Headless.PhotonServer.Join(argument));
                     }
-                    Photon.Headless.PhotonServer.Join(argument);
+                    catch (InvalidOperationException e)
+                    {
+                        return e.Message;
+                    }
                     Frame();
                     return "";
                 case "wait":
