@@ -7,7 +7,7 @@ namespace Host
 {
     internal static partial class Scenes
     {
-        /// <summary>The balances, the equipment screen (key Equipment), the lobby's models and the item shop with its buy popup.</summary>
+        /// <summary>The balances, the equipment screen (key Equipment), the lobby's models and the item shop with its buy popup, the featured kit.</summary>
         static partial void BuildShop(GameObject main, GameObject popups)
         {
             foreach (Enums.CurrencyType type in new[] { Enums.CurrencyType.GP, Enums.CurrencyType.GM })
@@ -64,6 +64,12 @@ namespace Host
                 GameObject slot = Obj("ShopSlot" + i, shop.transform.Find("Container").gameObject);
                 slots.Add(slot.Add<UIItemShopItem>().Set("_button", slot.Add<Button>()).Set("_titleText", Label(slot, "Title", "")));
             }
+            // The featured Steam kit with its kit popup (Buy opens the store page) and the blocking DLC popup; the popups wake and hide.
+            GameObject kit = Obj("KitPopup", popups);
+            GameObject featured = Button(main, "FeaturedKit").gameObject;
+            featured.Add<UIFeaturedDLC>().Set("_button", featured.GetComponent<Button>())
+                .Set("_purchaseKitPopup", kit.Add<UIPurchaseKitPopup>().Set("_buyButton", Button(kit, "BuyKit")).Set("_closeButton", Button(kit, "Close")))
+                .Set("_dlcValidationOverlayPopup", Obj("DLCValidationPopup", popups).Add<DLCValidationOverlayPopup>());
             shop.gameObject.Add<UIItemShopManager>().Set("_storeId", "MainShop").Set("_purchaseItemPopup", purchase).Set("_shopItems", slots);
         }
     }

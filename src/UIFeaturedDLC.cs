@@ -37,10 +37,22 @@ public class UIFeaturedDLC : MonoBehaviour
     _button.onClick.AddListener(OnClick);
     SteamAbstractionLayer.DLCPurchased += OnDLCPurchased;
     SteamAbstractionLayer.SteamOverlayStateChanged += OnSteamOverlayStateChanged;
+    // The featured kit is the first Steam DLC bundle; its profile exists once the profiles have loaded.
+    if (ProfileManager.Instance.HasPopulated)
+      DisplayFeatured();
+    else
+      ProfileManager.Instance.LoadProfilesCompleted += DisplayFeatured;
+  }
+
+  private void DisplayFeatured()
+  {
+    ProfileManager.Instance.LoadProfilesCompleted -= DisplayFeatured;
+    Display(ProfileManager.Instance.GetProfile<BundleProfile>(Constants.PlayFabConstants.DLCBUNDLES[0]));
   }
 
   void OnDestroy()
   {
+    ProfileManager.Instance.LoadProfilesCompleted -= DisplayFeatured;
     SteamAbstractionLayer.DLCPurchased -= OnDLCPurchased;
     SteamAbstractionLayer.SteamOverlayStateChanged -= OnSteamOverlayStateChanged;
   }

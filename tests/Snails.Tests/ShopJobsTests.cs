@@ -65,6 +65,22 @@ namespace Snails.Tests
         });
 
         [Fact]
+        public void TheFeaturedKitOpensItsSteamPageAndClosesWithTheOverlayOwningNothing() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            Assert.Contains("Starter Kit\n$4.99", session.Screen());
+            session.Execute("click FeaturedKit");
+            session.Execute("click BuyKit");
+            Assert.Equal(new uint[] { 1000010 }, Steam.SteamClient.OpenedStorePages);
+            Assert.True(Game.Object("KitPopup").activeSelf);
+            Steam.SteamClient.CloseOverlay();
+            session.Wait(0.5f);
+            Assert.False(Game.Object("KitPopup").activeSelf);
+            Assert.False(Game.Object("DLCValidationPopup").activeSelf);
+            Assert.False(UserInventoryManager.HasGameItem("dlc_starter_pack"));
+        });
+
+        [Fact]
         public void InAppPurchaseFailsUnpaidAndAnApprovedOneIsRefusedByTheReceiptValidation() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
