@@ -1,5 +1,6 @@
 using System.Linq;
 using Host;
+using Smtp.Headless;
 using Node.Headless;
 using Photon.Headless;
 using PlayFab.Headless;
