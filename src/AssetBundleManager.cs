@@ -113,6 +113,7 @@ public class AssetBundleManager
 
     _bundleHandle.Resource = _bundle = www.assetBundle;
     _bundleHandle.isDone = true;
+    IsDone = true;
 
     _bundleClaims--;
 

@@ -100,12 +100,21 @@ namespace Snails.Tests
         });
 
         [Fact]
-        public void TheLobbyTvShowsARemoteFileFetchedThroughItsContentUrl() => Isolated.Run(() =>
+        public void TheLobbyTvShowsARemoteFileAndAPatchsBundleLoadsWithItsProgress() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
-            session.RealTime = true;
             Assert.True(session.WaitFor(() => Game.Object("_tvImage").activeSelf, 5f));
             Assert.True(Game.Object("_tvImage").GetComponent<UnityEngine.UI.Image>().sprite.texture.width == 4);
+
+            // A patch as the patch library hands it in: its bundle downloads, then an asset loads from it.
+            string url = new System.Uri(Path.Combine(System.AppContext.BaseDirectory, "content", "plate.png")).AbsoluteUri;
+            AssetBundleManager bundles = new AssetBundleManager(new SkyVu.SkyVuEngine.Core.SkyVuPatch { DownloadURL = url, Version = 1 });
+            var handle = bundles.LoadAsync<GameObject>("UIRoot");
+            session.Wait(0.5f);
+            Assert.True(bundles.IsDone && bundles.HasBundle);
+            Assert.Equal(1f, bundles.Progress);
+            Assert.True(handle.isDone);
+            Assert.Equal("UIRoot", handle.Resource.name);
         });
     }
 }
