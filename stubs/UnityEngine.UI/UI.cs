@@ -258,10 +258,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    /// <summary>What InputField and TMP_InputField share: the text and its events, the placeholder, and the text that shows it.</summary>
+    public abstract class InputFieldBase<TText, TChild> : Selectable where TText : Graphic where TChild : TText
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
@@ -270,12 +269,11 @@ namespace UnityEngine.UI
 
         private string _text = "";
         private Graphic _placeholder;
-        private Text _textComponent;
+        private TText _textComponent;
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public int characterLimit { get; set; }
-        public ContentType contentType { get; set; }
         public bool isFocused { get; private set; }
 
         /// <summary>The placeholder graphic, shown while the text is empty (a blank "Placeholder" child if none was set).</summary>
@@ -283,18 +281,18 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (_placeholder == null) { _placeholder = MakeChildText<Text>("Placeholder"); Refresh(); }
+                if (_placeholder == null) { _placeholder = MakeChildText<TChild>("Placeholder"); Refresh(); }
                 return _placeholder;
             }
             set { _placeholder = value; Refresh(); }
         }
 
         /// <summary>The text component that shows the content (a blank "Text" child if none was set).</summary>
-        public Text textComponent
+        public TText textComponent
         {
             get
             {
-                if (_textComponent == null) { _textComponent = MakeChildText<Text>("Text"); Refresh(); }
+                if (_textComponent == null) { _textComponent = MakeChildText<TChild>("Text"); Refresh(); }
                 return _textComponent;
             }
             set { _textComponent = value; Refresh(); }
@@ -315,10 +313,13 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>Writes the content into the text that shows it.</summary>
+        protected abstract void Show(TText target, string content);
+
         private void Refresh()
         {
-            if (_textComponent == null && _text.Length > 0) _textComponent = MakeChildText<Text>("Text");
-            if (_textComponent != null) _textComponent.text = contentType == ContentType.Password ? new string('*', _text.Length) : _text;
+            if (_textComponent == null && _text.Length > 0) _textComponent = MakeChildText<TChild>("Text");
+            if (_textComponent != null) Show(_textComponent, _text);
             if (_placeholder != null) _placeholder.enabled = _text.Length == 0;
         }
 
@@ -335,7 +336,17 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class InputField : InputFieldBase<Text, Text>
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+
+        public ContentType contentType { get; set; }
+
+        protected override void Show(Text target, string content) => target.text = contentType == ContentType.Password ? new string('*', content.Length) : content;
+    }
+
+    /// <summary>What Dropdown and TMP_Dropdown share: the options, the chosen one and its event, and the caption that shows it.</summary>
+    public abstract class DropdownBase<TText, TChild> : Selectable where TText : Graphic where TChild : TText
     {
         [Serializable]
         public class OptionData
@@ -354,7 +365,7 @@ namespace UnityEngine.UI
 
         private List<OptionData> _options = new List<OptionData>();
         private int _value;
-        private Text _captionText;
+        private TText _captionText;
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
@@ -365,9 +376,9 @@ namespace UnityEngine.UI
         }
 
         /// <summary>The text showing the chosen option (a blank "Label" child if none was set).</summary>
-        public Text captionText
+        public TText captionText
         {
-            get { if (_captionText == null) _captionText = MakeChildText<Text>("Label"); return _captionText; }
+            get { if (_captionText == null) _captionText = MakeChildText<TChild>("Label"); return _captionText; }
             set => _captionText = value;
         }
 
@@ -386,14 +397,22 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>Writes the chosen option into the caption.</summary>
+        protected abstract void Show(TText caption, string content);
+
         public void RefreshShownValue()
         {
-            captionText.text = _options.Count > 0 && _value < _options.Count ? _options[Mathf.Max(_value, 0)].text : "";
+            Show(captionText, _options.Count > 0 && _value < _options.Count ? _options[Mathf.Max(_value, 0)].text : "");
         }
 
         public void AddOptions(List<OptionData> options) { _options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) _options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { _options.Clear(); _value = 0; RefreshShownValue(); }
+    }
+
+    public class Dropdown : DropdownBase<Text, Text>
+    {
+        protected override void Show(Text caption, string content) => caption.text = content;
     }
 
     [RequireComponent(typeof(RectTransform))]
