@@ -1,4 +1,4 @@
-// Stand-in for the player's mouse and keyboard on the UI (headless host support, not Unity API): click, type, read the screen.
+// Stand-in for the player's mouse and keyboard on the UI (headless host support, not Unity API): click, type, drag, hover, read the screen.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine.EventSystems;
@@ -100,8 +100,71 @@ namespace UnityEngine.UI.Headless
         }
 
         /// <summary>
-        /// The screen: in hierarchy order, the non-empty texts of every Text / TMP_Text that is active and enabled,
-        /// skipping what lies under a CanvasGroup with alpha 0.
+        /// Drags the object as a pointer would: the drag goes to the nearest object, from this one up its parents, with
+        /// an enabled IDragHandler. Its handlers get OnBeginDrag and OnDrag by the delta; after a frame (nextFrame),
+        /// a still OnDrag and OnEndDrag: the pointer rests before it lets go, so nothing is flung. False if there is no handler.
+        /// </summary>
+        public static bool Drag(GameObject go, Vector2 delta, System.Action nextFrame)
+        {
+            if (go == null || !go.activeInHierarchy || !ReceivesPointer(go.transform)) return false;
+            var t = go.transform;
+            while (t != null && Handlers<IDragHandler>(t).Count == 0) t = t.parent;
+            if (t == null) return false;
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerDrag = t.gameObject, dragging = true };
+            foreach (var h in Handlers<IBeginDragHandler>(t)) h.OnBeginDrag(data);
+            data.delta = delta;
+            foreach (var h in Handlers<IDragHandler>(t)) h.OnDrag(data);
+            nextFrame();
+            data.delta = Vector2.zero;
+            foreach (var h in Handlers<IDragHandler>(t)) h.OnDrag(data);
+            data.dragging = false;
+            foreach (var h in Handlers<IEndDragHandler>(t)) h.OnEndDrag(data);
+            return true;
+        }
+
+        private static GameObject _hovered;
+
+        /// <summary>
+        /// Moves the pointer onto the object: the last hovered object and its parents that the new one is not under get
+        /// OnPointerExit, then the object and its parents that were not already under the pointer get OnPointerEnter.
+        /// False if the object is inactive or hidden from the pointer.
+        /// </summary>
+        public static bool Hover(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy || !ReceivesPointer(go.transform)) return false;
+            var entered = Chain(go);
+            var left = Chain(_hovered);
+            var data = new PointerEventData(EventSystem.current) { pointerEnter = go };
+            foreach (var t in left)
+                if (!entered.Contains(t))
+                    foreach (var h in Handlers<IPointerExitHandler>(t)) h.OnPointerExit(data);
+            foreach (var t in entered)
+                if (!left.Contains(t))
+                    foreach (var h in Handlers<IPointerEnterHandler>(t)) h.OnPointerEnter(data);
+            _hovered = go;
+            return true;
+        }
+
+        /// <summary>The object and its parents (none for a missing or destroyed object).</summary>
+        private static List<Transform> Chain(GameObject go)
+        {
+            var chain = new List<Transform>();
+            for (var t = go != null ? go.transform : null; t != null; t = t.parent) chain.Add(t);
+            return chain;
+        }
+
+        private static List<T> Handlers<T>(Transform t) where T : class
+        {
+            var handlers = new List<T>();
+            foreach (var b in t.GetComponents<MonoBehaviour>())
+                if (b is T h && b.isActiveAndEnabled) handlers.Add(h);
+            return handlers;
+        }
+
+        /// <summary>
+        /// The screen: in hierarchy order, the non-empty texts of every Text / TMP_Text that is active and enabled, and
+        /// the sprite of every such Image that shows one (not fully transparent), as [sprite name]; skipping what lies
+        /// under a CanvasGroup with alpha 0.
         /// </summary>
         public static IEnumerable<string> VisibleTexts()
         {
@@ -121,11 +184,16 @@ namespace UnityEngine.UI.Headless
             foreach (var b in t.GetComponents<MonoBehaviour>())
             {
                 if (!b.enabled) continue;
-                string s = b is Text text ? text.text : b is TMP_Text tmp ? tmp.text : null;
+                string s = b is Text text ? text.text : b is TMP_Text tmp ? tmp.text
+                    : b is Image image && image.sprite != null && image.color.a > 0f ? "[" + SpriteName(image.sprite) + "]" : null;
                 if (!string.IsNullOrEmpty(s)) result.Add(s);
             }
             for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), result);
         }
+
+        /// <summary>A sprite's name; one made at run time from a downloaded image has none, and goes by its size.</summary>
+        private static string SpriteName(Sprite sprite) =>
+            sprite.name != "" ? sprite.name : "sprite " + sprite.rect.width + "x" + sprite.rect.height;
 
         private static bool Usable(Selectable s) => s != null && s.isActiveAndEnabled && s.IsInteractable();
 

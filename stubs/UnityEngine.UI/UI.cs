@@ -422,6 +422,7 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private Vector2 _normalizedPosition;
+        private bool _dragging;
 
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -457,7 +458,11 @@ namespace UnityEngine.UI
             set => normalizedPosition = new Vector2(_normalizedPosition.x, value);
         }
 
-        public virtual void OnBeginDrag(PointerEventData eventData) => velocity = Vector2.zero;
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            velocity = Vector2.zero;
+            _dragging = true;
+        }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
@@ -468,12 +473,12 @@ namespace UnityEngine.UI
             if (dt > 0f) velocity = new Vector2(horizontal ? d.x / dt : 0f, vertical ? d.y / dt : 0f);
         }
 
-        public virtual void OnEndDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) => _dragging = false;
 
-        /// <summary>Inertia: the content keeps moving with the velocity, which decays to zero.</summary>
+        /// <summary>Inertia: once let go, the content keeps moving with the velocity, which decays to zero.</summary>
         private void LateUpdate()
         {
-            if (velocity == Vector2.zero) return;
+            if (velocity == Vector2.zero || _dragging) return;
             float dt = Time.deltaTime;
             if (!inertia) { velocity = Vector2.zero; return; }
             if (content != null) content.anchoredPosition += velocity * dt;
