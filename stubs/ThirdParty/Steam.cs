@@ -25,10 +25,11 @@ namespace Steam
         /// <summary>A ticket for the local user: the Steam id as 16 hex digits, the same on every call.</summary>
         public static string GetAuthSessionTicket() => LocalSteamId.ToString("x16");
 
-        /// <summary>Records the page and opens the overlay, as Steam would; nothing is bought.</summary>
+        /// <summary>Records and logs the page and opens the overlay, as Steam would; nothing is bought.</summary>
         public static void OpenStorePage(uint appId)
         {
             OpenedStorePages.Add(appId);
+            UnityEngine.Debug.Log("Steam store page: app " + appId);
             SetOverlay(true);
         }
 

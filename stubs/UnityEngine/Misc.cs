@@ -106,7 +106,11 @@ namespace UnityEngine
         }
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static int targetFrameRate { get; set; } = -1;
-        public static void OpenURL(string url) => _openedUrls.Add(url);
+        public static void OpenURL(string url)
+        {
+            _openedUrls.Add(url);
+            Debug.Log("Application.OpenURL: " + url);
+        }
         public static void Quit()
         {
             if (_quit) return;
