@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using ExitGames.Client.Photon;
+using Node.Headless;
+using Photon.Headless;
 using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.UI.Headless;
@@ -12,14 +15,19 @@ namespace Host
 {
     /// <summary>
     /// One run of the game: the scene and prefab table, the frames, and the typed commands
-    /// (click, type, key, axis, join, wait, show, quit). Tests drive the same commands with a fixed time step.
+    /// (click, type, key, axis, join, leave, say, hit, emote, drop, drag, hover, wait, show, quit). Tests drive
+    /// the same commands with a fixed time step. The other players' games and the network are not run here:
+    /// join, leave, say, hit, emote and drop send what they would send, through the stand-ins' servers.
     /// </summary>
     public class Session
     {
         public const float FrameTime = 1f / 30f;
 
         private readonly List<string> _heldButtons = new List<string>();
-        private readonly List<Photon.Headless.RemoteClient> _snaillessPlayers = new List<Photon.Headless.RemoteClient>();
+        private readonly List<string> _releasedButtons = new List<string>();
+        private readonly Dictionary<string, RemoteClient> _players = new Dictionary<string, RemoteClient>();
+        private readonly Dictionary<string, Node.IChatClient<ChatMessage>> _chatters = new Dictionary<string, Node.IChatClient<ChatMessage>>();
+        private readonly List<RemoteClient> _snaillessPlayers = new List<RemoteClient>();
         private readonly Stopwatch _clock = new Stopwatch();
 
         /// <summary>Frames keep to the wall clock (the host); tests leave it off and step at once.</summary>
@@ -49,9 +57,11 @@ namespace Host
                 _clock.Restart();
             }
             Engine.Step(FrameTime);
+            _releasedButtons.Clear();
             foreach (string button in _heldButtons)
             {
                 Engine.ReleaseButton(button);
+                _releasedButtons.Add(button);
             }
             _heldButtons.Clear();
             SpawnJoinedPlayers();
@@ -59,21 +69,34 @@ namespace Host
         }
 
         /// <summary>
-        /// A joined player's game spawns its snail once the match map is up, as the other client would:
-        /// 8 m in front of the player's own snail, facing it.
+        /// A joined player's game spawns its snail once the player's own snail is up in the same room (the lobby or
+        /// the match map), as the other client would: 8 m in front of the player's own snail, facing it. On a match
+        /// map it then tells the room that it is in the match.
         /// </summary>
         private void SpawnJoinedPlayers()
         {
-            Transform own = TeamSpawnManager.Instance != null && TeamSpawnManager.Instance.LocalSnail != null ? TeamSpawnManager.Instance.LocalSnail.transform : null;
-            if (own == null)
+            Transform own = OwnSnail() != null ? OwnSnail().transform : null;
+            _snaillessPlayers.RemoveAll(p => !p.InRoom);
+            if (own == null || !PhotonNetwork.inRoom)
             {
                 return;
             }
-            foreach (Photon.Headless.RemoteClient player in _snaillessPlayers.Where(p => p.InRoom))
+            foreach (RemoteClient player in _snaillessPlayers.Where(p => p.Room.Name == PhotonNetwork.room.Name).ToList())
             {
                 player.Instantiate("Snail", own.position + own.forward * 8f, own.rotation * Quaternion.Euler(0f, 180f, 0f));
+                if (TeamSpawnManager.Instance != null)
+                {
+                    player.SetCustomProperties(new Hashtable { { GameMode.IN_MATCH_PROPERTY, true } });
+                }
+                _snaillessPlayers.Remove(player);
             }
-            _snaillessPlayers.Clear();
+        }
+
+        /// <summary>The player's own snail: the match's TeamSpawnManager spawned it, or else the lobby's SpawnManager.</summary>
+        private static GameObject OwnSnail()
+        {
+            SpawnManager spawner = TeamSpawnManager.Instance != null ? TeamSpawnManager.Instance : SpawnManager.IsInstantiated ? SpawnManager.Instance : null;
+            return spawner != null ? spawner.LocalSnail : null;
         }
 
         /// <summary>Runs frames for the given game time.</summary>
@@ -103,6 +126,11 @@ namespace Host
                     string text = nameAndText.Length > 1 ? nameAndText[1] : "";
                     return Act(nameAndText[0], go => UIInput.Type(go, text)) ? "" : "nothing to type into: " + nameAndText[0];
                 case "key":
+                    if (_releasedButtons.Contains(argument))
+                    {
+                        // The last press's release arrives on the next frame; the new press comes after it.
+                        Frame();
+                    }
                     Engine.PressButton(argument);
                     _heldButtons.Add(argument);
                     Frame();
@@ -113,16 +141,28 @@ namespace Host
                     Frame();
                     return "";
                 case "join":
-                    try
-                    {
-                        _snaillessPlayers.Add(Photon.Headless.PhotonServer.Join(argument));
-                    }
-                    catch (InvalidOperationException e)
-                    {
-                        return e.Message;
-                    }
+                    return Join(argument);
+                case "leave":
+                    return Leave(argument);
+                case "say":
+                    string[] nameAndMessage = argument.Split(new[] { ' ' }, 2);
+                    return Say(nameAndMessage[0], nameAndMessage.Length > 1 ? nameAndMessage[1] : "");
+                case "hit":
+                    string[] nameAndDamage = argument.Split(' ');
+                    return Hit(nameAndDamage[0], float.Parse(nameAndDamage[1], CultureInfo.InvariantCulture));
+                case "emote":
+                    string[] nameAndEmote = argument.Split(' ');
+                    return Emote(nameAndEmote[0], nameAndEmote.Length > 1 ? nameAndEmote[1] : "");
+                case "drop":
+                    PhotonServer.DropConnection();
                     Frame();
                     return "";
+                case "drag":
+                    string[] drag = argument.Split(' ');
+                    Vector2 delta = new Vector2(float.Parse(drag[1], CultureInfo.InvariantCulture), float.Parse(drag[2], CultureInfo.InvariantCulture));
+                    return Act(drag[0], go => UIInput.Drag(go, delta, Frame)) ? "" : "nothing to drag: " + drag[0];
+                case "hover":
+                    return Act(argument, UIInput.Hover) ? "" : "nothing to hover: " + argument;
                 case "wait":
                     Wait(float.Parse(argument, CultureInfo.InvariantCulture));
                     return "";
@@ -132,8 +172,102 @@ namespace Host
                     Quit();
                     return "";
                 default:
-                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, axis NAME VALUE, join NAME, wait SECONDS, show, quit)";
+                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, axis NAME VALUE, join NAME, leave NAME, say NAME TEXT, hit NAME DAMAGE, emote NAME EMOTE, drop, drag NAME DX DY, hover NAME, wait SECONDS, show, quit)";
             }
+        }
+
+        /// <summary>
+        /// NAME's game joins the player's current room: it publishes its default loadout, connects to chat and joins
+        /// "general"; its snail follows once the player's own snail is up. A NAME already joined moves to this room.
+        /// </summary>
+        private string Join(string name)
+        {
+            RemoteClient player;
+            try
+            {
+                player = PhotonServer.Join(name);
+            }
+            catch (InvalidOperationException e)
+            {
+                return e.Message;
+            }
+            RemoteClient earlier;
+            if (_players.TryGetValue(name, out earlier))
+            {
+                earlier.Leave();
+            }
+            _players[name] = player;
+            SnailLoadout loadout = new SnailLoadout();
+            loadout.SetDefaultLoadout();
+            player.SetCustomProperties(new Hashtable { { PhotonPlayerExtensions.LOADOUT_PROPERTY, loadout.Serialize() } });
+            _snaillessPlayers.Add(player);
+            if (!_chatters.ContainsKey(name))
+            {
+                _chatters[name] = ChatServer.Connect<ChatMessage>(name);
+                _chatters[name].Subscribe(new[] { "general" }, 0);
+            }
+            Frame();
+            return "";
+        }
+
+        /// <summary>NAME's game leaves the room and the chat.</summary>
+        private string Leave(string name)
+        {
+            if (!_players.ContainsKey(name))
+            {
+                return "no joined player: " + name;
+            }
+            _players[name].Leave();
+            _players.Remove(name);
+            _chatters[name].Disconnect();
+            _chatters.Remove(name);
+            Frame();
+            return "";
+        }
+
+        /// <summary>NAME's chat window sends a message to "general".</summary>
+        private string Say(string name, string text)
+        {
+            if (!_chatters.ContainsKey(name))
+            {
+                return "no joined player: " + name;
+            }
+            _chatters[name].PublishMessage("general", new ChatMessage("general", name, "", text));
+            Frame();
+            return "";
+        }
+
+        /// <summary>
+        /// NAME's game hits the player's snail: its weapon's damage goes to the snail's owner by the ApplyDamage RPC,
+        /// hitting the side of the snail that faces NAME's snail.
+        /// </summary>
+        private string Hit(string name, float damage)
+        {
+            GameObject own = OwnSnail();
+            if (!_players.ContainsKey(name) || own == null)
+            {
+                return "no joined player or no snail to hit: " + name;
+            }
+            RemoteClient player = _players[name];
+            IPlayer shooter = IdManager.GetPlayer(player.Player);
+            Vector3 from = shooter != null ? shooter.transform.position : own.transform.position + own.transform.forward;
+            Vector3 hitPoint = own.transform.position + (from - own.transform.position).normalized;
+            player.Rpc(own.GetComponent<PhotonView>().viewID, "ApplyDamage", PhotonNetwork.player, damage, player.Player, hitPoint);
+            Frame();
+            return "";
+        }
+
+        /// <summary>NAME's emote wheel broadcasts the emote of that name to the room.</summary>
+        private string Emote(string name, string emote)
+        {
+            Constants.Emote type;
+            if (!_players.ContainsKey(name) || !EmoteBroadcaster.IsInstantiated || !Enum.TryParse(emote, true, out type))
+            {
+                return "no joined player, emotes or emote: " + name + " " + emote + " (" + string.Join(", ", Enum.GetNames(typeof(Constants.Emote))) + ")";
+            }
+            _players[name].Rpc(EmoteBroadcaster.Instance.photonView.viewID, "RpcTriggerEmote", PhotonTargets.All, _players[name].Player, type);
+            Frame();
+            return "";
         }
 
         /// <summary>The player closes the game: Unity's quit, then the end of the run.</summary>
