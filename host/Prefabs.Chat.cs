@@ -15,7 +15,7 @@ namespace Host
         static partial void AddEmoteBubble(GameObject snail)
         {
             GameObject bubble = Obj("EmoteBubble", snail);
-            bubble.Add<CanvasGroup>();
+            bubble.Add<CanvasGroup>().alpha = 0f;
             bubble.Add<EmoteBubble>().Set("_photonView", snail.GetComponent<PhotonView>())
                 .Set("_emoteImage", Obj("EmoteImage", bubble).Add<Image>())
                 .Set("_maxAlpha", 1f).Set("_displayTime", 2f).Set("_fadeTime", 0.25f);

@@ -1,5 +1,7 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.Headless;
+using UnityEngine.UI;
 using static Host.Build;
 
 namespace Host
@@ -56,10 +58,16 @@ namespace Host
         private static GameObject GenericPopup(string name)
         {
             GameObject popup = Obj(name);
-            popup.Add<UIConfirmMenu>()
-                .Set("_acceptButton", Button(popup, "Accept"))
-                .Set("_denyButton", Button(popup, "Deny"))
-                .Set("_alternateButton", Button(popup, "Alternate"));
+            TextMeshProUGUI message = Label(popup, "Message", "");
+            Button accept = Button(popup, "Accept"), deny = Button(popup, "Deny");
+            UIConfirmMenu menu = popup.Add<UIConfirmMenu>().Set("_messageText", message)
+                .Set("_acceptButton", accept).Set("_acceptButtonText", accept.GetComponentInChildren<TextMeshProUGUI>())
+                .Set("_denyButton", deny).Set("_denyButtonText", deny.GetComponentInChildren<TextMeshProUGUI>());
+            if (name == "UI_GenericThreeOptionPopup")
+            {
+                Button alternate = Button(popup, "Alternate");
+                menu.Set("_alternateButton", alternate).Set("_alternateButtonText", alternate.GetComponentInChildren<TextMeshProUGUI>());
+            }
             return popup;
         }
     }

@@ -13,8 +13,8 @@ namespace Host
     {
         /// <summary>
         /// The chat manager, the chat window (key ToggleUI or ChatButton; its members list wakes when it is
-        /// first shown, after ChatManager.Start), the portrait chat, the emote wheel (EmotesButton) and the
-        /// on-screen emote.
+        /// first shown, after ChatManager.Start), the portrait chat with its own messages view, the emote wheel
+        /// (EmotesButton) and the on-screen emote.
         /// </summary>
         static partial void BuildChat(GameObject main, GameObject popups, bool inMatch)
         {
@@ -22,7 +22,7 @@ namespace Host
 
             KeyToggledUI chat = Panel<KeyToggledUI>(main, "Chat", "Chat").Set("_buttonId", ObmeLorInput.Options.Chat).Set("_hideOnEscape", true);
             GameObject container = chat.transform.Find("Container").gameObject;
-            UIChatController controller = chat.gameObject.Add<UIChatController>()
+            chat.gameObject.Add<UIChatController>()
                 .Set("_inputField", Obj("ChatInput", container).Add<TMP_InputField>())
                 .Set("_messagesText", Label(container, "Messages", ""));
             Obj("Members", container).Add<UIActiveMembersList>().Set("_selfColor", Color.yellow)
@@ -30,7 +30,9 @@ namespace Host
             Button(main, "ChatButton", "Chat").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", chat);
 
             ToggledUI portrait = Panel<ToggledUI>(main, "PortraitChat", "Chat");
-            portrait.gameObject.Add<UIPortraitChat>().Set("_toggledUI", portrait).Set("_uiChatController", controller)
+            TextMeshProUGUI portraitMessages = Label(portrait.transform.Find("Container").gameObject, "Messages", "");
+            portrait.gameObject.Add<UIPortraitChat>().Set("_toggledUI", portrait).Set("_chatTextView", portraitMessages.transform)
+                .Set("_uiChatController", portrait.gameObject.Add<UIChatController>().Set("_messagesText", portraitMessages))
                 .Set("_kbHandler", portrait.gameObject.Add<TouchScreenKeyboardHandler>())
                 .Set("_chatButton", Button(portrait.transform.Find("Container").gameObject, "KeyboardButton", "Type"));
             Button(main, "MobileChatButton", "Chat (touch)").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", portrait);

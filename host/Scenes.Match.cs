@@ -24,7 +24,7 @@ namespace Host
                     points.Add(point.Add<TeamSpawn>().Set("_team", team));
                 }
             }
-            spawner.Add<TeamSpawnManager>().Set("_teamSpawnPoints", points).Set("_playerLayers", (LayerMask)~0);
+            spawner.Add<TeamSpawnManager>().Set("_teamSpawnPoints", points).Set("_playerLayers", (LayerMask)(1 << Prefabs.SnailLayer));
             GameObject syncer = Obj("MatchInfoSyncer");
             syncer.Add<PhotonView>();
             syncer.Add<MatchInfoSyncer>();

@@ -38,7 +38,9 @@ namespace Host
             ((RectTransform)right.transform).anchoredPosition = new Vector2(100f, 0f);
             loading.Add<SnailProgressIndicator>().Set("_progressBar", Obj("Bar", loading).Add<Image>())
                 .Set("_left", Rect("Left", loading).transform).Set("_right", right.transform).Set("_indicator", Rect("Snail", loading).transform);
-            Obj("ScreenFader", manager).Add<ScreenFaderController>();
+            Image fader = Obj("ScreenFader", manager).Add<Image>();
+            fader.color = Color.clear;
+            fader.gameObject.Add<ScreenFaderController>().Set("_fader", fader);
             GameObject photon = Obj("PhotonConnectionManager");
             photon.Add<PhotonConnectionManager>();
             photon.Add<TotalTimePlayedTracker>();
@@ -53,6 +55,7 @@ namespace Host
             {
                 accountSelection.Set("_" + field.ToLowerInvariant() + "InputField", Obj(field, account).Add<InputField>());
             }
+            account.transform.Find("Password").GetComponent<InputField>().contentType = InputField.ContentType.Password;
             foreach (string button in new[] { "DeviceLogin", "UsernameLogin", "EmailLogin", "SteamLogin", "FacebookLogin", "CreateAccount", "RecoveryEmail" })
             {
                 accountSelection.Set("_" + char.ToLowerInvariant(button[0]) + button.Substring(1) + "Button", Button(account, button));

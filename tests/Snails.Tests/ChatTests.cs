@@ -99,6 +99,7 @@ namespace Snails.Tests
             TouchScreenKeyboard.Submit("from my phone");
             session.Wait(0.2f);
             Assert.Equal(new[] { "from my phone" }, heard);
+            Assert.Contains("Slimey: from my phone", session.Screen());
         });
 
         [Fact]
@@ -122,6 +123,7 @@ namespace Snails.Tests
             session.Wait(0.5f);
             EmoteBubble bubble = PhotonView.Find(snail).GetComponentInChildren<EmoteBubble>();
             Assert.Equal(1f, bubble.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal("Angry", bubble.transform.Find("EmoteImage").GetComponent<UnityEngine.UI.Image>().sprite.name);
         });
 
         /// <summary>Another player in the "general" channel, noting what it hears there.</summary>

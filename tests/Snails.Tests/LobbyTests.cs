@@ -100,10 +100,11 @@ namespace Snails.Tests
         public void SceneLoadsFadeAndLeavingAMatchShowsTheLoadingOverlay() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
-            Image fader = Game.Object("_fader").GetComponent<Image>();
+            Image fader = Game.Object("ScreenFader").GetComponent<Image>();
             session.Execute("click BattleButton");
             session.Wait(0.5f);
             Assert.InRange(fader.color.a, 0.1f, 0.9f);
+            Assert.Null(Game.Object("Searching"));
             // Dark while the scene changes, then it fades in.
             Assert.True(session.WaitFor(() => Game.Object("Searching") != null && fader.color.a == 0f));
 

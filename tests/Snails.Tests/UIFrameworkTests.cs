@@ -73,6 +73,7 @@ namespace Snails.Tests
             GameObject popup = Game.Object("UI_GenericErrorPopup");
             Assert.Equal("PopupCanvas", popup.transform.parent.name);
             Assert.Contains("Could not join", session.Screen());
+            Assert.Equal("OK", popup.transform.Find("Accept/Label").GetComponent<TextMeshProUGUI>().text);
 
             session.Execute("click UI_GenericErrorPopup/Accept");
             Assert.Equal(1, accepted);
