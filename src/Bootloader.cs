@@ -91,6 +91,8 @@ public class Bootloader : MonoBehaviour
         ConfigDataManager.Init();
         CloudCodeManager.Init();
         UserStatisticsManager.Init();
+        // Before any login: PlayerInfoManager must be listening when the statistics arrive.
+        _ = PlayerInfoManager.Instance;
         FacebookManager.Init();
         ToggledUIManager.Init();
         // Before any login: EquipmentManager must be listening when the custom data arrives.

@@ -67,7 +67,7 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
 
         if (!PhotonNetwork.isMasterClient)
         {
-            photonView.RPC(RPC_INIT_SCORE_REQUEST, PhotonTargets.MasterClient, photonView.owner);
+            photonView.RPC(RPC_INIT_SCORE_REQUEST, PhotonTargets.MasterClient, PhotonNetwork.player);
         }
 
         Utils.MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonPlayerConnected += PhotonPlayerConnected;

@@ -272,7 +272,7 @@ public static class MatchMakingManager
     private static void LoadLobbyScene(Room room)
     {
         PhotonConnectionManager.Instance.JoinedRoom -= LoadLobbyScene;
-        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= JoinLobbyRoomFailed;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= LoadLobby;
         SceneLoader.LoadLobby();
     }
 

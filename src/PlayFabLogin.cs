@@ -561,17 +561,13 @@ public class PlayFabLogin : OwrNetworkLogin
 
     private void HandleRegisterPlayfabUser(RegisterPlayFabUserResult result)
     {
-        // Registration doesn't run the Photon token step or set SessionTicket, unlike HandleLogin,
-        // so login success here comes straight after creation.
         _playFabID = result.PlayFabId;
+        SessionTicket = result.SessionTicket;
         if (_userAccountCreated != null)
         {
             _userAccountCreated();
         }
-        if (_userLoginSucceeded != null)
-        {
-            _userLoginSucceeded(_playFabID);
-        }
+        RequestPhotonAuthenticationToken();
     }
 
     #endregion Create Account APIs

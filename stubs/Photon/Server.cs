@@ -140,7 +140,7 @@ namespace Photon.Headless
                 }
         }
 
-        public static RoomInfo[] RoomList() => Rooms.Values.Where(r => r.IsVisible).Select(r => r.ToInfo()).ToArray();
+        public static RoomInfo[] RoomList() => Rooms.Values.Where(r => r.IsVisible && r.IsOpen).Select(r => r.ToInfo()).ToArray();
 
         #region Connection
         public static void Connect(Peer peer, string rejoinRoom)

@@ -57,7 +57,7 @@ namespace PlayFab.Headless
             new JObject { ["currentTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
 
         /// <summary>
-        /// Stores one match's results for the caller: adds kills, deaths, a win or a loss, minutes played and
+        /// Stores one match's results for the caller: adds kills, deaths, a win or a loss (a draw is neither), minutes played and
         /// the best kill streak to the player's statistics and awards currency (MatchReward in title.json).
         /// A second report for the same match is discarded.
         /// </summary>
@@ -74,7 +74,7 @@ namespace PlayFab.Headless
             bool won = report["winningTeam"] != null && Int(report, "winningTeam") == Int(report, "teamId");
             AddStatistic(me, "totalKills", kills);
             AddStatistic(me, "totalDeaths", deaths);
-            AddStatistic(me, won ? "gamesWon" : "gamesLost", 1);
+            if (won || Int(report, "winningTeam") != -1) AddStatistic(me, won ? "gamesWon" : "gamesLost", 1);
             AddStatistic(me, "highestKillStreak", Int(report, "highestKillStreak"), max: true);
             AddStatistic(me, "minutesPlayed", (int)Math.Round(((double?)report["timeInMatch"] ?? 0) / 60.0));
 

@@ -68,6 +68,9 @@ namespace Snails.Tests
             {
                 Session session = CreateAccount(path, "Shelly");
                 Assert.Contains("Choose your name", session.Screen());
+                session.Execute("type DisplayName Shelly");
+                session.Execute("click SubmitName");
+                Assert.True(session.WaitFor(() => LobbyManager.IsInstantiated));
                 session.Execute("quit");
             }, prefs);
             Isolated.Run(path =>
@@ -84,8 +87,7 @@ namespace Snails.Tests
                 Assert.DoesNotContain("Login failed", session.Screen());
                 session.Execute("type Password slowandsteady");
                 session.Execute("click UsernameLogin");
-                session.Wait(1f);
-                Assert.Contains("Choose your name", session.Screen());
+                Assert.True(session.WaitFor(() => LobbyManager.IsInstantiated));
             }, prefs);
         }
 
@@ -166,6 +168,7 @@ namespace Snails.Tests
                 Session session = Game.Start(path);
                 Assert.True(session.WaitFor(() => UserStatisticsManager.GetUserStat(Enums.UserStat.totalKills) == 3));
                 Assert.Equal(1, UserStatisticsManager.GetUserStat(Enums.UserStat.totalDeaths));
+                Assert.Equal(3, PlayerInfoManager.Instance.LocalPlayerStats.TotalKills);
             }, prefs);
         }
 

@@ -15,6 +15,7 @@ namespace Snails.Tests
             Session session = Game.LogInToLobby();
             session.Execute("click BattleButton");
             Assert.True(session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game")));
+            string ended = PhotonNetwork.room.Name;
             session.Wait(0.5f);
             Assert.Contains("1 / 2", session.Screen());
 
@@ -34,6 +35,29 @@ namespace Snails.Tests
             Assert.Contains("DRAW", session.Screen());
             Assert.Contains(PlayFabTitle.Records, r => r.Kind == "MatchEndReport");
             Assert.True(session.WaitFor(() => LobbyManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null, 30f));
+            // The draw counts as neither a win nor a loss.
+            UserStatisticsManager.FetchUserStatistics();
+            Assert.True(session.WaitFor(() => UserStatisticsManager.GetUserStat(Enums.UserStat.minutesPlayed) > 0));
+            Assert.Equal(0, UserStatisticsManager.GetUserStat(Enums.UserStat.gamesLost));
+
+            // Battle again: the ended room (closed, the rival still in it) is not listed; a new one is made.
+            session.Execute("click BattleButton");
+            Assert.True(session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game") && PhotonNetwork.room.Name != ended));
+            session.Wait(1f);
+            Assert.DoesNotContain("Failed to join", session.Screen());
+        });
+
+        [Fact]
+        public void ALateJoinerAsksTheMasterForTheScoresAsItself() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            var started = new RoomOptions { MaxPlayers = 8, CustomRoomPropertiesForLobby = new[] { "GameMode", "Level" } };
+            started.CustomRoomProperties = new ExitGames.Client.Photon.Hashtable { { "GameMode", "TimedMatch" }, { "Level", "Garden" }, { "Started", true },
+                { "MatchStartTime", PhotonServer.Time }, { "MatchLength", 300f }, { "TeamCount", 2 }, { "FF", false } };
+            RemoteClient rival = PhotonServer.Join("Rival", "Game1", started);
+            session.Execute("click BattleButton");
+            Assert.True(session.WaitFor(() => rival.ReceivedRpcs.Any(rpc => rpc.Method == "RpcInitScoreRequest"), 30f));
+            Assert.Equal(PhotonNetwork.player.ID, (rival.ReceivedRpcs.First(rpc => rpc.Method == "RpcInitScoreRequest").Args[0] as PhotonPlayer)?.ID);
         });
 
         private static System.Collections.Generic.IEnumerable<GameObject> Engine()
