@@ -187,6 +187,7 @@ namespace UnityEngine.Headless
             {
                 var ft = f.FieldType;
                 if (IsStubType(f.DeclaringType) || f.GetValue(mb) != null) continue;
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract) { f.SetValue(mb, Activator.CreateInstance(ft)); continue; }
                 bool isGo = ft == typeof(GameObject);
                 if (!isGo && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface
                     || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || ft.ContainsGenericParameters)) continue;
