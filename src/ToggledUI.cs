@@ -82,6 +82,7 @@ public class ToggledUI : MonoBehaviour
                 if (ObmeLorInput.GetButtonDown(ObmeLorInput.Options.Clear))
                 {
                     Hide();
+                    Snails.GameManager.EscapeConsumed = true;
                 }
             }
         }

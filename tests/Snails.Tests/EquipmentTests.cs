@@ -31,6 +31,7 @@ namespace Snails.Tests
             session.Execute("click Buy");
             session.Wait(2);
             session.Execute("key Clear");
+            Assert.False(Game.Object("Settings").GetComponent<ToggledUI>().IsShown);
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
 
             session.Execute("key Equipment");
