@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The chat window: shows the messages that arrive from chat and sends what the player types to
-/// the channel the game joins. While the window (the ToggledUI on this object, if any) is shown,
-/// ChatOpened is set, so keys typed into chat do not toggle panels or the cursor lock.
+/// the channel the game joins. While the player types in its input (from the input's focus to the
+/// end of the edit), ChatOpened is set, so keys typed into chat do not toggle panels or the cursor lock.
 /// </summary>
 public class UIChatController : MonoBehaviour
 {
@@ -39,8 +39,8 @@ public class UIChatController : MonoBehaviour
 
     #region Properties
     /// <summary>
-    /// True while the chat input is open. It is the same flag as UIManager.ChatOpened, which the
-    /// input handlers read.
+    /// True while the player types in the chat input. It is the same flag as UIManager.ChatOpened,
+    /// which the input handlers read.
     /// </summary>
     public bool ChatOpened
     {
@@ -55,6 +55,8 @@ public class UIChatController : MonoBehaviour
         ChatManager.ReceivedPublicMessages += OnReceivedPublicMessages;
         ChatManager.ReceivedPrivateMessage += OnReceivedPrivateMessage;
         _inputField.onSubmit.AddListener(OnInputSubmitted);
+        _inputField.onSelect.AddListener(text => ChatOpened = true);
+        _inputField.onEndEdit.AddListener(text => ChatOpened = false);
 
         _toggledUI = GetComponent<ToggledUI>();
         if (_toggledUI != null)
@@ -221,13 +223,12 @@ public class UIChatController : MonoBehaviour
     #region Window
     private void OnShown(ToggledUI ui)
     {
-        ChatOpened = true;
         _inputField.ActivateInputField();
     }
 
     private void OnHidden(ToggledUI ui)
     {
-        ChatOpened = false;
+        _inputField.DeactivateInputField();
     }
     #endregion
 }

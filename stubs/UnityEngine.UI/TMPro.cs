@@ -26,7 +26,15 @@ namespace TMPro
 
     public class TMP_InputField : InputFieldBase<TMP_Text, TextMeshProUGUI>
     {
+        [Serializable]
+        public class SelectionEvent : UnityEvent<string> { }
+
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+
+        /// <summary>Raised with the text when the field takes the focus.</summary>
+        public SelectionEvent onSelect { get; set; } = new SelectionEvent();
+
+        protected override void Focused() => onSelect.Invoke(text);
 
         protected override void Show(TMP_Text target, string content) => target.text = content;
     }

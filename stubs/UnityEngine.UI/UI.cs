@@ -323,10 +323,15 @@ namespace UnityEngine.UI
             if (_placeholder != null) _placeholder.enabled = _text.Length == 0;
         }
 
+        /// <summary>Takes the focus (Focused is called when the field did not have it).</summary>
         public void ActivateInputField()
         {
-            if (IsActive() && IsInteractable()) isFocused = true;
+            if (!IsActive() || !IsInteractable() || isFocused) return;
+            isFocused = true;
+            Focused();
         }
+
+        protected virtual void Focused() { }
 
         public void DeactivateInputField()
         {

@@ -42,6 +42,10 @@ namespace Snails.Tests
             session.Wait(0.2f);
 
             session.Execute("key Chat");
+            // While typing, the panel keys do nothing: Clear does not open the settings.
+            session.Execute("key Clear");
+            Assert.True(UIManager.ChatOpened);
+            Assert.False(Game.Object("Settings").GetComponent<ToggledUI>().IsShown);
             session.Execute("type ChatInput hello snails");
             session.Execute("type ChatInput /w Rival psst");
             rival.PublishMessage("general", new ChatMessage("general", "Rival", "R1", "hi Slimey"));
@@ -49,13 +53,12 @@ namespace Snails.Tests
             Assert.Equal(new[] { "hello snails", "private psst", "hi Slimey" }, heard);
             Assert.Contains("Slimey: hello snails\nTo Rival: psst\nRival: hi Slimey", session.Screen());
 
-            // While typing, the panel keys do nothing: Clear does not open the settings.
-            session.Execute("key Clear");
-            Assert.True(UIManager.ChatOpened);
-            Assert.False(Game.Object("Settings").GetComponent<ToggledUI>().IsShown);
-
             session.Execute("type ChatInput /w Rival");
             Assert.Contains("To whisper, type /w name message", session.Screen());
+
+            // Once the edit has ended, the chat's key closes it.
+            session.Execute("key Chat");
+            Assert.False(UIManager.ChatOpened || Game.Object("Chat").GetComponent<ToggledUI>().IsShown);
         });
 
         [Fact]
