@@ -34,10 +34,6 @@ public class UILobbyPlayerInfo : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (_playerPhotonView == null)
-		{
-			return;
-		}
 		if (_playerTransform == null)
 		{
 			LobbyPlayerUIManager.TryRemoveFromCanvas(_viewId);

@@ -17,6 +17,11 @@ namespace Snails.Tests
             Assert.StartsWith("Lobby-", PhotonNetwork.room.Name);
             Assert.Contains(PlayFabTitle.Records, r => r.Kind == "EmptyLobbyNotification");
             Assert.Equal("Slimey", Game.Object("NameTag(Clone)").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            RemoteClient bob = PhotonServer.Join("Bob");
+            bob.Instantiate("Snail", Vector3.zero, Quaternion.identity);
+            Assert.True(session.WaitFor(() => Object.FindObjectsOfType<UILobbyPlayerInfo>().Length == 2));
+            bob.Leave();
+            Assert.True(session.WaitFor(() => Object.FindObjectsOfType<UILobbyPlayerInfo>().Length == 1, 2f));
             Assert.Contains("Welcome to the arena!", session.Screen());
             Assert.True(Game.Object("_tvImage").activeSelf);
 
