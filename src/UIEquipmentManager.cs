@@ -132,6 +132,7 @@ public class UIEquipmentManager : MonoBehaviour
 	private void OnToggledOn(ToggledUI toggledUi)
 	{
 		_details.DisplayProfile(EquipmentManager.Loadout.Weapon);
+		UpdateLists();
 	}
 
 	private void OnToggledOff(ToggledUI ui)

@@ -35,6 +35,7 @@ namespace Snails.Tests
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
 
             session.Execute("key Equipment");
+            Assert.False(Game.Object("Items").transform.Find("mustache/Locked").gameObject.activeSelf);
             session.Execute("click Items/mustache");
             session.Execute("click Items/rocket");
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
