@@ -28,13 +28,20 @@ namespace Host
             UIGameSettingsManager manager = panel.gameObject.Add<UIGameSettingsManager>();
             UIQualitySettingsController quality = panel.gameObject.Add<UIQualitySettingsController>();
             panel.gameObject.Add<MasterVolumeSettingUpdater>();
-            panel.gameObject.Add<HighQualityToggleController>();
 
             var all = new List<UIGameSettingController>();
             GameObject highQuality = Obj("HighQuality", settings);
             Label(highQuality, "Label", "High quality");
             all.Add(highQuality.Add<UIToggleButton>().Set("_handle", Obj("Handle", highQuality).Add<RectTransform>()).gameObject
                 .Add<UIGameSettingToggle>().Set("_settingKeyName", Setting.HighQualityToggle));
+            // The switch and the level it sets are the mobile builds' quality setting; desktops set the quality by preset.
+            GameObject highQualityLevel = Obj("HighQualityLevel", menu);
+            highQualityLevel.Add<HighQualityToggleController>();
+            foreach (RuntimePlatform desktop in new[] { RuntimePlatform.WindowsPlayer, RuntimePlatform.OSXPlayer })
+            {
+                menu.AddComponent<DisableForPlatform>().Set("_platform", desktop).Set("_gameObject", highQuality);
+                menu.AddComponent<DisableForPlatform>().Set("_platform", desktop).Set("_gameObject", highQualityLevel);
+            }
             UIGameSettingDropdown Dropdown(Setting key, int defaultValue)
             {
                 TMP_Dropdown dropdown = Obj(key.ToString(), settings).Add<TMP_Dropdown>();

@@ -21,6 +21,9 @@ public abstract class UIQualitySettingBase : MonoBehaviour
     public virtual void Init()
     {
         SetOptions();
+        // With no saved value the dropdown starts at the engine's value, not at an option of its own.
+        UpdateToCurrentQualitySetting();
+        _dropdown.DefaultValue = _dropdown.DropDown.value;
         PlayerPrefsManager.AddListener(_settingKeyName.ToString(), UpdateSetting);
     }
 

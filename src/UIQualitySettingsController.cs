@@ -32,11 +32,13 @@ public class UIQualitySettingsController : MonoBehaviour
 
     /// <summary>
     /// Awake runs before the settings menu's Start loads the dropdowns, so their options and
-    /// listeners are in place by then; the saved values are applied once everything has woken.
+    /// listeners are in place by then. The saved preset is read first: the options' listeners fire
+    /// at once, and apply a saved Custom mix only when they know it is Custom.
     /// </summary>
     private void Awake()
     {
         Init();
+        _currentQualitySetting = PlayerPrefs.GetInt(PlayerPrefConstants.GameSettings.QualityLevel.ToString(), _currentQualitySetting);
         foreach (UIQualitySettingBase qualitySetting in _qualitySettings)
         {
             qualitySetting.Init();

@@ -6,6 +6,7 @@ using Photon.Headless;
 using PlayFab.Headless;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Headless;
 using Xunit;
 
 namespace Snails.Tests
@@ -61,6 +62,7 @@ namespace Snails.Tests
                 session.WaitFor(() => SpawnManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null);
                 session.Execute("click SettingsButton");
                 Assert.Equal("Medium", Caption("QualityLevel"));
+                Assert.Equal(2, QualitySettings.GetQualityLevel());
             }, prefs);
         }
 
@@ -79,31 +81,46 @@ namespace Snails.Tests
         });
 
         [Fact]
-        public void GraphicsReachTheEngineAndHighQualitySetsTheLevel() => Isolated.Run(() =>
+        public void GraphicsReachTheEngineAndHighQualitySetsTheLevel()
         {
-            Session session = Game.LogInToLobby();
-            session.Execute("click SettingsButton");
-            session.Execute("type Resolution 1280 x 720");
-            session.Execute("type Fullscreen Off");
-            session.Execute("type QualityLevel Custom");
-            session.Execute("type AnisotropicFiltering ForceEnable");
-            session.Execute("type AntiAliasing 4x");
-            session.Execute("type ShadowResolution High");
-            session.Execute("type TextureQuality Half Resolution");
-            session.Execute("type VSync On");
-            session.Execute("type VSync Off");
-            session.Execute("click Save");
-            Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
-            Assert.Equal((AnisotropicFiltering.ForceEnable, 4, ShadowResolution.High, 1, 0), (QualitySettings.anisotropicFiltering,
-                QualitySettings.antiAliasing, QualitySettings.shadowResolution, QualitySettings.masterTextureLimit, QualitySettings.vSyncCount));
+            string prefs = Game.TempPath("PlayerPrefs.json");
+            Isolated.Run(path =>
+            {
+                Session session = Game.LogInToLobby(playerPrefs: path);
+                session.Execute("click SettingsButton");
+                session.Execute("type Resolution 1280 x 720");
+                session.Execute("type Fullscreen Off");
+                session.Execute("type QualityLevel Custom");
+                session.Execute("type AnisotropicFiltering ForceEnable");
+                session.Execute("type AntiAliasing 4x");
+                session.Execute("type ShadowResolution High");
+                session.Execute("type TextureQuality Half Resolution");
+                session.Execute("type VSync Off");
+                session.Execute("click Save");
+                Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
+                Assert.Equal((AnisotropicFiltering.ForceEnable, 4, ShadowResolution.High, 1, 0), (QualitySettings.anisotropicFiltering,
+                    QualitySettings.antiAliasing, QualitySettings.shadowResolution, QualitySettings.masterTextureLimit, QualitySettings.vSyncCount));
+                Assert.False(Game.Object("HighQuality").activeInHierarchy);
+                session.Execute("quit");
+            }, prefs);
 
-            session.Execute("click HighQuality");
-            session.Execute("click Save");
-            Assert.Equal(3, QualitySettings.GetQualityLevel());
-            session.Execute("click HighQuality");
-            session.Execute("click Save");
-            Assert.Equal(0, QualitySettings.GetQualityLevel());
-        });
+            // The next run (on a phone, where the high-quality switch is the setting) starts with the saved Custom mix.
+            Isolated.Run(path =>
+            {
+                Engine.Platform = RuntimePlatform.Android;
+                Session session = Game.Start(path);
+                session.WaitFor(() => SpawnManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null);
+                Assert.Equal((AnisotropicFiltering.ForceEnable, 4, ShadowResolution.High, 1, 0), (QualitySettings.anisotropicFiltering,
+                    QualitySettings.antiAliasing, QualitySettings.shadowResolution, QualitySettings.masterTextureLimit, QualitySettings.vSyncCount));
+                session.Execute("click SettingsButton");
+                session.Execute("click HighQuality");
+                session.Execute("click Save");
+                Assert.Equal(3, QualitySettings.GetQualityLevel());
+                session.Execute("click HighQuality");
+                session.Execute("click Save");
+                Assert.Equal(0, QualitySettings.GetQualityLevel());
+            }, prefs);
+        }
 
         [Fact]
         public void VolumesReachAudioManagerAndTheListener() => Isolated.Run(() =>
