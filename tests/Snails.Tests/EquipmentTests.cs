@@ -31,9 +31,11 @@ namespace Snails.Tests
             session.Execute("click Buy");
             session.Wait(2);
             session.Execute("key Clear");
+            Assert.False(Game.Object("Settings").GetComponent<ToggledUI>().IsShown);
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
 
             session.Execute("key Equipment");
+            Assert.False(Game.Object("Items").transform.Find("mustache/Locked").gameObject.activeSelf);
             session.Execute("click Items/mustache");
             session.Execute("click Items/rocket");
             Assert.Equal("mustache", EquipmentManager.Loadout.Face.GameItemId);
