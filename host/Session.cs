@@ -75,7 +75,7 @@ namespace Host
         /// </summary>
         private void SpawnJoinedPlayers()
         {
-            Transform own = OwnSnail() != null ? OwnSnail().transform : null;
+            GameObject own = OwnSnail();
             _snaillessPlayers.RemoveAll(p => !p.InRoom);
             if (own == null || !PhotonNetwork.inRoom)
             {
@@ -83,7 +83,7 @@ namespace Host
             }
             foreach (RemoteClient player in _snaillessPlayers.Where(p => p.Room.Name == PhotonNetwork.room.Name).ToList())
             {
-                player.Instantiate("Snail", own.position + own.forward * 8f, own.rotation * Quaternion.Euler(0f, 180f, 0f));
+                player.Instantiate("Snail", own.transform.position + own.transform.forward * 8f, own.transform.rotation * Quaternion.Euler(0f, 180f, 0f));
                 if (TeamSpawnManager.Instance != null)
                 {
                     player.SetCustomProperties(new Hashtable { { GameMode.IN_MATCH_PROPERTY, true } });

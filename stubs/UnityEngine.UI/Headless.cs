@@ -18,9 +18,7 @@ namespace UnityEngine.UI.Headless
             if (go == null || !go.activeInHierarchy || !ReceivesPointer(go.transform)) return false;
             for (var t = go.transform; t != null; t = t.parent)
             {
-                var handlers = new List<IPointerClickHandler>();
-                foreach (var b in t.GetComponents<MonoBehaviour>())
-                    if (b is IPointerClickHandler h && b.isActiveAndEnabled) handlers.Add(h);
+                var handlers = Handlers<IPointerClickHandler>(t);
                 if (handlers.Count == 0) continue;
 
                 bool clicked = false;
