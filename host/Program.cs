@@ -9,6 +9,7 @@ namespace Host
     /// <summary>
     /// The start: plays Unity's part. It loads the first scene, then runs frames in real time (about 30 a
     /// second) and, between frames, takes the player's typed commands from standard input until `quit`.
+    /// An optional argument names the platform the engine reports (`Android`): the phone build's run.
     /// </summary>
     public static class Program
     {
@@ -29,6 +30,10 @@ namespace Host
 
             // The stand-in title keeps its accounts beside the PlayerPrefs, so the device's account
             // is there again on the next start, as PlayFab's would be.
+            if (args.Length > 0)
+            {
+                UnityEngine.Headless.Engine.Platform = (UnityEngine.RuntimePlatform)Enum.Parse(typeof(UnityEngine.RuntimePlatform), args[0], true);
+            }
             PlayFab.Headless.PlayFabTitle.StatePath = Path.Combine(Path.GetDirectoryName(UnityEngine.Headless.Engine.PlayerPrefsPath), "PlayFab.json");
             Session session = new Session { RealTime = true };
             session.Start();

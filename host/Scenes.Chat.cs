@@ -13,8 +13,8 @@ namespace Host
     {
         /// <summary>
         /// The chat manager, the chat window (key ToggleUI or ChatButton; its members list wakes when it is
-        /// first shown, after ChatManager.Start), the portrait chat with its own messages view, the emote wheel
-        /// (EmotesButton) and the on-screen emote.
+        /// first shown, after ChatManager.Start), the portrait chat with its own messages view (key Clear closes it),
+        /// the emote wheel (EmotesButton) and the on-screen emote.
         /// </summary>
         static partial void BuildChat(GameObject main, GameObject popups, bool inMatch)
         {
@@ -29,7 +29,7 @@ namespace Host
                 .Set("_activeMemberPrefab", Template("Scene/ChatMember", () => Label(null, "Member", "").gameObject).GetComponent<TextMeshProUGUI>());
             Button(main, "ChatButton", "Chat").gameObject.Add<OpenToggledUIButton>().Set("_toggledUI", chat);
 
-            ToggledUI portrait = Panel<ToggledUI>(main, "PortraitChat", "Chat");
+            ToggledUI portrait = Panel<ToggledUI>(main, "PortraitChat", "Chat").Set("_hideOnEscape", true);
             TextMeshProUGUI portraitMessages = Label(portrait.transform.Find("Container").gameObject, "Messages", "");
             portrait.gameObject.Add<UIPortraitChat>().Set("_toggledUI", portrait).Set("_chatTextView", portraitMessages.transform)
                 .Set("_uiChatController", portrait.gameObject.Add<UIChatController>().Set("_messagesText", portraitMessages))

@@ -15,9 +15,9 @@ namespace Host
 {
     /// <summary>
     /// One run of the game: the scene and prefab table, the frames, and the typed commands
-    /// (click, type, key, axis, join, leave, say, hit, emote, drop, drag, hover, wait, show, quit). Tests drive
-    /// the same commands with a fixed time step. The other players' games and the network are not run here:
-    /// join, leave, say, hit, emote and drop send what they would send, through the stand-ins' servers.
+    /// (click, type, key, axis, keyboard, join, leave, say, hit, emote, kick, ban, drop, drag, hover, wait, show, quit).
+    /// Tests drive the same commands with a fixed time step. The other players' games and the network are not run
+    /// here: join, leave, say, hit, emote, kick, ban and drop send what they would send, through the stand-ins' servers.
     /// </summary>
     public class Session
     {
@@ -140,6 +140,10 @@ namespace Host
                     Engine.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
                     Frame();
                     return "";
+                case "keyboard":
+                    bool typed = TouchScreenKeyboard.Submit(argument);
+                    Frame();
+                    return typed ? "" : "no on-screen keyboard is open";
                 case "join":
                     return Join(argument);
                 case "leave":
@@ -153,6 +157,11 @@ namespace Host
                 case "emote":
                     string[] nameAndEmote = argument.Split(' ');
                     return Emote(nameAndEmote[0], nameAndEmote.Length > 1 ? nameAndEmote[1] : "");
+                case "kick":
+                    return Moderate(argument, Enums.ChatActions.kick, null, null);
+                case "ban":
+                    string[] ban = argument.Split(new[] { ' ' }, 3);
+                    return Moderate(ban[0], Enums.ChatActions.ban, ban.Length > 1 ? ban[1] : "", ban.Length > 2 ? ban[2] : "");
                 case "drop":
                     PhotonServer.DropConnection();
                     Frame();
@@ -172,7 +181,7 @@ namespace Host
                     Quit();
                     return "";
                 default:
-                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, axis NAME VALUE, join NAME, leave NAME, say NAME TEXT, hit NAME DAMAGE, emote NAME EMOTE, drop, drag NAME DX DY, hover NAME, wait SECONDS, show, quit)";
+                    return "unknown command: " + parts[0] + " (click NAME, type NAME TEXT, key BUTTON, axis NAME VALUE, keyboard TEXT, join NAME, leave NAME, say NAME TEXT, hit NAME DAMAGE, emote NAME EMOTE, kick NAME, ban NAME UNTIL REASON, drop, drag NAME DX DY, hover NAME, wait SECONDS, show, quit)";
             }
         }
 
@@ -266,6 +275,29 @@ namespace Host
                 return "no joined player, emotes or emote: " + name + " " + emote + " (" + string.Join(", ", Enum.GetNames(typeof(Constants.Emote))) + ")";
             }
             _players[name].Rpc(EmoteBroadcaster.Instance.photonView.viewID, "RpcTriggerEmote", PhotonTargets.All, _players[name].Player, type);
+            Frame();
+            return "";
+        }
+
+        /// <summary>
+        /// NAME, a chat moderator, sends the player a private action message through NAME's chat client: a kick, or a
+        /// ban until the given time (as 2099-01-01T00:00:00Z) for the given reason. NAME's id is its Photon user id, cut
+        /// to a PlayFab id's form.
+        /// </summary>
+        private string Moderate(string name, Enums.ChatActions action, string until, string reason)
+        {
+            if (!_chatters.ContainsKey(name))
+            {
+                return "no joined player: " + name;
+            }
+            string id = _players[name].Player.UserId.Replace("-", "").Substring(0, 16).ToUpperInvariant();
+            ChatMessage message = new ChatMessage(UserManager.CurrentUser.GamerTag, name, id, "") { Action = action };
+            if (action == Enums.ChatActions.ban)
+            {
+                message.ActionParameters[Enums.PlayerDataKeys.chatBanExpiration.ToString()] = until;
+                message.ActionParameters[Enums.PlayerDataKeys.chatBanReason.ToString()] = reason;
+            }
+            _chatters[name].SendPrivateMessage(message.Channel, message);
             Frame();
             return "";
         }

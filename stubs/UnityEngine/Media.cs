@@ -111,13 +111,14 @@ namespace UnityEngine
             return Current = new TouchScreenKeyboard { text = text, active = true, status = Status.Visible };
         }
 
-        /// <summary>The player types the text and presses Done (host or test).</summary>
-        public static void Submit(string text)
+        /// <summary>The player types the text and presses Done (host or test); false when no keyboard is open.</summary>
+        public static bool Submit(string text)
         {
-            if (Current == null || Current.status != Status.Visible) return;
+            if (Current == null || !Current.active || Current.status != Status.Visible) return false;
             Current.text = text;
             Current.status = Status.Done;
             Current.active = false;
+            return true;
         }
     }
 }
