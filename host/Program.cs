@@ -28,12 +28,12 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
-            // The stand-in title keeps its accounts beside the PlayerPrefs, so the device's account
-            // is there again on the next start, as PlayFab's would be.
             if (args.Length > 0)
             {
                 UnityEngine.Headless.Engine.Platform = (UnityEngine.RuntimePlatform)Enum.Parse(typeof(UnityEngine.RuntimePlatform), args[0], true);
             }
+            // The stand-in title keeps its accounts beside the PlayerPrefs, so the device's account
+            // is there again on the next start, as PlayFab's would be.
             PlayFab.Headless.PlayFabTitle.StatePath = Path.Combine(Path.GetDirectoryName(UnityEngine.Headless.Engine.PlayerPrefsPath), "PlayFab.json");
             Session session = new Session { RealTime = true };
             session.Start();
