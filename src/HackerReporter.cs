@@ -90,7 +90,7 @@ public static class HackerReporter
 			SmtpClient smtpServer = new SmtpClient(Constants.ReportMail.SmtpHost);	
 			smtpServer.Port = Constants.ReportMail.SmtpPort;
 			smtpServer.UseDefaultCredentials = false;
-			smtpServer.Credentials = new NetworkCredential("bugreporter@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
+			smtpServer.Credentials = new NetworkCredential(Constants.ReportMail.SmtpUser, Constants.ReportMail.SmtpPassword);
 			smtpServer.EnableSsl = true;
 			
 			// This callback is process-wide and replaces any earlier one; it accepts only
@@ -104,7 +104,11 @@ public static class HackerReporter
 					return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
 				};
 
-			smtpServer.Send(mail);
+			// Disposing the client closes its connection, also when Send throws.
+			using (smtpServer)
+			{
+				smtpServer.Send(mail);
+			}
 			Debug.Log("Hacker Report Sent");
 		}
 

@@ -54,7 +54,7 @@ public static class LogFileReporter
 			SmtpClient smtpServer = new SmtpClient(Constants.ReportMail.SmtpHost);
 			smtpServer.Port = Constants.ReportMail.SmtpPort;
 			smtpServer.UseDefaultCredentials = false;
-			smtpServer.Credentials = new NetworkCredential("bugreporter@mail.example", "SMTP_PASSWORD_PLACEHOLDER");
+			smtpServer.Credentials = new NetworkCredential(Constants.ReportMail.SmtpUser, Constants.ReportMail.SmtpPassword);
 			smtpServer.EnableSsl = true;
 
 			ServicePointManager.ServerCertificateValidationCallback =
