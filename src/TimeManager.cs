@@ -141,13 +141,9 @@ public class TimeManager
 
         System.TimeSpan difference = Instance.CurrentTime() - _startDate;
 
-        // Each field is computed separately from the time elapsed since _startDate. TimeSpan
-        // carries overflow, so a value of 60 seconds rolls into a minute.
-        System.TimeSpan timeUntilNextWeek = new System.TimeSpan(
-            (int)(7 - (difference.TotalDays % 7)),
-            (int)(24 - (difference.TotalHours % 24)),
-            (int)(60 - (difference.TotalMinutes % 60)),
-            (int)(60 - (difference.TotalSeconds + 1) % 60));
+        // What is left of the current 7-day period counted from _startDate.
+        System.TimeSpan timeUntilNextWeek = System.TimeSpan.FromDays(7) -
+            System.TimeSpan.FromTicks(difference.Ticks % System.TimeSpan.FromDays(7).Ticks);
 
         return timeUntilNextWeek;
     }

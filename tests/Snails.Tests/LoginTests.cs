@@ -161,6 +161,9 @@ namespace Snails.Tests
                 Assert.Contains(results, r => r.StartsWith("GetServerTime") && r.Contains("currentTime"));
                 Assert.Contains(results, r => r.StartsWith("MatchEndReport") && r.Contains("\"totalKills\": 3"));
                 Assert.InRange((TimeManager.Instance.CurrentTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+                // The weekly countdown ends at the next week's start, a Monday at midnight.
+                System.DateTime weekEnd = TimeManager.Instance.CurrentTime() + TimeManager.Instance.GetTimeUntilNextWeek();
+                Assert.Equal((System.DayOfWeek.Monday, System.TimeSpan.Zero), (weekEnd.DayOfWeek, weekEnd.TimeOfDay));
                 session.Execute("quit");
             }, prefs);
             Isolated.Run(path =>
