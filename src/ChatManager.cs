@@ -233,8 +233,8 @@ public class ChatManager : MonoBehaviour
             Debug.LogError("Failed to subscribe to " + channel);
         }
 
-        // Listeners are told about the channel whether or not the subscribe succeeded.
-        if (_subscribedToChannel != null)
+        // Listeners are told about the channel only when the subscribe succeeded.
+        if (result && _subscribedToChannel != null)
         {
             _subscribedToChannel(channel);
         }

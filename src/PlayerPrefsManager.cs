@@ -117,7 +117,7 @@ public static class PlayerPrefsManager {
 		PlayerPrefs.SetFloat(key, value);
 		if (_floatUpdateListeners.ContainsKey(key))
 		{
-			foreach (Action<float> listener in _floatUpdateListeners[key])
+			foreach (Action<float> listener in _floatUpdateListeners[key].ToArray())
 			{
 				if (listener != null)
 				{
@@ -132,7 +132,7 @@ public static class PlayerPrefsManager {
 		PlayerPrefs.SetInt(key, value);
 		if (_intUpdateListeners.ContainsKey(key))
 		{
-			foreach (Action<int> listener in _intUpdateListeners[key])
+			foreach (Action<int> listener in _intUpdateListeners[key].ToArray())
 			{
 				if (listener != null)
 				{
@@ -147,7 +147,7 @@ public static class PlayerPrefsManager {
 		PlayerPrefs.SetString(key, value);
 		if (_stringUpdateListeners.ContainsKey(key))
 		{
-			foreach (Action<string> listener in _stringUpdateListeners[key])
+			foreach (Action<string> listener in _stringUpdateListeners[key].ToArray())
 			{
 				if (listener != null)
 				{
@@ -164,7 +164,7 @@ public static class PlayerPrefsManager {
 		PlayerPrefs.SetInt(key, value ? 1 : 0);
 		if (_boolUpdateListeners.ContainsKey(key))
 		{
-			foreach (Action<bool> listener in _boolUpdateListeners[key])
+			foreach (Action<bool> listener in _boolUpdateListeners[key].ToArray())
 			{
 				if (listener != null)
 				{

@@ -164,11 +164,12 @@ public class UIHackerReportPopup : MonoBehaviour
         yield return new WaitForSeconds(_timeout);
 
         // On timeout the inputs are cleared and the popup is closed without a confirmation; the
-        // HackerReportSent subscription stays in place until OnReportSent runs or the popup is
-        // destroyed.
+        // HackerReportSent subscription is dropped, so a late result of this report shows nothing
+        // and the next send subscribes once.
         if (_sendingReport)
         {
             Debug.LogError("Error: Sending Hacker Report Timedout");
+            HackerReporter.HackerReportSent -= OnReportSent;
             _otherNameInputField.text = string.Empty;
             _descInputField.text = string.Empty;
             _sendingOverlay.SetActive(false);
@@ -181,8 +182,10 @@ public class UIHackerReportPopup : MonoBehaviour
 
     private void OnReportSent()
 	{
-		// Unsubscribes before resetting, so a single subscription handles only one report.
+		// Unsubscribes before resetting, so a single subscription handles only one report; the
+		// report's timeout stops too, so it cannot close a later report.
 		HackerReporter.HackerReportSent -= OnReportSent;
+		StopAllCoroutines();
 
         _otherNameInputField.text = string.Empty;
         _descInputField.text = string.Empty;
