@@ -31,6 +31,11 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     private static float _soundEffectsVolume = 1;
     private static float _musicVolume = 1;
+
+    /// <summary>
+    /// Set by Mute and cleared by Unmute, so the effects played meanwhile stay silent.
+    /// </summary>
+    private bool _isMuted;
     #endregion
 
     #region Properties
@@ -89,11 +94,11 @@ public class AudioManager : MonoBehaviour
             DontDestroyOnLoad(gameObject);
         }
 
-        SetupAudioSources();
-        
         // Music defaults to 0.5 and effects to 1 when nothing has been saved yet.
         _musicVolume = PlayerPrefs.GetFloat("MusicVolume", 0.5f);
         _soundEffectsVolume = PlayerPrefs.GetFloat("SoundEffectsVolume", 1f);
+
+        SetupAudioSources();
 
         // Saved back first, so the settings menu and the listeners start from these levels, then
         // the settings menu's saves reach the sources.
@@ -157,9 +162,9 @@ public class AudioManager : MonoBehaviour
             audioSource = _soundEffectsAudioSource;
         }
 
-        // Resets the source volume on every call, so any scale set earlier on a passed-in source
-        // is overwritten; per-call loudness only comes from volumeScale.
-        audioSource.volume = _soundEffectsVolume;
+        // Resets the source volume on every call (to 0 while muted), so any scale set earlier on a
+        // passed-in source is overwritten; per-call loudness only comes from volumeScale.
+        audioSource.volume = _isMuted ? 0 : _soundEffectsVolume;
         audioSource.PlayOneShot(audioClip, volumeScale);
     }
 
@@ -192,9 +197,9 @@ public class AudioManager : MonoBehaviour
     {
         if (audioClip != null)
         {
-            // PlayClipAtPoint makes a temporary source, so the effects volume is folded into the
-            // scale here.
-            AudioSource.PlayClipAtPoint(audioClip, position, volumeScale * _soundEffectsVolume);
+            // PlayClipAtPoint makes a temporary source, so the effects volume (0 while muted) is
+            // folded into the scale here.
+            AudioSource.PlayClipAtPoint(audioClip, position, _isMuted ? 0 : volumeScale * _soundEffectsVolume);
         }
 
         return audioClip;
@@ -284,6 +289,8 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void Mute()
     {
+        _isMuted = true;
+
         if (_soundEffectsAudioSource != null)
         {
             _soundEffectsAudioSource.volume = 0;
@@ -297,6 +304,8 @@ public class AudioManager : MonoBehaviour
 
     public void Unmute()
     {
+        _isMuted = false;
+
         if (_soundEffectsAudioSource != null)
         {
             _soundEffectsAudioSource.volume = _soundEffectsVolume;
@@ -348,9 +357,10 @@ public class AudioManager : MonoBehaviour
             yield return null;
         }
 
-        // After stopping, the volume goes back to the saved level so the next track does not start
-        // silent.
+        // After stopping, the clip is cleared so the same track can be asked for again, and the
+        // volume goes back to the saved level so the next track does not start silent.
         _musicAudioSource.Stop();
+        _musicAudioSource.clip = null;
         _musicAudioSource.volume = _musicVolume;
 
         yield return null;
@@ -381,9 +391,10 @@ public class AudioManager : MonoBehaviour
     public void PlayMusic(AudioClip audioClip, bool loop = true)
     {
         // Asking for the clip already assigned does nothing, so the track is not restarted and its
-        // volume is left as is.
+        // volume is left as is. A new track ends a running fade-out, which would stop it.
         if (audioClip != null && _musicAudioSource != null && _musicAudioSource.clip != audioClip)
         {
+            StopCoroutine("FadeOutMusicRoutine");
             _musicAudioSource.Stop();
 
             _musicAudioSource.volume = _musicVolume;

@@ -139,6 +139,30 @@ namespace Snails.Tests
         });
 
         [Fact]
+        public void MutedEffectsStaySilentAndMusicPlaysAfterAFadeOut() => Isolated.Run(() =>
+        {
+            Session session = Game.Start();
+            AudioManager audio = AudioManager.Instance;
+            AudioSource effects = Game.Object("_soundEffectsAudioSource").GetComponent<AudioSource>(), music = Game.Object("_musicAudioSource").GetComponent<AudioSource>();
+            AudioClip click = AudioClip.Create("Click", 4410, 1, 44100, false), theme = AudioClip.Create("Theme", 441000, 2, 44100, false), battle = AudioClip.Create("Battle", 441000, 2, 44100, false);
+            audio.Mute();
+            audio.PlayAudioClip(click);
+            Assert.Equal(0f, effects.volume);
+            audio.Unmute();
+
+            audio.PlayMusic(theme);
+            audio.FadeOutMusic(1f);
+            session.Wait(0.5f);
+            audio.PlayMusic(battle);
+            session.Wait(1f);
+            Assert.Equal((battle, true, 0.5f), (music.clip, music.isPlaying, music.volume));
+            audio.FadeOutMusic(1f);
+            session.Wait(1.5f);
+            audio.PlayMusic(battle);
+            Assert.True(music.isPlaying);
+        });
+
+        [Fact]
         public void ControlMapperOpensWithItsPanelAndTheCursorLockFollowsPanelsAndTheReleaseKey() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
