@@ -94,9 +94,9 @@ public static class UIElementSpawner
     {
         UpdateReferencesToCanvases();
 
-        // A sibling at index 0 gives -1 here, which the clamp in CreateElementAtSiblingIndex
-        // raises to 0.
-        var index = IndexOfSibling(canvas, siblingName, parentName) - 1;
+        // Taking the sibling's own index places the element just before it, so the sibling moves
+        // up one slot and sits directly above the new element.
+        var index = IndexOfSibling(canvas, siblingName, parentName);
 
         return CreateElementAtSiblingIndex(element, canvas, index, parentName);
     }
@@ -185,6 +185,8 @@ public static class UIElementSpawner
 
     private static void CreateNonUIElementWithSortingOrder(GameObject element, UICanvasType canvas, string parentName, int sortingOrder)
     {
+        UpdateReferencesToCanvases();
+
         // Non-UI elements are always placed at sibling index 0. Their stacking is tracked through
         // the sorting order stored on ReportSortingOrderOnDestroy, not through the hierarchy.
         var obj = CreateElementAtSiblingIndex(element, canvas, 0, parentName);

@@ -81,6 +81,23 @@ namespace Snails.Tests
         });
 
         [Fact]
+        public void SpawnerPlacesANonUIElementOnItsCanvasAndAnElementDirectlyBelowItsSibling() => Isolated.Run(() =>
+        {
+            Session session = Game.Start();
+            GameObject halo = new GameObject("Halo"), marker = new GameObject("Marker");
+            halo.AddComponent<SpriteRenderer>();
+
+            UIElementSpawner.CreateNonUIElementRenderedOnTop(halo, UICanvasType.Popup);
+            Assert.NotNull(Game.Object("PopupCanvas").transform.Find("Halo"));
+
+            Transform hud = Game.Object("HUD").transform;
+            int index = hud.GetSiblingIndex();
+            Assert.True(index > 0);
+            UIElementSpawner.CreateElementRenderedBelowSibling(marker, UICanvasType.Main, "HUD");
+            Assert.Equal((index, index + 1), (hud.parent.Find("Marker").GetSiblingIndex(), hud.GetSiblingIndex()));
+        });
+
+        [Fact]
         public void TabsSwitchByHeaderAndByToggle() => Isolated.Run(() =>
         {
             Session session = Game.Start();
