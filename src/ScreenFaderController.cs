@@ -94,8 +94,8 @@ public class ScreenFaderController : MonoBehaviourSingleton<ScreenFaderControlle
         float startAlpha = _alpha;
         float endAlpha = fadeIn ? 0f : 1f;
 
-        // Progress resumes from the current alpha: fading in from 0.3 starts at t = 0.7, so with
-        // length 1 it takes about 0.3 seconds.
+        // Progress resumes from the current alpha along the full fade's curve: fading in from 0.3
+        // starts at t = 0.7, so with length 1 it takes about 0.3 seconds.
         float startProgress = startAlpha;
 
         if (fadeIn)
@@ -109,7 +109,7 @@ public class ScreenFaderController : MonoBehaviourSingleton<ScreenFaderControlle
 
         for (float t = startProgress; t < 1f; t += Time.deltaTime * progressStep)
         {
-            _alpha = Mathf.SmoothStep(startAlpha, endAlpha, t);
+            _alpha = Mathf.SmoothStep(1f - endAlpha, endAlpha, t);
             yield return null;
         }
 

@@ -47,9 +47,9 @@ public class UIBaseComponentController : MonoBehaviour
 
     public void HideAndDisableInteractionAndRaycasts(bool affectChildrenCanvasGroups = false)
     {
-        Hide();
         DisableUserInteraction(affectChildrenCanvasGroups);
         DisableRaycastBlocking(affectChildrenCanvasGroups);
+        Hide();
     }
 
     public void EnableRaycastBlocking(bool affectChildrenCanvasGroups = false)

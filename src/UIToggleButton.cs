@@ -32,13 +32,15 @@ public class UIToggleButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The setter jumps the handle with no animation and raises no events, unlike a click.
+	/// The setter stops a running slide, jumps the handle with no animation and raises no events,
+	/// unlike a click.
 	/// </summary>
 	public bool On
 	{
 		get { return _on; }
 		set
 		{
+			StopAllCoroutines();
 			_on = value;
 			if (_on)
 			{

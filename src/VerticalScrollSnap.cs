@@ -185,9 +185,9 @@ public class VerticalScrollSnap : ScrollSnapBase, IEndDragHandler
     private void SetScrollContainerPosition()
 	{
 		_scrollStartPosition = _screensContainer.localPosition.y;
-		// The normalized position is the page divided by (pages - 1). For example, page 2 of 5
-		// gives 0.5.
-		_scroll_rect.verticalNormalizedPosition = (float)_currentPage / (float)(_screens - 1);
+		// The normalized position is the page divided by (pages - 1), or 0 for a single page. For
+		// example, page 2 of 5 gives 0.5.
+		_scroll_rect.verticalNormalizedPosition = _screens > 1 ? (float)_currentPage / (float)(_screens - 1) : 0;
 	}
 
 	/// <summary>
