@@ -298,8 +298,7 @@ public static class MatchMakingManager
         GameSettingsManager.Instance.FriendlyFire = false;
         GameSettingsManager.Instance.GameStarted = false;
 
-        // These subscriptions are added on every call, and each handler removes itself when it
-        // runs.
+        // These subscriptions are added on every call, and whichever handler runs removes both.
         PhotonConnectionManager.Instance.CreatedRoom += CreatedRoom;
         PhotonConnectionManager.Instance.PhotonCreateRoomFailed += CreateRoomFailed;
 
@@ -321,6 +320,7 @@ public static class MatchMakingManager
     private static void CreatedRoom(Room room)
     {
         PhotonConnectionManager.Instance.CreatedRoom -= CreatedRoom;
+        PhotonConnectionManager.Instance.PhotonCreateRoomFailed -= CreateRoomFailed;
         PhotonConnectionManager.Instance.JoinedRoom += JoinedRoom;
         PhotonConnectionManager.Instance.PhotonJoinRoomFailed += JoinRoomFailed;
 
@@ -334,6 +334,8 @@ public static class MatchMakingManager
     private static void JoinedRoom(Room room)
     {
         PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= JoinRoomFailed;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= RetryJoinRandomRoom;
     }
 
     private static void JoinRoomFailed()
@@ -353,6 +355,7 @@ public static class MatchMakingManager
     private static void CreateRoomFailed()
     {
         PhotonConnectionManager.Instance.PhotonCreateRoomFailed -= CreateRoomFailed;
+        PhotonConnectionManager.Instance.CreatedRoom -= CreatedRoom;
 
         if (!_errorPopupActive)
         {
@@ -550,10 +553,13 @@ public static class MatchMakingManager
 
             if (roomList.Count > 0)
             {
-                // The handler is removed and then added again so that it is subscribed exactly
-                // once. If the join fails, the search restarts with room creation as the fallback.
+                // The handlers are removed and then added again so that each is subscribed exactly
+                // once. If the join fails, the search restarts with room creation as the fallback;
+                // once joined, JoinedRoom removes the retry.
                 PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= RetryJoinRandomRoom;
                 PhotonConnectionManager.Instance.PhotonJoinRoomFailed += RetryJoinRandomRoom;
+                PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
+                PhotonConnectionManager.Instance.JoinedRoom += JoinedRoom;
                 RoomInfo room = roomList.RandomValue();
                 PhotonConnectionManager.Instance.JoinRoom(room.Name);
                 // Cleared so that creating a room cannot also happen after a join has been
