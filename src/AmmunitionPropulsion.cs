@@ -60,6 +60,17 @@ public abstract class AmmunitionPropulsion : Photon.MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The tracer is not a child of the projectile, so it is destroyed with it.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (_tracer != null)
+		{
+			Destroy(_tracer.gameObject);
+		}
+	}
+
 	public virtual void Init()
 	{
 		_hasHit = false;

@@ -45,7 +45,7 @@ public class AnimatedRespawnOnDeathController : OnDeathController
     {
         if (_tombstone != null)
         {
-            Destroy( _tombstone );
+            Destroy( _tombstone.gameObject );
         }
     }
 

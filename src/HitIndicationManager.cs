@@ -48,7 +48,7 @@ public class HitIndicationManager : MonoBehaviour
 			directionToTarget = snail.InverseTransformPoint(worldPosition);
 
 			//Flatting local space direction out
-			directionToTarget = Vector3.ProjectOnPlane(directionToTarget, snail.up);
+			directionToTarget = Vector3.ProjectOnPlane(directionToTarget, Vector3.up);
 
 			// Local forward (z) is mapped to screen up (y), so a hit in front of the snail points
 			// the arrow up.

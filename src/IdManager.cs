@@ -91,7 +91,7 @@ public static class IdManager
         
         if ( obj != null )
         {
-            return obj.owner.ID;
+            return obj.ownerId;
         }
 
         // When no live view has this number, falls back to a stored player whose Id equals it.

@@ -13,7 +13,7 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
     #endregion
 
     #region RPC Setup
-    private System.Action<PhotonPlayer, PhotonPlayer, int, bool> _rpcRecordHitMethod;
+    private System.Action<PhotonPlayer, PhotonPlayer, int, bool, string> _rpcRecordHitMethod;
     private string RPC_RECORD_HIT
     {
         get
@@ -125,11 +125,11 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
             damage += ConfigDataManager.GetConfigDataInt(Enums.ConfigDataKeys.killBonusScore);
         }
         
-        photonView.RPC(RPC_RECORD_HIT, PhotonTargets.AllViaServer, attacker, victim, damage, info.IsKillingBlow);
+        photonView.RPC(RPC_RECORD_HIT, PhotonTargets.AllViaServer, attacker, victim, damage, info.IsKillingBlow, info.DamagingGameItemLabel);
     }
 
     [PunRPC]
-    private void RpcRecordHit(PhotonPlayer attacker, PhotonPlayer victim, int score, bool killingBlow)
+    private void RpcRecordHit(PhotonPlayer attacker, PhotonPlayer victim, int score, bool killingBlow, string weaponId)
     {
         Dictionary<int, Team> teams = Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams;
         var attackerTeam = teams[attacker.TeamId()];
@@ -163,7 +163,7 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
         {
             attackerTeam.Kills += 1;
             victimTeam.Deaths += 1;
-            PlayerInfoManager.Instance.RecordKill(attacker.NickName, victim.NickName, new DamageInfo(){ TypeOfDamage = Enums.DamageType.ByWeapon });
+            PlayerInfoManager.Instance.RecordKill(attacker.NickName, victim.NickName, new DamageInfo(){ TypeOfDamage = Enums.DamageType.ByWeapon, DamagingGameItemLabel = weaponId });
         }
     }
 

@@ -208,7 +208,7 @@ public class PlayerInfoManager
 			{
 				infoJsonPairs.Add(String.Format("\"{0}\":{1}", pair.Key, pair.Value.ToJson()));
 			}
-			return String.Format("[{0}]", String.Join(",", infoJsonPairs.ToArray()));
+			return String.Format("{{{0}}}", String.Join(",", infoJsonPairs.ToArray()));
 		}
 	}
 
@@ -590,6 +590,8 @@ public class PlayerInfoManager
 		// differ from this match's kill count.
 		if (localPlayer == killer && victim != killer && info.TypeOfDamage != DamageType.BySuicide)
 			_localPlayerStatsProfile.TotalKills++;
+		if (localPlayer == killer && victim != killer)
+			TryRecordWeaponKill(info);
 		if (localPlayer == victim)
 			_localPlayerStatsProfile.TotalDeaths++;
 

@@ -20,13 +20,14 @@ public class UICountdown : MonoBehaviourSingleton<UICountdown>
     }
 
     /// <summary>
-    /// Starting again while a countdown is running runs two coroutines that both write the text.
+    /// Starting again while a countdown is running stops the running one first.
     /// </summary>
     public void StartCountdown(float time, string scale, string description, bool useInt = true)
     {
         _scale = scale;
         _description.text = description;
         gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(Countdown(time, useInt));
     }
 

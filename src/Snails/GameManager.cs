@@ -297,7 +297,11 @@ namespace Snails
 			GameSettingsManager.Instance.LevelName = level;
 			GameSettingsManager.Instance.MatchLength = matchLength;
 			CreateGameMode(tc, gmType, ff);
-			_gameMode.MatchLength = matchLength;
+			// An unknown type leaves no game mode to take the length.
+			if (HasGameMode)
+			{
+				_gameMode.MatchLength = matchLength;
+			}
 		}
 
 		bool _isLeavingRoom;

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using ExitGames.Client.Photon;
 using Host;
 using Photon.Headless;
@@ -34,6 +35,7 @@ namespace Snails.Tests
             (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match("rocket");
             Assert.Same(alice, IdManager.GetPlayer(PhotonNetwork.player));
             Assert.Same(rival, IdManager.GetPlayer(bob.Player));
+            Assert.Equal(0, IdManager.GetPhotonOwnerId(900)); // a health pack's scene view: no owner
             Assert.Equal("cannon", alice.Weapon.Profile.GameItemId);
             Assert.Equal("rocket", rival.Weapon.Profile.GameItemId);
             Assert.Equal(PhotonNetwork.player.TeamId() == 0 ? -20f : 20f, alice.transform.position.x);
@@ -59,6 +61,7 @@ namespace Snails.Tests
             Assert.Equal(30f, (float)bob.ReceivedRpcs.Single(r => r.Method == "ApplyDamage" && r.ViewId == rival.photonView.viewID).Args[0]);
             session.Wait(1f);
             Assert.DoesNotContain(bob.Objects, o => o.Prefab == "Ammunition/CannonShell");
+            Assert.DoesNotContain(UnityEngine.Headless.Engine.AllGameObjects(), go => go.GetComponent<TracerController>() != null);
         });
 
         [Fact]
@@ -85,6 +88,13 @@ namespace Snails.Tests
             Assert.Contains("-30", screen);
             Assert.Contains("(hit)", screen);
             Assert.True(Game.Object("ScreenFlasher").GetComponentInChildren<UnityEngine.UI.Image>().color.a > 0f);
+
+            // In first person on a slope, a hit 3 m right and 4 m ahead of the snail points the arrow right and up.
+            HitIndicationManager indicator = GameModeUIManager.Instance.HitIndicator;
+            typeof(CameraMode).GetField("_aimMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(indicator.Cam.transform.Find("_aimCamera").GetComponent<CameraMode>(), AimMode.FirstPerson);
+            alice.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+            indicator.IndicateHit(alice.transform.TransformPoint(new Vector3(3f, 0f, 4f)), alice.transform);
+            Assert.Contains(Object.FindObjectsOfType<HitIndicationController>(), arrow => Vector3.Distance(arrow.Rect.up, new Vector3(0.6f, 0.8f, 0f)) < 0.01f);
         });
 
         [Fact]
@@ -111,6 +121,12 @@ namespace Snails.Tests
             Assert.Equal(spawn.x, alice.transform.position.x);
             Assert.True(alice.ControlsEnabled);
             Assert.Contains(bob.ReceivedRpcs, r => r.Method == "RpcRevived");
+            Assert.Equal(System.Text.Json.JsonValueKind.Object, System.Text.Json.JsonDocument.Parse(PlayerInfoManager.Instance.PlayerInfosJson).RootElement.ValueKind);
+
+            // Bob's game reports Slimey's cannon kill of his snail: it counts for the cannon class.
+            bob.Rpc(743, "RpcRecordHit", PhotonTargets.All, PhotonNetwork.player, bob.Player, 130, true, "cannon");
+            session.Wait(0.5f);
+            Assert.Equal(1, PlayerInfoManager.Instance.KillsByWeaponClass(WeaponClass.Cannon));
         });
 
         [Fact]

@@ -58,6 +58,31 @@ namespace Snails.Tests
             session.Execute("click BattleButton");
             Assert.True(session.WaitFor(() => rival.ReceivedRpcs.Any(rpc => rpc.Method == "RpcInitScoreRequest"), 30f));
             Assert.Equal(PhotonNetwork.player.ID, (rival.ReceivedRpcs.First(rpc => rpc.Method == "RpcInitScoreRequest").Args[0] as PhotonPlayer)?.ID);
+
+            // A later join that fails (the room is gone) starts no new search for a room to create.
+            PhotonConnectionManager.Instance.JoinRoom("Gone");
+            session.Wait(10f);
+            Assert.Equal("Game1", PhotonNetwork.room.Name);
+            Assert.DoesNotContain("Failed to create a room", session.Screen());
+        });
+
+        [Fact]
+        public void AJoinThatFailsAfterTheLobbyIsJoinedAgainStartsNoLobbySearchAndNoPopup() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            RemoteClient pal = PhotonServer.Join("Pal");
+            session.Execute("click BattleButton");
+            Assert.True(session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game")));
+            session.Wait(0.5f);
+            session.Execute("click BackToLobbyButton");
+            Assert.True(session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name == pal.Room.Name && LobbyManager.IsInstantiated));
+            int lobbiesMade = PlayFabTitle.Records.Count(r => r.Kind == "EmptyLobbyNotification");
+
+            PhotonConnectionManager.Instance.JoinRoom("Gone");
+            session.Wait(10f);
+            Assert.Equal(pal.Room.Name, PhotonNetwork.room.Name);
+            Assert.Equal(lobbiesMade, PlayFabTitle.Records.Count(r => r.Kind == "EmptyLobbyNotification"));
+            Assert.DoesNotContain("Failed to join", session.Screen());
         });
 
         private static System.Collections.Generic.IEnumerable<GameObject> Engine()
