@@ -356,8 +356,9 @@ namespace Snails
 		public GameMode CreateGameMode(int numberOfTeams, Enums.GameModeType gameModeType, bool friendlyFire) {
 
 			if (HasGameMode) {
-				// Destroy takes effect at the end of the frame.
+				// Destroy takes effect at the end of the frame, so the field lets go of it now.
 				Destroy(_gameMode);
+				_gameMode = null;
 			}
 
 			switch (gameModeType) {
