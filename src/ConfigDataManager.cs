@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -118,9 +119,8 @@ public static class ConfigDataManager
         }
 
         float returnValue = 0;
-        // TryParse uses the current culture, so "1.5" may fail where the decimal separator is a
-        // comma.
-        if (float.TryParse(dataString, out returnValue))
+        // Config values are written with a dot, so they are read the same on every device culture.
+        if (float.TryParse(dataString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out returnValue))
         {
             return returnValue;
         }
@@ -141,7 +141,7 @@ public static class ConfigDataManager
         }
 
         int returnValue = 0;
-        if (int.TryParse(dataString, out returnValue))
+        if (int.TryParse(dataString, NumberStyles.Integer, CultureInfo.InvariantCulture, out returnValue))
         {
             return returnValue;
         }

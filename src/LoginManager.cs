@@ -163,8 +163,7 @@ public static class LoginManager
 
 	public static void LoginWithFacebook()
 	{
-		// Leaves _lastLoginMethodType unchanged, so a success here records the previously used
-		// method.
+		_lastLoginMethodType = LoginMethod.Facebook;
 		_loginProxy.LoginWithFacebook ();
 	}
 

@@ -58,7 +58,7 @@ public class PlayFabCloudCodeProxy :  INetworkCloudCodeProxy
 
         if(_runCloudScriptSucceeded != null)
         {
-            _runCloudScriptSucceeded(result.FunctionName, result.FunctionResult.ToString());
+            _runCloudScriptSucceeded(result.FunctionName, result.FunctionResult?.ToString());
         }
     }
 

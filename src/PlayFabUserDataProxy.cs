@@ -257,6 +257,11 @@ public class PlayFabUserDataProxy : NetworkUserDataProxy
 	private void HandleFetchUserCustomData(GetUserDataResult result)
 	{
 		Dictionary<string, string> userData = KeyValueDictionaryFromUserDataResult(result);
+		// Tagged with the id this response's own request asked for, as other fetches may be in flight.
+		if (!userData.ContainsKey("PFID"))
+		{
+			userData.Add("PFID", ((GetUserDataRequest)result.Request).PlayFabId);
+		}
 
 		if (_customDataFetchSucceeded != null)
 		{
@@ -308,6 +313,10 @@ public class PlayFabUserDataProxy : NetworkUserDataProxy
 	private void HandleFetchUserCustomReadOnlyData(GetUserDataResult result)
 	{
 		Dictionary<string, string> userData = KeyValueDictionaryFromUserReadOnlyDataResult(result);
+		if (!userData.ContainsKey("PFID"))
+		{
+			userData.Add("PFID", ((GetUserDataRequest)result.Request).PlayFabId);
+		}
 
 		if (_customReadOnlyDataFetchSucceeded != null)
 		{

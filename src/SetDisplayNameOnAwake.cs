@@ -15,8 +15,13 @@ public class SetDisplayNameOnAwake : MonoBehaviour
         _displayname = GetComponent<TextMeshProUGUI>();
         _displayname.text = UserManager.CurrentUser.GamerTag;
 
-        // Registered on a static event with no matching removal in this class.
+        // Registered on a static event, so it is removed again in OnDestroy.
         UserManager.DisplayNameUpdateSucceeded += OnDisplayNameUpdateSucceeded;
+    }
+
+    private void OnDestroy()
+    {
+        UserManager.DisplayNameUpdateSucceeded -= OnDisplayNameUpdateSucceeded;
     }
 
     private void OnDisplayNameUpdateSucceeded(string newDisplayname)

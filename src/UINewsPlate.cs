@@ -19,6 +19,8 @@ public class UINewsPlate : MonoBehaviour
 
 	private string _fileId;
 
+	private Sprite _downloadedSprite;
+
 	public void Populate(TitleNewsData titleNewsData)
 	{
 		_loadingOverlay.SetActive(true);
@@ -27,7 +29,7 @@ public class UINewsPlate : MonoBehaviour
 		_fileId = titleNewsData.ImageFileId;
 
 		// These are static events shared by all plates, so each handler checks the file id before
-		// acting.
+		// acting; a plate destroyed first leaves them in OnDestroy.
 		RemoteFileManager.FileFetched += OnRemoteFileFetched;
 		RemoteFileManager.FileFetchFailed += OnRemoteFileFetchFailed;
 		RemoteFileManager.FetchFile(_fileId);
@@ -50,6 +52,7 @@ public class UINewsPlate : MonoBehaviour
 		Rect rect = new Rect(0, 0, texture.width, texture.height);
 		// Pivot at the centre and 100 pixels per unit.
 		_image.sprite = Sprite.Create(texture, rect, Vector2.one * 0.5f, 100f);
+		_downloadedSprite = _image.sprite;
 
 		_loadingOverlay.SetActive(false);
 	}
@@ -63,5 +66,18 @@ public class UINewsPlate : MonoBehaviour
 
 		// On failure the text stays and the image remains as it was.
 		_loadingOverlay.SetActive(false);
+	}
+
+	private void OnDestroy()
+	{
+		RemoteFileManager.FileFetched -= OnRemoteFileFetched;
+		RemoteFileManager.FileFetchFailed -= OnRemoteFileFetchFailed;
+
+		// The texture and sprite made from the download belong to this plate alone.
+		if (_downloadedSprite != null)
+		{
+			Destroy(_downloadedSprite.texture);
+			Destroy(_downloadedSprite);
+		}
 	}
 }

@@ -366,9 +366,8 @@ public static class UserManager
         //if the user info returned is for the current player, this is their info
         if (userInfo.PlayFabId == CurrentUser.UserId)
         {
-            // Both flags are set before the name is checked, so they are true even when the name
-            // entry prompt is shown.
-            UserPropertiesAreFilled = true;
+            // The info counts as fetched even when the name entry prompt is shown; the properties
+            // count as filled only once a valid name is known (here or in HandleDisplayNameUpdateSucceeded).
             UserInfoFetched = true;
 
             // Determine what state the display name is in, if not, we'll prompt to set it
@@ -404,6 +403,7 @@ public static class UserManager
                     // UserPropertiesFilled is raised here only for a stored name that passes
                     // validation. Otherwise it waits for HandleDisplayNameUpdateSucceeded.
                     CurrentUser.GamerTag = displayName;
+                    UserPropertiesAreFilled = true;
                     //if no listener is subscribed there is no pending action at this time, proceed as normal
                     if (_userPropertiesFilled != null)
                     {
@@ -449,9 +449,9 @@ public static class UserManager
     static bool _isFetchingAllCustomData = false;
     static string _lastRequestedCustomDataPlayfabId = string.Empty;
     /// <summary>
-    /// The response is assumed to belong to the id recorded by the most recent FetchUserCustomData
-    /// call. The "PFID" entry is added to the received dictionary itself, and a value already sent
-    /// by the server under that key is kept.
+    /// The response belongs to the id in its "PFID" entry, which the proxy takes from the response's
+    /// own request; only when a proxy leaves it out is the id of the most recent FetchUserCustomData
+    /// call added to the received dictionary itself. A value already sent under that key is kept.
     /// </summary>
     static void HandleCustomDataFetchSucceeded(Dictionary<string, string> serverCustomData)
     {
@@ -460,8 +460,9 @@ public static class UserManager
             serverCustomData.Add("PFID", _lastRequestedCustomDataPlayfabId);
 
         //we should only be overwriting values here if the id returned matches the current users id
-        if (_lastRequestedCustomDataPlayfabId == CurrentUser.UserId)
+        if (serverCustomData["PFID"] == CurrentUser.UserId)
         {
+            CustomDataLoaded = true;
             // A full fetch (no keys) replaces the cache with the received dictionary instance,
             // including the "PFID" entry. A keyed fetch only merges, so keys left out of the
             // request keep their cached values.
@@ -476,8 +477,6 @@ public static class UserManager
             }
         }
 
-        // This flag is set after any successful fetch, including one for another player.
-        CustomDataLoaded = true;
         if (_customDataFetchSucceeded != null)
             _customDataFetchSucceeded(serverCustomData);
     }
@@ -515,9 +514,9 @@ public static class UserManager
             serverCustomReadOnlyData.Add("PFID", _lastRequestedCustomReadOnlyDataPlayfabId);
 
         //we should only be overwriting values here if the id returned matches the current users id
-        if (_lastRequestedCustomReadOnlyDataPlayfabId == CurrentUser.UserId)
+        if (serverCustomReadOnlyData["PFID"] == CurrentUser.UserId)
         {
-            // Unlike CustomDataLoaded, this flag is set only when the response belongs to the
+            // Like CustomDataLoaded, this flag is set only when the response belongs to the
             // current user.
             CustomReadOnlyDataLoaded = true;
             if (_isFetchingAllCustomReadOnlyData)
@@ -629,8 +628,8 @@ public static class UserManager
     /// </summary>
     public static void FetchUserCustomData(string playfabId, List<string> keys = null)
     {
-        // The id is recorded before the request because the success handler reads it to decide
-        // ownership.
+        // The id is recorded before the request because the success handler falls back on it when
+        // a response carries no "PFID".
         _lastRequestedCustomDataPlayfabId = playfabId;
         // Passing null keys means a full refresh that replaces the cache. Passing a key list
         // merges only those keys.
@@ -674,7 +673,7 @@ public static class UserManager
     public static void FetchUserCustomReadOnlyData(string playfabId, List<string> keys = null)
     {
         // The id is recorded before the request because HandleCustomReadOnlyDataFetchSucceeded
-        // reads it to decide ownership.
+        // falls back on it when a response carries no "PFID".
         _lastRequestedCustomReadOnlyDataPlayfabId = playfabId;
         _isFetchingAllCustomReadOnlyData = keys == null;
         _userDataProxy.FecthCustomReadOnlyData(playfabId, keys);

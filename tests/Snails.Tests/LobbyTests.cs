@@ -29,6 +29,13 @@ namespace Snails.Tests
             Assert.Contains("Team matches are open.", session.Screen());
             Assert.False(Game.Object("NewsSpinner").activeSelf);
             Assert.Equal(Color.yellow, Game.Object("NewsButton").GetComponent<UnityEngine.UI.Image>().color);
+
+            // A refetch replaces the plates while their images still download: the old plates take none.
+            Image oldImage = Game.Object("NewsPlate(Clone)").transform.Find("Image").GetComponent<Image>();
+            TitleNewsManager.Fetch();
+            session.Wait(1f);
+            Assert.True(oldImage.sprite == null);
+            Assert.True(Game.Object("NewsPlate(Clone)").transform.Find("Image").GetComponent<Image>().sprite != null);
         });
 
         [Fact]

@@ -147,9 +147,16 @@ namespace Snails.Tests
             string prefs = Game.TempPath("PlayerPrefs.json");
             Isolated.Run(path =>
             {
+                // A match length with a decimal point, read on a device whose culture writes a comma.
+                string title = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), "title.json");
+                System.IO.File.WriteAllText(title, System.IO.File.ReadAllText(PlayFab.Headless.PlayFabTitle.DataPath).Replace("\"300\"", "\"300.5\""));
+                PlayFab.Headless.PlayFabTitle.DataPath = title;
                 Session session = Game.LogInToLobby("Slimey", path);
                 Assert.Equal(8, ConfigDataManager.GetConfigDataInt(Enums.ConfigDataKeys.lobbyMaxPlayers));
-                Assert.Equal(300f, ConfigDataManager.GetConfigDataFloat(Enums.ConfigDataKeys.roomMatchLength));
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Assert.Equal(300.5f, ConfigDataManager.GetConfigDataFloat(Enums.ConfigDataKeys.roomMatchLength)); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
                 Assert.False(ConfigDataManager.GetConfigDataBool(Enums.ConfigDataKeys.tracersLocalOnly));
                 Assert.Contains(PlayFab.Headless.PlayFabTitle.Records, r => r.Kind == "PlayerEvent" && r.Detail.Contains("player_joined_lobby"));
 
@@ -161,6 +168,12 @@ namespace Snails.Tests
                 Assert.Contains(results, r => r.StartsWith("GetServerTime") && r.Contains("currentTime"));
                 Assert.Contains(results, r => r.StartsWith("MatchEndReport") && r.Contains("\"totalKills\": 3"));
                 Assert.InRange((TimeManager.Instance.CurrentTime() - System.DateTime.UtcNow).TotalSeconds, -5, 5);
+                // A function that runs without error and returns no value is still a success.
+                var proxy = new PlayFabCloudCodeProxy();
+                proxy.RunCloudScriptSucceeded += (name, result) => results.Add(name + " returned " + (result ?? "nothing"));
+                typeof(PlayFabCloudCodeProxy).GetMethod("HandleRunCloudScriptSucceeded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(proxy, new object[] { new PlayFab.ClientModels.ExecuteCloudScriptResult { FunctionName = "SendEmptyLobbyNotification" } });
+                Assert.Contains("SendEmptyLobbyNotification returned nothing", results);
                 session.Execute("quit");
             }, prefs);
             Isolated.Run(path =>
@@ -222,6 +235,7 @@ namespace Snails.Tests
         public void ReturnToStartShowsTheReasonInAPopupAndLetsThePlayerChoose() => Isolated.Run(() =>
         {
             Session session = Game.LogInToLobby();
+            TextMeshProUGUI lobbyName = Object.FindObjectOfType<SetDisplayNameOnAwake>().GetComponent<TextMeshProUGUI>();
             // What ChatManager does when the chat server kicks the player.
             SceneLoader.LoadBootloader("Kicked from chat");
             session.Wait(1f);
@@ -230,6 +244,33 @@ namespace Snails.Tests
 
             session.Execute("click CloseReason");
             Assert.DoesNotContain("Kicked from chat", session.Screen());
+
+            // Now by Facebook, a new account: the next start must not sign in by device, and the
+            // name given reaches no label of the lobby that is gone.
+            session.Execute("click FacebookLogin");
+            session.Wait(1f);
+            Assert.Equal("Facebook", new PersistentString("LastLoginMethod", string.Empty).Value);
+            session.Execute("type DisplayName Facey");
+            session.Execute("click SubmitName");
+            session.Wait(1f);
+            Assert.Equal("Slimey", lobbyName.text);
+        });
+
+        [Fact]
+        public void AnotherPlayersDataFetchedBesideTheOwnIsNotTakenForTheOwn() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            string me = UserManager.CurrentUser.UserId, bob = PlayFab.Headless.PlayFabTitle.CreatePlayer("Bob");
+            PlayFab.Headless.PlayFabTitle.SetReadOnlyData(bob, "isAdmin", "true");
+            var seen = new System.Collections.Generic.List<string>();
+            UserManager.CustomDataFetchSucceeded += d => seen.Add(d["PFID"] + " loadout " + (UserManager.CustomDataValue("CurrentLoadout") != ""));
+            UserManager.CustomReadOnlyDataFetchSucceeded += d => seen.Add(d["PFID"] + " admin " + UserManager.IsAdmin);
+            UserManager.FetchUserCustomData(bob);
+            UserManager.FetchUserCustomData(me);
+            UserManager.FetchUserCustomReadOnlyData(bob, new System.Collections.Generic.List<string> { "isAdmin" });
+            UserManager.FetchUserCustomReadOnlyData(me);
+            session.Wait(0.5f);
+            Assert.Equal(new[] { bob + " loadout True", me + " loadout True", bob + " admin False", me + " admin False" }, seen);
         });
 
         /// <summary>A first run that creates an email account (with a username when one is given).</summary>
