@@ -52,6 +52,11 @@ public class EquipmentController : Photon.MonoBehaviour
         {
             PhotonConnectionManager.Instance.PhotonPlayerSettingsChanged -= OnPhotonPlayerSettingsChanged;
         }
+
+        UserManager.RemoteUserInfoFetchSucceeded -= OnRemoteUserInfoFetched;
+        UserManager.DisplayNameFetchFailed -= OnFetchInfoFailed;
+        UserManager.CustomReadOnlyDataFetchSucceeded -= HandleDataFetchSucceeded;
+        UserManager.CustomReadOnlyDataFetchFailed -= OnFetchInfoFailed;
     }
 
     public virtual void Init()
@@ -142,9 +147,11 @@ public class EquipmentController : Photon.MonoBehaviour
             if (profile.GameItemId == "rocketAdminDisplay" && photonView != null && photonView.owner != null && !photonView.isMine)
             {
                 _cachedProfileToValidate = profile as WeaponProfile;
+                // The owner's UserId is the account Photon authenticated; the nickname is the owner's to choose.
+                _cachedPlayfabIdToValidate = photonView.owner.UserId;
                 UserManager.RemoteUserInfoFetchSucceeded += OnRemoteUserInfoFetched;
                 UserManager.DisplayNameFetchFailed += OnFetchInfoFailed;
-                UserManager.FetchUserInfoFromDisplayName( photonView.owner.NickName );
+                UserManager.FetchUserInfo( _cachedPlayfabIdToValidate );
             }
             else
             {
@@ -185,6 +192,9 @@ public class EquipmentController : Photon.MonoBehaviour
 
     private void OnRemoteUserInfoFetched(UserAccountInfo info)
     {
+        // Another lookup's answer: keep waiting for this owner's.
+        if (info.PlayFabId != _cachedPlayfabIdToValidate) return;
+
         UserManager.DisplayNameFetchFailed -= OnFetchInfoFailed;
         UserManager.RemoteUserInfoFetchSucceeded -= OnRemoteUserInfoFetched;
 
@@ -203,6 +213,9 @@ public class EquipmentController : Photon.MonoBehaviour
 
     private void HandleDataFetchSucceeded( Dictionary<string,string> playerData )
     {
+        // Another player's data: keep waiting for this owner's.
+        if (!playerData.ContainsKey("PFID") || playerData["PFID"] != _cachedPlayfabIdToValidate) return;
+
         UserManager.CustomReadOnlyDataFetchSucceeded -= HandleDataFetchSucceeded;
         UserManager.CustomReadOnlyDataFetchFailed -= OnFetchInfoFailed;
 

@@ -205,6 +205,8 @@ public class PhotonConnectionManager : PersistentMonoBehaviourSingleton<PhotonCo
         options.MaxPlayers = room.MaxPlayers;
         options.CustomRoomProperties = room.CustomProperties;
         options.CustomRoomPropertiesForLobby = room.PropertiesListedInLobby;
+        // Each player's authenticated UserId (its PlayFab id) is what the admin weapon is checked against.
+        options.PublishUserId = true;
         return options;
     }
 

@@ -22,9 +22,10 @@ namespace Photon.Headless
         /// Connects a simulated player and puts it in a room: the local player's current room when
         /// roomName is null, else the named room (created with the options, or open/visible/unlimited,
         /// if it does not exist). Throws if the room can't be joined. The local client hears of it
-        /// (OnPhotonPlayerConnected) on the next frame.
+        /// (OnPhotonPlayerConnected) on the next frame. userId is the id its authentication gave it
+        /// (its PlayFab id; null: a new random one).
         /// </summary>
-        public static RemoteClient Join(string nickName, string roomName = null, RoomOptions options = null)
+        public static RemoteClient Join(string nickName, string roomName = null, RoomOptions options = null, string userId = null)
         {
             if (roomName == null)
             {
@@ -34,6 +35,7 @@ namespace Photon.Headless
             var peer = new Peer(false, nickName);
             var client = new RemoteClient(peer);
             Server.Connect(peer, null);
+            if (userId != null) peer.SrvUserId = peer.LocalPlayer.UserId = userId;
             Server.JoinOrCreateRoom(peer, roomName, options);
             if (peer.Room == null)
             {

@@ -12,14 +12,15 @@ namespace Snails.Tests
     {
         /// <summary>
         /// Slimey logs in and presses Battle; Bob joins the room with the given weapon in his loadout;
-        /// on the map Bob's snail appears 8 m in front of Slimey's, facing her.
+        /// on the map Bob's snail appears 8 m in front of Slimey's, facing her. With bobAccount, Bob
+        /// signed in to a PlayFab account of that display name.
         /// </summary>
-        private static (Session session, RemoteClient bob, SnailController alice, SnailController rival) Match(string bobWeapon = "cannon")
+        private static (Session session, RemoteClient bob, SnailController alice, SnailController rival) Match(string bobWeapon = "cannon", string bobAccount = null)
         {
             Session session = Game.LogInToLobby();
             session.Execute("click BattleButton");
             session.WaitFor(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name.StartsWith("Game"));
-            RemoteClient bob = PhotonServer.Join("Bob");
+            RemoteClient bob = PhotonServer.Join("Bob", userId: bobAccount == null ? null : PlayFabTitle.CreatePlayer(bobAccount));
             bob.SetCustomProperties(new Hashtable { { "CurrentLoadout", "{\"weaponId\":\"" + bobWeapon + "\"}" } });
             Assert.True(session.WaitFor(() => TeamSpawnManager.Instance != null && TeamSpawnManager.Instance.LocalSnail != null, 30f));
             SnailController alice = TeamSpawnManager.Instance.LocalSnail.GetComponent<SnailController>();
@@ -166,11 +167,16 @@ namespace Snails.Tests
         [Fact]
         public void TheAdminWeaponIsEquippedOnlyWhenTheOwnersReadOnlyDataSaysAdmin() => Isolated.Run(() =>
         {
-            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match("rocketAdminDisplay");
+            (Session session, RemoteClient bob, SnailController alice, SnailController rival) = Match("rocketAdminDisplay", "Robert");
             Assert.Null(rival.Weapon.Profile);
 
-            string id = PlayFabTitle.CreatePlayer("Bob");
-            PlayFabTitle.SetReadOnlyData(id, "isAdmin", "true");
+            // An admin whose display name is Bob's nickname doesn't make Bob's own account an admin's.
+            PlayFabTitle.SetReadOnlyData(PlayFabTitle.CreatePlayer("Bob"), "isAdmin", "true");
+            bob.SetCustomProperties(new Hashtable { { "CurrentLoadout", "{\"weaponId\":\"rocketAdminDisplay\"}" } });
+            session.Wait(1f);
+            Assert.Null(rival.Weapon.Profile);
+
+            PlayFabTitle.SetReadOnlyData(bob.Player.UserId, "isAdmin", "true");
             bob.SetCustomProperties(new Hashtable { { "CurrentLoadout", "{\"weaponId\":\"rocketAdminDisplay\"}" } });
             session.Wait(1f);
             Assert.Equal("rocketAdminDisplay", rival.Weapon.Profile.GameItemId);
