@@ -233,7 +233,13 @@ public class AssetBundleManager
       yield return new WaitForSeconds(0.05f);
     }
 
-    // A failed download leaves Resource null, and this call then throws.
+    // A failed download leaves Resource null: nothing is requested and the claim is released.
+    if (bundleHandle.Resource == null)
+    {
+      ReleaseBundleClaim();
+      yield break;
+    }
+
     handle.Request = bundleHandle.Resource.LoadAssetAsync(name, type);
 
     while (!handle.isDone)
@@ -251,6 +257,12 @@ public class AssetBundleManager
     while (!bundleHandle.isDone)
     {
       yield return new WaitForSeconds(0.05f);
+    }
+
+    if (bundleHandle.Resource == null)
+    {
+      ReleaseBundleClaim();
+      yield break;
     }
 
     handle.Request = bundleHandle.Resource.LoadAssetAsync(name, typeof(T));

@@ -80,11 +80,10 @@ public abstract class BaseProfile
 	{
 		get
 		{
-			// Looks only at keys: true when some currency key casts to an int above 0, whatever
-			// the amount. A cost keyed only by value 0 gives false.
+			// True when some currency other than None (0) has an amount above 0.
 			return
 				Cost != null &&
-				Cost.Any((c) => (int)c.Key > 0);
+				Cost.Any((c) => (int)c.Key > 0 && c.Value > 0);
 		}
 	}
 	public int SortOrder { get; set; }

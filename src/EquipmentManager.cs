@@ -76,6 +76,10 @@ public static class EquipmentManager
 	public static void Init()
 	{
 		_snailLoadout = new SnailLoadout();
+		// The new loadout waits for this session's profiles and custom data, not the last one's.
+		_profilesLoaded = false;
+		_customDataLoaded = false;
+		_customDataCache = null;
 
 		// Tearing down first keeps repeated Init calls from subscribing twice.
 		TearDownListeners();

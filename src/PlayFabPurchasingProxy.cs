@@ -101,11 +101,16 @@ public class PlayFabPurchasingProxy : INetworkPurchasingProxy
         BaseProfile p = ProfileManager.Instance.GetProfile<BaseProfile>(gameItemId);
         if (p != null)
         {
-            PurchaseGameItem(p);
+            // The item's price in the requested currency; PlayFab refuses a currency it isn't sold for.
+            PurchaseGameItem(p, currency, (int)GameItemCostForCurrencyType(p.gameItem, currency), string.Empty);
         }
         else
         {
             UnityEngine.Debug.Log("Failed to Purchase Game Item. Game Item Not Found.");
+            if (_purchaseGameItemFailed != null)
+            {
+                _purchaseGameItemFailed(ErrorCodeToErrorMessage(PlayFab.PlayFabErrorCode.ItemNotFound));
+            }
         }
     }
 
@@ -161,7 +166,8 @@ public class PlayFabPurchasingProxy : INetworkPurchasingProxy
 
     void HandleCloudCodeSucceeded(Enums.CloudCodeFunctionNames functionName, string results)
     {
-
+        CloudCodeManager.RunCloudScriptFailed -= HandleCloudCodeFailed;
+        CloudCodeManager.RunCloudScriptSucceeded -= HandleCloudCodeSucceeded;
     }
 
     void HandleCloudCodeFailed(string error)

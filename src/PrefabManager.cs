@@ -42,6 +42,6 @@ public class PrefabManager : Utils.MonoBehaviourSingleton<PrefabManager> {
 	public T GetGenericPrefab<T>(string gameItemId){
 		GameObject prefab;
 		this._prefabsById.TryGetValue (gameItemId, out prefab);
-		return prefab.GetComponent<T>();
+		return prefab != null ? prefab.GetComponent<T>() : default(T);
 	}
 }

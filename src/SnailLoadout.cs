@@ -95,11 +95,11 @@ public class SnailLoadout : ILoadout
   }
 
   /// <summary>
-  /// Skips Init, so slots not given in profiles stay null, and Serialize on such a loadout
-  /// dereferences those nulls.
+  /// Slots not given in profiles keep their empty profiles from Init.
   /// </summary>
   public SnailLoadout(params BaseProfile[] profiles)
   {
+    Init();
     Set(profiles);
   }
 
@@ -121,8 +121,7 @@ public class SnailLoadout : ILoadout
 
   public static string PropertiesFromLoadout(WeaponProfile weapon, HelmetProfile helmet, BagProfile bag, TombstoneProfile tombstone)
   {
-    // Bag and tombstone match no TrySet branch, so they are dropped and only weapon and helmet
-    // reach Set.
+    // Bag and tombstone are set but, like every bag and tombstone, not serialized.
     return new SnailLoadout(weapon, helmet, bag, tombstone).Serialize();
   }
 
@@ -272,6 +271,10 @@ public class SnailLoadout : ILoadout
       Set(profile as EyesProfile, trigger);
     else if (profile is ShellProfile)
       Set(profile as ShellProfile, trigger);
+    else if (profile is BagProfile)
+      Set(profile as BagProfile, trigger);
+    else if (profile is TombstoneProfile)
+      Set(profile as TombstoneProfile, trigger);
   }
 
   public void TryUnset(BaseProfile profile, bool trigger = true)

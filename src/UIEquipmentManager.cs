@@ -88,7 +88,6 @@ public class UIEquipmentManager : MonoBehaviour
 	private void SetupListeners()
 	{
 		_keyToggledUI.Hidden += OnToggledOff;
-		// Shown is subscribed here but never unsubscribed in TeardownListeners, unlike Hidden.
 		_keyToggledUI.Shown += OnToggledOn;
 
 		// Need to listen to loadout changes to generate the preview
@@ -117,6 +116,8 @@ public class UIEquipmentManager : MonoBehaviour
 		}
 
 		_keyToggledUI.Hidden -= OnToggledOff;
+		_keyToggledUI.Shown -= OnToggledOn;
+		UserInventoryManager.FetchInventorySucceeded -= PopulateLists;
 
 		if (_equipmentList != null)
 		{

@@ -58,6 +58,9 @@ public class UIItemShopManager : MonoBehaviour
 
   private void OnStoreFetchSucceeded(string storeId, StoreData storeData)
   {
+    // Another store's items are not this shop's.
+    if (storeId != _storeId) return;
+
     int index = 0;
     foreach (BaseProfile profile in storeData.Items)
     {

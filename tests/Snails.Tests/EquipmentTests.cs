@@ -19,6 +19,24 @@ namespace Snails.Tests
                 (rocket.Name, rocket.Rarity, rocket.RarityColor, rocket.FirstCostAmount, rocket.IsOwned));
             Assert.Equal("cannon", EquipmentManager.Loadout.Weapon.GameItemId);
             Assert.Contains("\"weaponId\":\"cannon\"", (string)PhotonNetwork.player.CustomProperties["CurrentLoadout"]);
+            Assert.Contains("\"weaponId\":\"rocket\",\"helmetId\":\"noHelmet\"", SnailLoadout.PropertiesFromLoadout((WeaponProfile)rocket, ProfileManager.NoHelmetProfile,
+                ProfileManager.Instance.GetProfile<BagProfile>("backpack"), ProfileManager.Instance.GetProfile<TombstoneProfile>("stoneTombstone")));
+        });
+
+        [Fact]
+        public void ASecondInitBuildsTheLoadoutFromThatSessionsCustomData() => Isolated.Run(() =>
+        {
+            Session session = Game.LogInToLobby();
+            EquipmentManager.Weapon = ProfileManager.Instance.GetWeaponProfile("rocket");
+            EquipmentManager.Save();
+            session.Wait(1f);
+
+            EquipmentManager.Init();
+            UserManager.FetchUserCustomData(UserManager.CurrentUser.UserId);
+            session.Wait(1f);
+            ProfileManager.Instance.LoadProfiles();
+            session.Wait(1f);
+            Assert.Equal("rocket", EquipmentManager.Loadout.Weapon.GameItemId);
         });
 
         [Fact]

@@ -21,6 +21,7 @@ namespace Snails.Tests
             session.Wait(2);
             Transform face = SpawnManager.Instance.LocalSnail.transform.Find("faceSlot/mustache");
             Assert.NotNull(face.Find("Bristles"));
+            Assert.Null(PrefabManager.Instance.GetGenericPrefab<Transform>("rocket"));
 
             RemoteClient rival = PhotonServer.Join("Rival");
             rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "CurrentLoadout", "{\"weaponId\":\"rocket\",\"helmetId\":\"vikingHelmet\"}" } });
@@ -115,6 +116,16 @@ namespace Snails.Tests
             Assert.Equal(1f, bundles.Progress);
             Assert.True(handle.isDone);
             Assert.Equal("UIRoot", handle.Resource.name);
+
+            // A bundle whose download fails: its loads request nothing and their runners end.
+            int runners = Engine.AllGameObjects().Count(go => go != null && go.name == "Runner");
+            AssetBundleManager missing = new AssetBundleManager(new SkyVu.SkyVuEngine.Core.SkyVuPatch { DownloadURL = url + ".missing", Version = 1 });
+            var lost = missing.LoadAsync<GameObject>("UIRoot");
+            var lostObject = missing.LoadAsync("UIRoot", typeof(GameObject));
+            session.Wait(0.5f);
+            Assert.True(missing.IsDone && !missing.HasBundle);
+            Assert.False(lost.isDone || lostObject.isDone);
+            Assert.Equal(runners, Engine.AllGameObjects().Count(go => go != null && go.name == "Runner"));
         });
     }
 }
