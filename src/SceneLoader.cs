@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Loads the game's scenes. LoadBootloader goes back to the first scene and keeps the reason, which
-/// the Bootloader shows. A match map loads with Photon's message queue held, so that nothing sent
+/// Loads the game's scenes. LoadBootloader leaves the Photon room, goes back to the first scene and
+/// keeps the reason, which the Bootloader shows. A match map loads with Photon's message queue held, so that nothing sent
 /// by the room lands in the scene being left.
 /// </summary>
 public static class SceneLoader
@@ -21,6 +21,11 @@ public static class SceneLoader
     {
         Debug.LogFormat("[SceneLoader] Back to the start: {0}", reason);
         BootloaderReason = reason;
+        // The room is left too, so that the next login can join a lobby room again.
+        if (PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.LeaveRoom();
+        }
         SceneManager.LoadScene(BOOTLOADER_SCENE);
     }
 

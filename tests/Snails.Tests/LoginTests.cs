@@ -257,6 +257,7 @@ namespace Snails.Tests
             session.Execute("click SubmitName");
             session.Wait(1f);
             Assert.Equal("Slimey", lobbyName.text);
+            Assert.True(session.WaitFor(() => LobbyManager.IsInstantiated && SpawnManager.Instance.LocalSnail != null));
         });
 
         [Fact]
