@@ -51,11 +51,12 @@ public class UIItemShopItem : MonoBehaviour
 
   /// <summary>
   /// Redraws the current profile so ownership and affordability follow inventory or currency
-  /// changes.
+  /// changes; a slot the store has not filled yet waits for it.
   /// </summary>
   public void UpdateDisplay()
   {
-    this.Display(_profile);
+    if (_profile != null)
+      this.Display(_profile);
   }
 
   private void DisplayAvailable()
