@@ -112,8 +112,7 @@ public class PlayFabGameItemProxy : NetworkGameItemProxy
             foreach (KeyValuePair<string, uint> pair in catalogItem.Bundle.BundledVirtualCurrencies)
             {
                 Enums.CurrencyType currency = (Enums.CurrencyType)System.Enum.Parse(typeof(Enums.CurrencyType), pair.Key);
-                uint amount = uint.Parse(pair.Value.ToString());
-                bundledCurrency.Add(currency, amount);
+                bundledCurrency.Add(currency, pair.Value);
             }
             return bundledCurrency;
         }
