@@ -12,7 +12,7 @@ namespace Utils
 		{
 			base.Awake();
 
-			if (Instance == (T)this)
+			if (Instance == this)
 			{
 				DontDestroyOnLoad(gameObject);
 			}

@@ -12,7 +12,7 @@ namespace Utils
 		{
 			base.Awake();
 
-			if (IsInstantiated && Instance == (T)this)
+			if (IsInstantiated && Instance == this)
 			{
 				DontDestroyOnLoad(gameObject);
 			}

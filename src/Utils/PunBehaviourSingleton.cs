@@ -15,7 +15,7 @@ namespace Utils
 
 		protected virtual void Awake()
 		{
-			if (IsInstantiated && Instance != (T)this)
+			if (IsInstantiated && Instance != this)
 			{
 				Destroy(gameObject);
 				return;
@@ -28,7 +28,7 @@ namespace Utils
 		{
 			// Only the registered instance clears the slot, so destroying a duplicate cannot null
 			// it.
-			if (Instance == (T)this)
+			if (Instance == this)
 			{
 				Instance = null;
 			}

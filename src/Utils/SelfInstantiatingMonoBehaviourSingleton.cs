@@ -39,7 +39,7 @@ namespace Utils
 			{
 				_instance = GetComponent<T>();
 			}
-			else if (_instance != (T)this)
+			else if (_instance != this)
 			{
 				Destroy(gameObject);
 			}
@@ -47,7 +47,7 @@ namespace Utils
 
 		protected override void OnDestroy()
 		{
-			if (_instance == (T)this)
+			if (_instance == this)
 			{
 				_instance = null;
 			}

@@ -38,7 +38,7 @@ namespace Utils
 			{
 				_instance = (T)this;
 			}
-			else if (_instance != (T)this)
+			else if (_instance != this)
 			{
 				Destroy(gameObject);
 			}
@@ -46,7 +46,7 @@ namespace Utils
 
 		protected override void OnDestroy()
 		{
-			if (_instance == (T)this)
+			if (_instance == this)
 			{
 				_instance = null;
 			}

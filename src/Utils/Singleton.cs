@@ -18,7 +18,7 @@ namespace Utils
 		/// </summary>
 		public Singleton()
 		{
-			if (IsInstantiated && Instance != (T)this)
+			if (IsInstantiated && Instance != this)
 			{
 				throw new Exception("You tried to instantiate another copy of this class when one exists. Don't do that.");
 			}
