@@ -148,9 +148,7 @@ public class UIGameSettingsManager : MonoBehaviourSingleton<UIGameSettingsManage
 	public void Close()
 	{
 		// A dirty menu stays open and shows the apply popup instead of discarding the changes.
-		bool isAnyDirty = _isAnyDirty;
-
-		if (isAnyDirty)
+		if (_isAnyDirty)
 		{
 			NotifyCantClose();
 		}
