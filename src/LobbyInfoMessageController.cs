@@ -10,7 +10,6 @@ public class LobbyInfoMessageController : MonoBehaviour
     private void Start()
     {
         // Read once at Start; later changes to the config are not shown until the scene reloads.
-        string info = ConfigDataManager.GetConfigDataString(Enums.ConfigDataKeys.lobbyInfoMessage);
-        _messageText.text = info;
+        _messageText.text = ConfigDataManager.GetConfigDataString(Enums.ConfigDataKeys.lobbyInfoMessage);
     }
 }

@@ -48,10 +48,9 @@ public class PlayFabCloudCodeProxy :  INetworkCloudCodeProxy
     {
         if(result.Error != null)
         {
-            PlayFabErrorCode err = (PlayFabErrorCode) Enum.Parse(typeof(PlayFabErrorCode), result.Error.Error);
             HandleRunCloudScriptFailed(new PlayFabError
             {
-                Error = err,
+                Error = (PlayFabErrorCode) Enum.Parse(typeof(PlayFabErrorCode), result.Error.Error),
                 ErrorMessage = result.Error.Message
             }); return;
         }

@@ -39,8 +39,7 @@ public class PlayFabConfigDataProxy : NetworkConfigDataProxy
     public override void FetchConfigData()
     {
         var request = new GetTitleDataRequest();
-        List<string> keys = Enum.GetNames(typeof(Enums.ConfigDataKeys)).ToList();
-        request.Keys = keys;
+        request.Keys = Enum.GetNames(typeof(Enums.ConfigDataKeys)).ToList();
 
         PlayFabClientAPI.GetTitleData(request, HandleFetchConfigDataSucceeded, HandleFetchConfigDataFailed);
     }

@@ -158,8 +158,7 @@ public class UIAgeGate : MonoBehaviour
     private bool IsOldEnough()
     {
         var selectedDate = new DateTime(_selectedYear, _selectedMonth, 1);
-        DateTime now = DateTime.Now;
-        var minimumDate = now.AddYears(-13);
+        var minimumDate = DateTime.Now.AddYears(-13);
 
         return selectedDate <= minimumDate;
     }
