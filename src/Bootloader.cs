@@ -163,7 +163,7 @@ public class Bootloader : MonoBehaviour
 
         Debug.Log("Login complete");
         ProfileManager.Instance.LoadProfiles();
-        Utils.MonoBehaviourSingleton<Snails.GameManager>.Instance.LoadLobby(Enums.LobbySpawn.Starting);
+        Snails.GameManager.Instance.LoadLobby(Enums.LobbySpawn.Starting);
     }
 
     #endregion PrivateFunctions
