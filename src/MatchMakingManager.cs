@@ -234,9 +234,6 @@ public static class MatchMakingManager
 
     private static List<RoomInfo> GetFilteredLobbyRoomList()
     {
-        List<string> levelFilter = GameSettingsManager.Instance.FilterLevel;
-        List<Enums.GameModeType> gameModeFilter = GameSettingsManager.Instance.FilterGameMode;
-
         List<RoomInfo> roomList = PhotonNetwork.GetRoomList().ToList();
         roomList.RemoveAll(room =>
         {
@@ -260,8 +257,7 @@ public static class MatchMakingManager
         options.CustomRoomProperties = GameSettingsManager.Instance.GetRoomProperties();
         options.CustomRoomPropertiesForLobby = _publiclyViewedRoomProperties;
 
-        Room lobbyRoom = new Room(SceneNames.Scenes.Lobby.ToString(), options);
-        return lobbyRoom;
+        return new Room(SceneNames.Scenes.Lobby.ToString(), options);
     }
 
     private static void JoinLobbyRoomFailed()
@@ -381,8 +377,7 @@ public static class MatchMakingManager
         // The int overload's upper bound is exclusive, so this gives 100 to 999. A name looks like
         // "Game" + "512" + a GUID.
         int rand = Random.Range(100, 1000);
-        string id = DEFAULT_ROOM_NAME + rand.ToString() + System.Guid.NewGuid().ToString();
-        return id;
+        return DEFAULT_ROOM_NAME + rand.ToString() + System.Guid.NewGuid().ToString();
     }
 
     /// <summary>
@@ -410,49 +405,42 @@ public static class MatchMakingManager
     private static bool IsNotSelectedLevel(RoomInfo room, List<string> levelFilter)
     {
         // A null filter means no level filtering. The room must have a string "Level" property.
-        bool notSelected = levelFilter != null && !levelFilter.Contains(SceneNames.GetSceneFriendlyName((string)room.CustomProperties["Level"]));
-        return notSelected;
+        return levelFilter != null && !levelFilter.Contains(SceneNames.GetSceneFriendlyName((string)room.CustomProperties["Level"]));
     }
 
     private static bool IsNotSelectedGameMode(RoomInfo room, List<Enums.GameModeType> gameModeFilter)
     {
         // A null filter means no filtering. Enum.Parse throws if the "GameMode" value is not a
         // name in GameModeType.
-        bool notSelected = gameModeFilter != null && !gameModeFilter.Contains((Enums.GameModeType)System.Enum.Parse(typeof(Enums.GameModeType), (string)room.CustomProperties["GameMode"]));
-        return notSelected;
+        return gameModeFilter != null && !gameModeFilter.Contains((Enums.GameModeType)System.Enum.Parse(typeof(Enums.GameModeType), (string)room.CustomProperties["GameMode"]));
     }
 
     private static bool IsPrivateMatch(RoomInfo room)
     {
-        bool has = !string.IsNullOrEmpty((string)room.CustomProperties["PrivateMatch"]);
-        return has;
+        return !string.IsNullOrEmpty((string)room.CustomProperties["PrivateMatch"]);
     }
 
     private static bool IsFull(RoomInfo room)
     {
         // Equality is used, so a room is treated as full only when the player count equals the
         // maximum exactly.
-        bool isFull = room.MaxPlayers == room.PlayerCount;
-        return isFull;
+        return room.MaxPlayers == room.PlayerCount;
     }
    
     private static bool IsLobby(RoomInfo room)
     {
-        bool isLobby = HasAtLeastOneTrueProperty(room, "LobbyRoom");
-        return isLobby;
+        return HasAtLeastOneTrueProperty(room, "LobbyRoom");
     }
 
     private static bool IsNotLobby(RoomInfo room)
     {
-        bool isLobby = !HasAtLeastOneTrueProperty(room, "LobbyRoom");
-        return isLobby;
+        return !HasAtLeastOneTrueProperty(room, "LobbyRoom");
     }
     
 
     private static bool IsCorrupt(RoomInfo room)
     {
-        bool isCorrupt = HasAtLeastOneTrueProperty(room, "RoomCorrupt");
-        return isCorrupt;
+        return HasAtLeastOneTrueProperty(room, "RoomCorrupt");
     }
 
     private static bool HasAtLeastOneTrueProperty(RoomInfo room, params string[] properties)

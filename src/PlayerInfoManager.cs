@@ -295,8 +295,7 @@ public class PlayerInfoManager
 		// dictionary yields first. A team with no entries gives null.
 		var playingPlayers = _playerInfos.Values.Where(x => x.teamId == teamId);
 		var orderPlayers = playingPlayers.OrderByDescending(x => x.score);
-		var bestPlayer = orderPlayers.FirstOrDefault();
-		return bestPlayer;
+		return orderPlayers.FirstOrDefault();
 	}
 
 	public bool IsTeamMVP(string username, int teamId)
