@@ -304,11 +304,11 @@ public class GameSettingsManager
             {
                 if (i < FilterLevel.Count - 1)
                 {
-                    filters += ((string)FilterLevel[i]) + "" + FILTER_ITEM_DELIMITER;
+                    filters += FilterLevel[i] + "" + FILTER_ITEM_DELIMITER;
                 }
                 else
                 {
-                    filters += ((string)FilterLevel[i]) + "" + FILTER_OBJECT_DELIMEIER;
+                    filters += FilterLevel[i] + "" + FILTER_OBJECT_DELIMEIER;
                 }
             }
 		}

@@ -677,7 +677,7 @@ public class PlayerInfoManager
 	public void AddPlayerStatsProfile(PhotonPlayer photonPlayer)
 	{
 		// Does nothing when the player has no "PlayerProfile" property or it is not a Hashtable.
-		if (photonPlayer != null && photonPlayer.CustomProperties != null && ((Hashtable)photonPlayer.CustomProperties).ContainsKey("PlayerProfile")) {
+		if (photonPlayer != null && photonPlayer.CustomProperties != null && photonPlayer.CustomProperties.ContainsKey("PlayerProfile")) {
 			Hashtable profileHash = photonPlayer.CustomProperties ["PlayerProfile"] as Hashtable;
 			if (profileHash != null) {
 				AddPlayerStatsProfile (new PlayerStatsProfile (profileHash));
