@@ -45,8 +45,8 @@ public class WeaponAimIndicator : MonoBehaviour
 
 		// Vector3.Angle is never negative, so only the under-90° test matters: the aim direction
 		// must be within 90° of the camera's forward.
-		float dot = Vector3.Angle(camDir, dir);
-		if (dot < 90f && dot > -90f)
+		float angle = Vector3.Angle(camDir, dir);
+		if (angle < 90f && angle > -90f)
 		{
 			_canvasGroup.alpha = 1;
 			_rect.position = _camera.CurrentMode.Camera.WorldToScreenPoint(_aimManager.AimPoint);
