@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Snails.Tests
 {
-    public class ShopJobsTests
+    public class ShopContentTests
     {
         [Fact]
         public void SnailSlotsShowTheLoadoutTheLobbysOwnModelAndAnotherPlayersLoadoutFromPhoton() => Isolated.Run(() =>
