@@ -27,11 +27,11 @@ namespace Snails.Tests
                     return null;
                 }
                 string path = Path.Combine(Dir, name.Name + ".dll");
-                bool own = File.Exists(path) && !File.Exists(Path.Combine(RuntimeEnvironment(), name.Name + ".dll"));
+                bool own = File.Exists(path) && !File.Exists(Path.Combine(RuntimeDirectory(), name.Name + ".dll"));
                 return own ? LoadFromAssemblyPath(path) : null;
             }
 
-            private static string RuntimeEnvironment()
+            private static string RuntimeDirectory()
             {
                 return Path.GetDirectoryName(typeof(object).Assembly.Location);
             }
