@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
@@ -37,7 +36,6 @@ namespace Host
             PlayFab.Headless.PlayFabTitle.StatePath = Path.Combine(Path.GetDirectoryName(UnityEngine.Headless.Engine.PlayerPrefsPath), "PlayFab.json");
             Session session = new Session { RealTime = true };
             session.Start();
-            Stopwatch clock = Stopwatch.StartNew();
             while (!session.Ended)
             {
                 string line;
