@@ -63,7 +63,7 @@ public static class CurrencyManager
 	/// The proxy is fixed to the PlayFab singleton when the class is first used and is never
 	/// swapped.
 	/// </summary>
-	private static INetworkInventoryProxy _inventoryProxy = Utils.SelfInstantiatingSingleton<PlayFabInventoryProxy>.Instance;
+	private static INetworkInventoryProxy _inventoryProxy = PlayFabInventoryProxy.Instance;
 
 	/// <summary>
 	/// Used to cache currency values

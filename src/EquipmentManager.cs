@@ -91,7 +91,7 @@ public static class EquipmentManager
 	{
 		PurchasingManager.PurchaseGameItemSucceeded += TryEquipPurchase;
 		UserManager.CustomDataFetchSucceeded += OnCustomDataFetched;
-		Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.LoadProfilesCompleted += OnProfilesLoaded;
+		ProfileManager.Instance.LoadProfilesCompleted += OnProfilesLoaded;
 	}
 
 	private static void TearDownListeners()
@@ -99,9 +99,9 @@ public static class EquipmentManager
 		PurchasingManager.PurchaseGameItemSucceeded -= TryEquipPurchase;
 		UserManager.CustomDataFetchSucceeded -= OnCustomDataFetched;
 		// The check avoids creating a ProfileManager just to unsubscribe from it.
-		if (Utils.Singleton<ProfileManager>.IsInstantiated)
+		if (ProfileManager.IsInstantiated)
 		{
-			Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.LoadProfilesCompleted -= OnProfilesLoaded;
+			ProfileManager.Instance.LoadProfilesCompleted -= OnProfilesLoaded;
 		}
 	}
 
@@ -111,7 +111,7 @@ public static class EquipmentManager
 	private static void OnProfilesLoaded()
 	{
 		Debug.Log("EquipmentManager -> Profiles loaded");
-		Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.LoadProfilesCompleted -= OnProfilesLoaded;
+		ProfileManager.Instance.LoadProfilesCompleted -= OnProfilesLoaded;
 		if (_customDataLoaded)
 		{
 			SetupInitialLoadout(_customDataCache);

@@ -149,13 +149,13 @@ public class SnailLoadout : ILoadout
 
     // An unknown weapon id falls back to the default weapon so combat always has one; other slots
     // fall back to their empty profiles.
-    WeaponProfile weaponProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(serializedLoadout.weaponId) ?? Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(DEFAULT_WEAPON);
-    WeaponProfile lobbyWeaponProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(serializedLoadout.lobbyWeaponId) ?? ProfileManager.NoWeaponProfile;
-    HelmetProfile helmetProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetHelmetProfile(serializedLoadout.helmetId) ?? ProfileManager.NoHelmetProfile;
-    FaceProfile faceProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetFaceProfile(serializedLoadout.faceId) ?? ProfileManager.NoFaceProfile;
-    EarsProfile earsProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetEarsProfile(serializedLoadout.earsId) ?? ProfileManager.NoEarsProfile;
-    EyesProfile eyesProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetEyesProfile(serializedLoadout.eyesId) ?? ProfileManager.NoEyesProfile;
-    ShellProfile shellSkinProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetShellSkinProfile(serializedLoadout.shellSkinId) ?? ProfileManager.NoShellProfile;
+    WeaponProfile weaponProfile = ProfileManager.Instance.GetWeaponProfile(serializedLoadout.weaponId) ?? ProfileManager.Instance.GetWeaponProfile(DEFAULT_WEAPON);
+    WeaponProfile lobbyWeaponProfile = ProfileManager.Instance.GetWeaponProfile(serializedLoadout.lobbyWeaponId) ?? ProfileManager.NoWeaponProfile;
+    HelmetProfile helmetProfile = ProfileManager.Instance.GetHelmetProfile(serializedLoadout.helmetId) ?? ProfileManager.NoHelmetProfile;
+    FaceProfile faceProfile = ProfileManager.Instance.GetFaceProfile(serializedLoadout.faceId) ?? ProfileManager.NoFaceProfile;
+    EarsProfile earsProfile = ProfileManager.Instance.GetEarsProfile(serializedLoadout.earsId) ?? ProfileManager.NoEarsProfile;
+    EyesProfile eyesProfile = ProfileManager.Instance.GetEyesProfile(serializedLoadout.eyesId) ?? ProfileManager.NoEyesProfile;
+    ShellProfile shellSkinProfile = ProfileManager.Instance.GetShellSkinProfile(serializedLoadout.shellSkinId) ?? ProfileManager.NoShellProfile;
 
     Set(false, weaponProfile, helmetProfile, faceProfile, earsProfile, eyesProfile, shellSkinProfile);
     // Assigned after Set because setting a non-display weapon also overwrites LobbyWeapon.
@@ -257,7 +257,7 @@ public class SnailLoadout : ILoadout
       // and is ignored.
       if (profile == null)
       {
-	profile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(DEFAULT_WEAPON);
+	profile = ProfileManager.Instance.GetWeaponProfile(DEFAULT_WEAPON);
       }
       Set(profile as WeaponProfile, trigger);
     }
@@ -374,7 +374,7 @@ public class SnailLoadout : ILoadout
   /// </summary>
   public void SetDefaultLoadout()
   {
-    Weapon = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(DEFAULT_WEAPON);
+    Weapon = ProfileManager.Instance.GetWeaponProfile(DEFAULT_WEAPON);
     LobbyWeapon = Weapon;
     Helmet = ProfileManager.NoHelmetProfile;
     Face = ProfileManager.NoFaceProfile;

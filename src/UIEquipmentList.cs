@@ -58,11 +58,11 @@ public class UIEquipmentList : MonoBehaviour
     /// </summary>
     public void UpdateEquipment(ILoadout savedLoadout)
     {
-        if (Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.HasPopulated)
+        if (ProfileManager.Instance.HasPopulated)
         {
             foreach (Constants.ItemType type in LIST_TYPES)
             {
-                List<BaseProfile> profiles = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetProfilesOfType(type);
+                List<BaseProfile> profiles = ProfileManager.Instance.GetProfilesOfType(type);
                 profiles.Sort((a, b) => a.SortOrder.CompareTo(b.SortOrder));
                 foreach (BaseProfile profile in profiles)
                 {

@@ -97,7 +97,7 @@ public class UIItemShopManager : MonoBehaviour
   private void OnPurchaseSuccess(string gameItemId, Enums.CurrencyType currencyType)
   {
     // A bought item is equipped at once through the shared loadout.
-    BaseProfile purchasedProfile = Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GetUnknownProfile(gameItemId);
+    BaseProfile purchasedProfile = ProfileManager.Instance.GetUnknownProfile(gameItemId);
     _loadout.TrySet(purchasedProfile);
   }
 

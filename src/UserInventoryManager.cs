@@ -51,7 +51,7 @@ public static class UserInventoryManager
 
 	private static int _fetchAttempts;
 
-	private static INetworkInventoryProxy _inventoryProxy = Utils.SelfInstantiatingSingleton<PlayFabInventoryProxy>.Instance;
+	private static INetworkInventoryProxy _inventoryProxy = PlayFabInventoryProxy.Instance;
 
 	public static void Init()
 	{
@@ -63,7 +63,7 @@ public static class UserInventoryManager
 
 		// Unsubscribing first makes Init repeatable without stacking duplicate handlers on each
 		// event.
-		Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GameItemsPopulated -= FetchUserInventory;
+		ProfileManager.Instance.GameItemsPopulated -= FetchUserInventory;
 		PurchasingManager.PurchaseGameItemSucceeded -= PurchaseSuccessful;
 		CloudCodeManager.RunCloudScriptSucceeded -= HandleRunCloudScriptSucceeded;
 		_inventoryProxy.FetchInventorySucceeded -= HandleFetchInventorySucceeded;
@@ -71,7 +71,7 @@ public static class UserInventoryManager
 		_inventoryProxy.ConsumeItemSucceeded -= FetchUserInventory;
 		_inventoryProxy.ConsumeItemFailed -= HandleConsumeItemFailed;
 
-		Utils.SelfInstantiatingSingleton<ProfileManager>.Instance.GameItemsPopulated += FetchUserInventory;
+		ProfileManager.Instance.GameItemsPopulated += FetchUserInventory;
 		PurchasingManager.PurchaseGameItemSucceeded += PurchaseSuccessful;
 		CloudCodeManager.RunCloudScriptSucceeded += HandleRunCloudScriptSucceeded;
 		_inventoryProxy.FetchInventorySucceeded += HandleFetchInventorySucceeded;
