@@ -5,7 +5,7 @@ public class OpenURLWithConfirmationButton : OpenURLButton
     protected override void OnClick()
     {
         // The link opens only if the player confirms; a cancel leaves the game as it is.
-        MonoBehaviourSingleton<ConfirmationPopup>.Instance.Display("You are about to leave the game and open a website. Would you like to continue?", OnConfirmation);
+        ConfirmationPopup.Instance.Display("You are about to leave the game and open a website. Would you like to continue?", OnConfirmation);
     }
 
     private void OnConfirmation(bool confirmed)
