@@ -23,9 +23,9 @@ public class AutoLoadBattle : MonoBehaviour
     {
         // Handlers are subscribed before matchmaking starts so that no callback is missed. UnSub
         // runs before each retry, so handlers are never attached twice.
-        MonoBehaviourSingleton<PhotonConnectionManager>.Instance.JoinedRoom += JoinedRoom;
-        MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonJoinRoomFailed += JoinRoomFailed;
-        MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonCreateRoomFailed += CreateRoomFailed;
+        PhotonConnectionManager.Instance.JoinedRoom += JoinedRoom;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed += JoinRoomFailed;
+        PhotonConnectionManager.Instance.PhotonCreateRoomFailed += CreateRoomFailed;
 
         MatchMakingManager.JoinRandomOrCreateRoom(_searchTime);
         // realtimeSinceStartup ignores timeScale, so the elapsed matchmaking time reflects
@@ -57,7 +57,7 @@ public class AutoLoadBattle : MonoBehaviour
         yield return new WaitForSeconds(1);
         Debug.Log("Joined room! Starting game.");
 
-        var gameManager = MonoBehaviourSingleton<GameManager>.Instance;
+        var gameManager = GameManager.Instance;
         gameManager.StartGame(_countdownTimer);
     }
 
@@ -79,11 +79,11 @@ public class AutoLoadBattle : MonoBehaviour
     {
         // Instance is only accessed when the singleton already exists, which matters during
         // teardown in OnDestroy.
-        if (MonoBehaviourSingleton<PhotonConnectionManager>.IsInstantiated)
+        if (PhotonConnectionManager.IsInstantiated)
         {
-            MonoBehaviourSingleton<PhotonConnectionManager>.Instance.JoinedRoom -= JoinedRoom;
-            MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonJoinRoomFailed -= JoinRoomFailed;
-            MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonCreateRoomFailed -= CreateRoomFailed;
+            PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
+            PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= JoinRoomFailed;
+            PhotonConnectionManager.Instance.PhotonCreateRoomFailed -= CreateRoomFailed;
         }
     }
 

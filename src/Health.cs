@@ -187,7 +187,7 @@ public class Health : Photon.MonoBehaviour
 			DamagingGameItemLabel = WeaponIdOf(damager)
 		};
 
-		if (PhotonNetwork.inRoom && damager != null && Utils.PunBehaviourSingleton<MatchInfoSyncer>.IsInstantiated)
+		if (PhotonNetwork.inRoom && damager != null && MatchInfoSyncer.IsInstantiated)
 		{
 			MatchInfoSyncer.RecordHit(info);
 		}
@@ -234,7 +234,7 @@ public class Health : Photon.MonoBehaviour
 		_isDead = true;
 		StopHealOverTime();
 
-		if (Utils.MonoBehaviourSingleton<GameManager>.IsInstantiated)
+		if (GameManager.IsInstantiated)
 		{
 			GameManager.Instance.RaisePlayerKilled(info);
 		}

@@ -70,16 +70,16 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
             photonView.RPC(RPC_INIT_SCORE_REQUEST, PhotonTargets.MasterClient, PhotonNetwork.player);
         }
 
-        Utils.MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonPlayerConnected += PhotonPlayerConnected;
+        PhotonConnectionManager.Instance.PhotonPlayerConnected += PhotonPlayerConnected;
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
 
-        if(Utils.MonoBehaviourSingleton<PhotonConnectionManager>.IsInstantiated)
+        if(PhotonConnectionManager.IsInstantiated)
         {
-            Utils.MonoBehaviourSingleton<PhotonConnectionManager>.Instance.PhotonPlayerConnected -= PhotonPlayerConnected;
+            PhotonConnectionManager.Instance.PhotonPlayerConnected -= PhotonPlayerConnected;
         }
     }
     #endregion
@@ -131,7 +131,7 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
     [PunRPC]
     private void RpcRecordHit(PhotonPlayer attacker, PhotonPlayer victim, int score, bool killingBlow, string weaponId)
     {
-        Dictionary<int, Team> teams = Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams;
+        Dictionary<int, Team> teams = TeamManager.Instance.Teams;
         var attackerTeam = teams[attacker.TeamId()];
         var victimTeam = teams[victim.TeamId()];
 
@@ -170,8 +170,8 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
     [PunRPC]
     private void RpcInitScoreRequest(PhotonPlayer requestor)
     {
-        var redScore = Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams[0].Score;
-        var blueScore = Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams[1].Score;
+        var redScore = TeamManager.Instance.Teams[0].Score;
+        var blueScore = TeamManager.Instance.Teams[1].Score;
         var scorePacket = new PlayerInfoDataPacket(redScore, blueScore, PlayerInfoManager.Instance.PlayerInfos);
 
         photonView.RPC(RPC_INIT_SCORE_RESPONSE, requestor, scorePacket.ToJson());
@@ -183,8 +183,8 @@ public class MatchInfoSyncer : Utils.PunBehaviourSingleton<MatchInfoSyncer>
         var scorePacket = PlayerInfoDataPacket.FromJson(scoreInitJson);
 
         PlayerInfoManager.Instance.PlayerInfos = scorePacket.playerInfos;
-        Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams[0].Score += scorePacket.blueTeamScore;
-        Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams[1].Score += scorePacket.redTeamScore;
+        TeamManager.Instance.Teams[0].Score += scorePacket.blueTeamScore;
+        TeamManager.Instance.Teams[1].Score += scorePacket.redTeamScore;
     }
     #endregion
 }

@@ -83,10 +83,10 @@ public class NetworkedSnailController: PunBehaviour, IPunObservable
     #region Overrides
     public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        if (Utils.MonoBehaviourSingleton<GameModeUIManager>.IsInstantiated &&
+        if (GameModeUIManager.IsInstantiated &&
             otherPlayer == _lockedOnBy)
         {
-            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(false);
+            GameModeUIManager.Instance.LockIndicator.LockedOnUpdated(false);
             _lockedOnBy = null;
         }
     }
@@ -117,9 +117,9 @@ public class NetworkedSnailController: PunBehaviour, IPunObservable
             _lockedOnBy = null;
         }
 
-        if (Utils.MonoBehaviourSingleton<GameModeUIManager>.IsInstantiated)
+        if (GameModeUIManager.IsInstantiated)
         {
-            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(isLockedOn);
+            GameModeUIManager.Instance.LockIndicator.LockedOnUpdated(isLockedOn);
         }
     }
     #endregion

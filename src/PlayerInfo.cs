@@ -178,7 +178,7 @@ public class PlayerInfo
         this.weaponId = newInfo.weaponId;
         // This must run after weaponId is assigned, because the profile is looked up from the new
         // id.
-        this.weapon = SelfInstantiatingSingleton<ProfileManager>.Instance.GetWeaponProfile(this.weaponId);
+        this.weapon = ProfileManager.Instance.GetWeaponProfile(this.weaponId);
 
         this.matchId = newInfo.matchId;        
         this.timeInMatch = newInfo.timeInMatch;

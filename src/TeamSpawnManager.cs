@@ -28,7 +28,7 @@ public class TeamSpawnManager : SpawnManager
     {
         // A second copy destroys itself when a SpawnManager singleton already exists and this
         // isn't Instance.
-        if (PunBehaviourSingleton<SpawnManager>.IsInstantiated && Instance != this)
+        if (SpawnManager.IsInstantiated && Instance != this)
         {
             Destroy(gameObject);
             return;

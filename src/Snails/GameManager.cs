@@ -196,7 +196,7 @@ namespace Snails
 		public static bool MatchInProgress
 		{
 			// The instantiation check keeps this getter from creating the singleton.
-			get { return Utils.MonoBehaviourSingleton<GameManager>.IsInstantiated && Utils.MonoBehaviourSingleton<GameManager>.Instance.HasGameMode && Utils.MonoBehaviourSingleton<GameManager>.Instance.GameMode.MatchInProgress; }
+			get { return GameManager.IsInstantiated && GameManager.Instance.HasGameMode && GameManager.Instance.GameMode.MatchInProgress; }
 		}
 
 
