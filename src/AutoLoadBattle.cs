@@ -3,7 +3,6 @@ using Analytics;
 using Analytics.Schemas;
 using Snails;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Joins or creates a room. On either failure it unsubscribes and retries immediately, with no

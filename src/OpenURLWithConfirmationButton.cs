@@ -1,4 +1,3 @@
-using Utils;
 
 public class OpenURLWithConfirmationButton : OpenURLButton
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utils;
 
 /// <summary>
 /// Any info we need to track about the player for the duration of a game should go here. This class

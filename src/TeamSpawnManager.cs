@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Helpers;
 using Snails;
-using Utils;
 
 
 /// <summary>
